@@ -41,6 +41,22 @@ namespace progSuporteTorvaDex
                 if (args.Length > 0)
                 {
                     //validaçao
+                    // Caso o parametro de usuario de solicitação de ajuda seja passado
+                    if (args[0].Trim().ToUpper().Equals("-H") ||
+                        args[0].Trim().ToUpper().Equals("--H") ||
+                        args[0].Trim().ToUpper().Equals("-HELP") ||
+                        args[0].Trim().ToUpper().Equals("--HELP"))
+                    {
+
+                        // The help text comes from the embedded resource. No connection
+                        // parameters are read on this path, so nothing is logged.
+                        string txtMsgHelp = Resource1.docHelp.ToString();
+
+                        // After the help box the program ends without running any action.
+                        MessageBox.Show(txtMsgHelp, "Controle de Dados", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    }
+                    // Executa os procedimentos necessários para carregar os programas
+                    else
                     switch (int.Parse(args[9]))
                     {
                         // Every action number lands here. The real dispatch on the same value
@@ -110,22 +126,6 @@ namespace progSuporteTorvaDex
 
                             }
 
-                            // Caso o parametro de usuario de solicitação de ajuda seja passado
-                            if (args[0].Trim().ToUpper().Equals("-H") ||
-                                args[0].Trim().ToUpper().Equals("--H") ||
-                                args[0].Trim().ToUpper().Equals("-HELP") ||
-                                args[0].Trim().ToUpper().Equals("--HELP"))
-                            {
-
-                                // The help text comes from the embedded resource. No connection
-                                // parameters are read on this path, so nothing is logged.
-                                string txtMsgHelp = Resource1.docHelp.ToString();
-
-                                // After the help box the program ends without running any action.
-                                MessageBox.Show(txtMsgHelp, "Controle de Dados", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                            }
-                            // Executa os procedimentos necessários para carregar os programas
-                            else
                             {
 
 

@@ -7,8 +7,6 @@ using progSuporteTorvaDex.Views;
 using System.IO.Compression;
 using System.Windows.Forms;
 using progSuporteTorvaDex.Controller;
-using progSuporteTorvaDex.WebService;
-using progSuporteTorvaDex.WebService.Responses;
 using System.Net.Http;
 using Newtonsoft.Json;
 using progSuporteTorvaDex.Model.Inovacao;

@@ -10,9 +10,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Newtonsoft.Json;
 using Ionic.Zip;
-using progSuporteTorvaDex.Model.Modelo2;
 using progSuporteTorvaDex.Model.Inovacao;
-using progSuporteTorvaDex.Model.GED;
 
 namespace progSuporteTorvaDex.Controller
 {

@@ -11,13 +11,9 @@ using Newtonsoft.Json.Linq;
 using RestSharp;
 using QRCoder;
 using progSuporteTorvaDex.Model;
-using progSuporteTorvaDex.Model.Envio;
 using progSuporteTorvaDex.Model.Inovacao;
 using progSuporteTorvaDex.Properties;
 using progSuporteTorvaDex.Repository;
-using progSuporteTorvaDex.StaticClasses;
-using progSuporteTorvaDex.Model.Envio.Fachada;
-using progSuporteTorvaDex.View;
 using System.Drawing.Imaging;
 using System.Net.Http;
 

@@ -7,7 +7,6 @@ namespace progSuporteTorvaDex.Controller {
     using progSuporteTorvaDex.Repository;
     using progSuporteTorvaDex.Service;
     using progSuporteTorvaDex.Model;
-    using progSuporteTorvaDex.Enum;
     using progSuporteTorvaDex.Views;
     using Ionic.Zip;
     using Newtonsoft.Json;

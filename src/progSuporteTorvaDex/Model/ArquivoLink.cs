@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using System.Windows.Forms;
-using ConectorSistema;
 using progSuporteTorvaDex;
 
 namespace progSuporteTorvaDex.Model

@@ -1,4 +1,3 @@
-using progSuporteTorvaDex.Class;
 
 namespace progSuporteTorvaDex.Model
 {

@@ -71,7 +71,7 @@ namespace progSuporteTorvaDex.Model
                     }
                     catch (Exception ex)
                     {
-                        System.Windows.MessageBox.Show("Versão da api incompatível - necessário atualizar o prog! " + ex.ToString(), "Controle de Dados");
+                        System.Windows.Forms.MessageBox.Show("Versão da api incompatível - necessário atualizar o prog! " + ex.ToString(), "Controle de Dados");
                     }
                 }
             }

@@ -23,6 +23,16 @@ namespace progSuporteTorvaDex.Repository
         private int nuTentativaReconexao = 0;
         private bool disposedValue = false;
 
+        public ConexaoBD() { }
+
+        /// <summary>
+        /// Cria o repositorio ja conectado na Base de Dados de Contas.
+        /// </summary>
+        public ConexaoBD(Orgao cOrgao)
+        {
+            conectar(cOrgao);
+        }
+
         /// <summary>
         /// Seleciona a Base de Dados de Contas
         /// </summary>

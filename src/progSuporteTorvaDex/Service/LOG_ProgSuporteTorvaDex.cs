@@ -137,7 +137,7 @@ namespace progSuporteTorvaDex.Service
         /// Failures are swallowed so logging never interrupts the caller. status_code is 0 when no
         /// RestSharp response is passed.
         /// </summary>
-        public void subGravaLOG(string dsLog, string dsProcesso, int nuTipoLog, IRestResponse response = null)
+        public void subGravaLOG(string dsLog, string dsProcesso, int nuTipoLog = 0, IRestResponse response = null)
         {
             int responseIRestResponse = 0;
             try

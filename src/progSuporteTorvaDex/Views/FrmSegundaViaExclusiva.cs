@@ -173,12 +173,12 @@ namespace progSuporteTorvaDex.Views
                                 string vCodBarraRef= vCodLigacao + vDataRef_.Substring(4, 2) + vDataRef_.Substring(0, 4) + "-" + indice.ToString();
 
                                 var par = new iTextSharp.text.Paragraph();
-                                par.Font = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.COURIER, 10, iTextSharp.text.Font.BOLD);
+                                par.Font = new iTextSharp.text.Font(iTextSharp.text.Font.COURIER, 10, iTextSharp.text.Font.BOLD);
                                 par.Alignment = Element.ALIGN_LEFT;
                                 // Sets the left indent and a larger first-line indent for this
                                 // block of text.
                                 par.IndentationLeft = 300; par.FirstLineIndent = 170;
-                                par.Add(ESPACE);
+                                par.Add(new Chunk(ESPACE));
                                 documento.Add(par);
                             //Frente da conta
                            
@@ -361,7 +361,7 @@ namespace progSuporteTorvaDex.Views
                                             // of the raw code.
                                             code25.AltText = System.Convert.ToString(registro.GetValue(registro.GetOrdinal("cod_barras_balthy_digitavel")));
 
-                                            iTextSharp.text.Image imgCode25 = code25.CreateImageWithBarcode(cb, iTextSharp.text.BaseColor.BLACK, iTextSharp.text.BaseColor.BLACK);
+                                            iTextSharp.text.Image imgCode25 = code25.CreateImageWithBarcode(cb, iTextSharp.text.BaseColor.Black, iTextSharp.text.BaseColor.Black);
                                             imgCode25.ScaleAbsolute(300, 50);                                          
 
                                             // Null colours mean the default black bars and text.
@@ -625,7 +625,7 @@ namespace progSuporteTorvaDex.Views
                                             var XLarguraF = 290;
                                             var ct = new ColumnText(cb);
 
-                                            var cabecalho = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.COURIER, 6, iTextSharp.text.Font.BOLD);
+                                            var cabecalho = new iTextSharp.text.Font(iTextSharp.text.Font.COURIER, 6, iTextSharp.text.Font.BOLD);
                                             var ph1 = new iTextSharp.text.Paragraph(vrefMensagem, cabecalho);
                                             // A column 290 points wide that wraps the text down
                                             // from y 482, in 6-point font.
@@ -672,7 +672,7 @@ namespace progSuporteTorvaDex.Views
                                             var XLarguraF_1 = 250;
                                             var ct_2 = new ColumnText(cb);
 
-                                            var cabecalho_1 = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.COURIER, 10, iTextSharp.text.Font.BOLD);
+                                            var cabecalho_1 = new iTextSharp.text.Font(iTextSharp.text.Font.COURIER, 10, iTextSharp.text.Font.BOLD);
                                             var ph1_2 = new iTextSharp.text.Paragraph(vMensagemDebito, cabecalho_1);
                                             // A wrapped column 250 points wide starting at y 361
                                             // for the debt notice.
