@@ -1,0 +1,14 @@
+-- Tables of the BDRequerim database that the program's jobs use (T-SQL, applied through the SQL Server stand-in).
+-- Each statement ends with a line that holds only GO.
+
+-- Shared: PIX bill rows of the requests database (action 18)
+
+
+-- Executed work orders and photos (actions 3, 13, 16, 19)
+
+
+-- Work orders (actions 10, 11, 12, 20)
+
+
+-- Saved links (action 9)
+
