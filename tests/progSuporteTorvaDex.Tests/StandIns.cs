@@ -14,7 +14,9 @@ namespace progSuporteTorvaDex.Tests
     /// </summary>
     public class StandIns : IDisposable
     {
-        public const string SqlServer = "127.0.0.1,1433";
+        public static readonly string SqlServer = "127.0.0.1," + Port("SQL_PORT", 1433);
+        /// <summary>Base address of the field-work API stand-in.</summary>
+        public static readonly string FieldApi = "http://127.0.0.1:" + Port("FIELD_PORT", 5080);
         public static readonly string Repo = FindRepo();
         public static readonly string Data = Path.Combine(Path.GetTempPath(), "progSuporteTorvaDex-tests-" + Process.GetCurrentProcess().Id);
         public static readonly string ExeFolder = Path.GetDirectoryName(typeof(progSuporteTorvaDex.Model.Orgao).Assembly.Location);
@@ -30,6 +32,10 @@ namespace progSuporteTorvaDex.Tests
 
         /// <summary>The data folder of one stand-in, where a test puts what the service holds.</summary>
         public static string DataOf(string standIn) => Path.Combine(Data, standIn);
+
+        /// <summary>A stand-in's port: the one stubs/start.sh is given in that variable, or its default.</summary>
+        public static int Port(string variable, int standard) =>
+            int.TryParse(Environment.GetEnvironmentVariable(variable), out var port) ? port : standard;
 
         static void Script(string name, string arguments)
         {
