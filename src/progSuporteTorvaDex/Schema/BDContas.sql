@@ -17,6 +17,44 @@
 
 
 -- E-mail and app notifications (actions 5, 6)
+CREATE TABLE controle (
+    idControle INT IDENTITY(1,1) PRIMARY KEY,
+    empresa VARCHAR(100),
+    autarquia VARCHAR(100),
+    nome_orgao_resp VARCHAR(100),
+    logradouro VARCHAR(100),
+    bairro VARCHAR(60),
+    cidade VARCHAR(60),
+    uf VARCHAR(2),
+    cep VARCHAR(9),
+    fone VARCHAR(20)
+)
+GO
+CREATE TABLE mensagemConteudo (
+    MensagemConteudoId INT IDENTITY(1,1) PRIMARY KEY,
+    Assunto VARCHAR(200),
+    ConteudoMsg NVARCHAR(MAX)
+)
+GO
+CREATE TABLE mensagemLog (
+    ControleLogId INT IDENTITY(1,1) PRIMARY KEY,
+    MensagemConteudoId INT,
+    TipoMensagem INT,
+    Situacao INT,
+    DataHoraEnvio DATETIME,
+    Email VARCHAR(200),
+    Cod_ligacao INT
+)
+GO
+CREATE TABLE tbConsultaStatusAPP (
+    Cod_ligacao VARCHAR(20),
+    Mensagem NVARCHAR(MAX),
+    DataHoraEnvio VARCHAR(30),
+    DataHoraRecebimento VARCHAR(30),
+    DataHoraLeitura VARCHAR(30),
+    Status VARCHAR(30)
+)
+GO
 
 
 -- Collection XML (action 1)

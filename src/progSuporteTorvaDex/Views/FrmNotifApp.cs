@@ -434,8 +434,9 @@ namespace progSuporteTorvaDex.Views
             {
                 using (var cliente = new HttpClient())
                 {
+                    // The address comes from the NotifAppStatusURL setting, the service's own one by default.
                     var response = cliente.GetAsync(
-                        "http://autoatendimento.example/suporteTorvaDex/Rest/listMsmApp.php?codclientelink=" +
+                        (System.Configuration.ConfigurationManager.AppSettings["NotifAppStatusURL"] ?? "http://autoatendimento.example/suporteTorvaDex/Rest/listMsmApp.php") + "?codclientelink=" +
                         idTorvaDex).Result;
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
