@@ -2,6 +2,18 @@
 -- Each statement ends with a line that holds only GO.
 
 -- Shared: PIX bill rows of the requests database (action 18)
+CREATE TABLE ESPELHO_CONTA (
+    num_requerimento INT,
+    data_ref_requerimento INT,
+    tipo INT,
+    indice INT,
+    valor DECIMAL(12,2),
+    InfoAdicPIX VARCHAR(72),
+    TxIDEstatico VARCHAR(25),
+    QRCode VARCHAR(MAX),
+    imgQRCode VARBINARY(MAX)
+)
+GO
 
 
 -- Executed work orders and photos (actions 3, 13, 16, 19)
