@@ -11,4 +11,12 @@
 
 
 -- Saved links (action 9)
+CREATE TABLE ArquivoLink (
+    cod_arquivo INT IDENTITY(1,1) PRIMARY KEY,
+    cod_solicitacao INT NULL,
+    tipo_arquivo VARCHAR(50),
+    data_upload VARCHAR(19),
+    conteudo NVARCHAR(MAX)
+)
+GO
 
