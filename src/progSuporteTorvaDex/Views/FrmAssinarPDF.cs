@@ -94,6 +94,7 @@ namespace progSuporteTorvaDex.Views
                     PdfSignatureAppearance sap = stamper.SignatureAppearance;
                     sap.SetCrypto(chave, cadeia, null, PdfSignatureAppearance.WincerSigned);
                     sap.Reason = "id_TorvaDexWEB: " + id_TorvaDexWEB;
+                    sap.Acro6Layers = true;
                     sap.SetVisibleSignature(new Rectangle(36, 36, 276, 106), 1, null);
                     stamper.Close();
                 }
