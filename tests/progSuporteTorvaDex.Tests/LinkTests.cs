@@ -35,7 +35,6 @@ namespace progSuporteTorvaDex.Tests
             });
             try
             {
-                StandIns.Exec("BDRequerim", "DELETE FROM ArquivoLink");
                 var antes = DateTime.Now.AddSeconds(-1);
 
                 Assert.Empty(Ui.Run(Ui.Args("9", site + "status+html")));
