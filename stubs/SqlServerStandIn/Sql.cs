@@ -407,6 +407,9 @@ namespace SqlServerStandIn
                 return p;
             }
 
+            // DELETE t WHERE ... / INSERT t (...) VALUES: FROM and INTO are optional in T-SQL
+            if (first == "DELETE" && t.Count > 1 && t[1].IsName && !t[1].Is("FROM")) t.Insert(1, Id("FROM"));
+            if (first == "INSERT" && t.Count > 1 && t[1].IsName && !t[1].Is("INTO")) t.Insert(1, Id("INTO"));
             Top(t);
             if (first == "SELECT") SelectList(t, ctx, p);
             var o = Functions(t, 0, t.Count, ctx);
@@ -539,7 +542,7 @@ namespace SqlServerStandIn
                 int exprEnd = b;
                 if (b - a >= 3 && t[b - 2].Is("AS") && (t[b - 1].IsName || t[b - 1].K == TK.Str)) { alias = t[b - 1].V; exprEnd = b - 2; }
                 else if (b - a >= 2 && (t[b - 1].IsName) && !NotAlias.Contains(t[b - 1].V) && t[b - 2].K != TK.Dot
-                         && (t[b - 2].K == TK.RP || t[b - 2].IsName || t[b - 2].K == TK.Str || t[b - 2].K == TK.Num || t[b - 2].K == TK.Param || t[b - 2].Is("END"))
+                         && (t[b - 2].K == TK.RP || t[b - 2].IsName || t[b - 2].K == TK.Str || t[b - 2].K == TK.Num || t[b - 2].K == TK.Param || t[b - 2].K == TK.Var)
                          && !(t[b - 2].K == TK.Ident && (t[b - 2].Is("DISTINCT") || t[b - 2].Is("ALL"))))
                 { alias = t[b - 1].V; exprEnd = b - 1; }
                 else if (b - a >= 3 && t[a].IsName && t[a + 1].K == TK.Op && t[a + 1].V == "=")
@@ -554,6 +557,13 @@ namespace SqlServerStandIn
                     exprEnd = b;
                 }
                 if (alias == null && IsColRef(t, a, b)) continue;
+                if (alias == null && t[a].K == TK.LP && Match(t, a) == b - 1 && IsColRef(t, a + 1, b - 1))
+                {
+                    // (col) as in SELECT DISTINCT(col): keeps the column's name
+                    t.Insert(b, Id("AS"));
+                    t.Insert(b + 1, new Tok(TK.QIdent, t[b - 2].V));
+                    continue;
+                }
                 string hint = Hint(t, a, exprEnd);
                 if (alias == null)
                 {
@@ -567,6 +577,8 @@ namespace SqlServerStandIn
 
         static string Hint(List<Tok> t, int a, int e)
         {
+            if (e - a == 1 && t[a].K == TK.Var && t[a].V.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase)) return "NUMERIC(38,0)";
+            if (e - a == 3 && t[a].Is("SCOPE_IDENTITY")) return "NUMERIC(38,0)";
             if (e - a < 3 || t[a].K != TK.Ident || t[a + 1].K != TK.LP || Match(t, a + 1) != e - 1) return null;
             string fn = t[a].Up;
             int close = e - 1;
@@ -588,6 +600,7 @@ namespace SqlServerStandIn
                         return args.Count > 0 ? TypeText(t, args[0].s, args[0].e) : null;
                     }
                 case "COUNT": return "INT";
+                case "GETDATE": case "SYSDATETIME": case "GETUTCDATE": case "DATEADD": return "DATETIME";
                 case "COUNT_BIG": return "BIGINT";
                 case "SUM": case "MIN": case "MAX": case "AVG": case "ISNULL": case "COALESCE":
                     {
