@@ -403,7 +403,9 @@ namespace SqlServerStandIn
                 t.RemoveAll(x => x.Is("CLUSTERED") || x.Is("NONCLUSTERED"));
                 Top(t);
                 p.Kind = "DDL";
-                p.Sql.Add(Emit(Functions(t, 0, t.Count, ctx)));
+                var ddl = Functions(t, 0, t.Count, ctx);
+                Concat(ddl, ctx, StatementColumns(ddl, ctx));
+                p.Sql.Add(Emit(ddl));
                 return p;
             }
 
