@@ -133,14 +133,15 @@ namespace progSuporteTorvaDex.Views
                                     }
                                     else
                                     {
-                                        incrementarProgress();
                                         txt_log.Text = txt_log.Text + DateTime.Now.ToString() + " - Erro no envio de email - Cod_lig: " + reader["Cod_ligacao"].ToString() + " - destinatário : " + destinatario + " \r\n";
                                         gravarLogEmail("'" + reader["Cod_ligacao"].ToString() + "'", 1);
                                         cont_Error++;
                                         AtualizaEstatusError();
 
                                         MessageBox.Show("Processo concluído com ADVERTÊNCIAS! Verifique:...", "Envio de email", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                        // The run ends at the first failed e-mail; the rows after it stay pending.
                                         Close();
+                                        return;
                                     }
                                 }
                                 catch
