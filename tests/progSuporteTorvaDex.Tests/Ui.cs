@@ -33,6 +33,11 @@ namespace progSuporteTorvaDex.Tests
             Exception failure = null;
             var thread = new Thread(() =>
             {
+                // Mono posts every await continuation to one control, made on the first thread that
+                // ran a form; each run is a new thread, so that control is made again on this one.
+                var marshal = new Control();
+                marshal.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, marshal);
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
