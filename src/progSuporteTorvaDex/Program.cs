@@ -806,8 +806,13 @@ namespace progSuporteTorvaDex
                                             try
                                             {
                                                 // Mode "2". Unlike action 11, errors from the form
-                                                // are logged.
+                                                // are logged. The form closes itself in its
+                                                // constructor, so Application.Run finds it disposed,
+                                                // as in action 10.
                                                 Application.Run((Form)new FrmEnvioDeOS_iService(parametros, id_torvadexweb, token, "", "", prefixoTenant, tenant, baseDados, idProcesso, matricAdv, "", "", "", "", "2", 0));
+                                            }
+                                            catch (ObjectDisposedException)
+                                            {
                                             }
                                             catch (Exception e)
                                             {

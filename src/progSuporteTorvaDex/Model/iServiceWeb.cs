@@ -55,6 +55,12 @@ namespace progSuporteTorvaDex.Model
         /// decides the rollover base there.
         /// </summary>
         Boolean vUtilizaCadHd;
+        /// <summary>
+        /// Geocoding service (XML) and its key, used by PreencheA10: appSettings GeocodingUrl and
+        /// GeocodingKey, the Google address and the placeholder key when absent.
+        /// </summary>
+        string vEnderecoGeocodificacao = System.Configuration.ConfigurationManager.AppSettings["GeocodingUrl"] ?? "https://maps.googleapis.com/maps/api/geocode/xml";
+        string vChaveGeocodificacao = System.Configuration.ConfigurationManager.AppSettings["GeocodingKey"] ?? "YOUR_GOOGLE_MAPS_API_KEY";
 
         /// <summary>
         /// One record per service type linked to the order's request type through requerimento_os.
@@ -193,8 +199,7 @@ namespace progSuporteTorvaDex.Model
             string vPergunta;
             string vRespostaAux;
             int id;
-            // Declared once for the whole method, not reset per question. After ten answers have
-            // been filled for one question, later option questions get no answers.
+            // Answer slot of an option question; set to 0 at the start of each one.
             int jj = 0;
             if (conexao.conectarRequerim(cOrgao))
             {
@@ -363,27 +368,27 @@ namespace progSuporteTorvaDex.Model
                                                             tmpFiltro.codigoCadastroVistoria = Convert.ToInt32(reader2["Indice"].ToString());
                                                             tmpFiltro.ordemExibicao = Convert.ToInt32(reader2["OrdemVisualizacao"].ToString());
                                                             tmpFiltro.textoPergunta = reader2["TituloCampo"].ToString();
-                                                            // For option boxes, the options are taken from the
-                                                            // text and split on ";". Each piece has special
-                                                            // characters removed and fills the next
+                                                            // For option boxes, the options are taken from
+                                                            // itenscaixaopcao and split on ";". Each piece has
+                                                            // special characters removed and fills the next
                                                             // textoResposta slot.
                                                             if (reader2["tipoDados"].ToString() == "Caixa Opção")
                                                             {
-                                                                vPergunta = reader2["tipoDados"].ToString();
+                                                                vPergunta = reader2["itenscaixaopcao"].ToString();
                                                                 if (vPergunta != " ")
                                                                 {
                                                                     id = 1;
+                                                                    jj = 0;
                                                                     vRespostaAux = "";
                                                                     while (id <= vPergunta.Length)
                                                                     {
                                                                         if (jj < 10)
                                                                         {
-                                                                            // Reads the character at index id while id runs up
-                                                                            // to Length, so on the last pass the index equals
-                                                                            // Length.
-                                                                            if (vPergunta.Substring(id, 1) != ";")
+                                                                            // id runs from 1 to Length: the character is at
+                                                                            // id - 1.
+                                                                            if (vPergunta.Substring(id - 1, 1) != ";")
                                                                             {
-                                                                                vRespostaAux = vRespostaAux + retiraCaracteresEspeciais(vPergunta.Substring(id, 1));
+                                                                                vRespostaAux = vRespostaAux + retiraCaracteresEspeciais(vPergunta.Substring(id - 1, 1));
                                                                             }
                                                                             else
                                                                             {
@@ -2822,7 +2827,7 @@ namespace progSuporteTorvaDex.Model
                                 tmpFiltro.localizacaoOSCidade = modelCidade.nome_municipio;
                                 tmpFiltro.localizacaoOSCEP = modelCidade.Cep;
                                 tmpFiltro.localizacaoOSUF = modelCidade.uf;
-                                vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + " " + modelUsuario.nome_logradouro + ", " + System.Text.RegularExpressions.Regex.Replace(modelUsuario.num_imo, "[^0-9a-zA-Z]+", "") + "+" + modelUsuario.nome_localidade + " +" + modelUsuario.cep + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + " " + modelUsuario.nome_logradouro + ", " + System.Text.RegularExpressions.Regex.Replace(modelUsuario.num_imo, "[^0-9a-zA-Z]+", "") + "+" + modelUsuario.nome_localidade + " +" + modelUsuario.cep + "&key=" + vChaveGeocodificacao;
                             }
                             else
                             {
@@ -2832,11 +2837,11 @@ namespace progSuporteTorvaDex.Model
                                 tmpFiltro.localizacaoOSUF = modelCidade.uf;
                                 if (modelLogradouro.nome_logradouro == null)
                                 {
-                                    vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + " " + modelUsuario.nome_logradouro + ", " + System.Text.RegularExpressions.Regex.Replace(modelUsuario.num_imo, "[^0-9a-zA-Z]+", "") + "+" + modelUsuario.nome_localidade + " +" + modelUsuario.cep + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                    vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + " " + modelUsuario.nome_logradouro + ", " + System.Text.RegularExpressions.Regex.Replace(modelUsuario.num_imo, "[^0-9a-zA-Z]+", "") + "+" + modelUsuario.nome_localidade + " +" + modelUsuario.cep + "&key=" + vChaveGeocodificacao;
                                 }
                                 else
                                 {
-                                    vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.tipo, "[^0-9a-zA-Z]+", "") + " " + modelLogradouro.nome_logradouro + ", " + System.Text.RegularExpressions.Regex.Replace(reader["end_num_servico"].ToString().Trim(), "[^0-9a-zA-Z]+", "") + " +" + modelLogradouro.nome_localidade + " +" + modelLogradouro.cep + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                    vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.tipo, "[^0-9a-zA-Z]+", "") + " " + modelLogradouro.nome_logradouro + ", " + System.Text.RegularExpressions.Regex.Replace(reader["end_num_servico"].ToString().Trim(), "[^0-9a-zA-Z]+", "") + " +" + modelLogradouro.nome_localidade + " +" + modelLogradouro.cep + "&key=" + vChaveGeocodificacao;
                                 }
                             }
                             vLatitude = "";
@@ -2876,18 +2881,18 @@ namespace progSuporteTorvaDex.Model
                                 if (reader["end_servico"].ToString().Trim() == "")
                                 {
                                     modelCidade = OS_Municipio.BuscaMunicipioOS(cOrgao, modelUsuario.end_imo);
-                                    vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_logradouro, "[^0-9a-zA-Z]+", "") + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                    vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_logradouro, "[^0-9a-zA-Z]+", "") + "&key=" + vChaveGeocodificacao;
                                 }
                                 else
                                 {
                                     modelCidade = OS_Municipio.BuscaMunicipioOS(cOrgao, reader["end_servico"].ToString());
                                     if (modelLogradouro.nome_logradouro == null)
                                     {
-                                        vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_logradouro, "[^0-9a-zA-Z]+", "") + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                        vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.tipo, "[^0-9a-zA-Z]+", "") + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_logradouro, "[^0-9a-zA-Z]+", "") + "&key=" + vChaveGeocodificacao;
                                     }
                                     else
                                     {
-                                        vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.tipo, "[^0-9a-zA-Z]+", "") + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.nome_logradouro, "[^0-9a-zA-Z]+", "") + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                        vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.tipo, "[^0-9a-zA-Z]+", "") + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.nome_logradouro, "[^0-9a-zA-Z]+", "") + "&key=" + vChaveGeocodificacao;
                                     }
                                 }
                                 using (var client = new System.Net.Http.HttpClient())
@@ -2920,18 +2925,18 @@ namespace progSuporteTorvaDex.Model
                                 if (reader["end_servico"].ToString().Trim() == "")
                                 {
                                     modelCidade = OS_Municipio.BuscaMunicipioOS(cOrgao, modelUsuario.end_imo);
-                                    vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_localidade, "[^0-9a-zA-Z]+", "") + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                    vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_localidade, "[^0-9a-zA-Z]+", "") + "&key=" + vChaveGeocodificacao;
                                 }
                                 else
                                 {
                                     modelCidade = OS_Municipio.BuscaMunicipioOS(cOrgao, reader["end_servico"].ToString());
                                     if (modelLogradouro.nome_logradouro == null)
                                     {
-                                        vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_localidade, "[^0-9a-zA-Z]+", "") + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                        vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelUsuario.nome_localidade, "[^0-9a-zA-Z]+", "") + "&key=" + vChaveGeocodificacao;
                                     }
                                     else
                                     {
-                                        vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.nome_localidade, "[^0-9a-zA-Z]+", "") + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                        vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelLogradouro.nome_localidade, "[^0-9a-zA-Z]+", "") + "&key=" + vChaveGeocodificacao;
                                     }
                                 }
                                 using (var client = new System.Net.Http.HttpClient())
@@ -2961,7 +2966,7 @@ namespace progSuporteTorvaDex.Model
                             }
                             if (vLatitude.Trim() == "")
                             {
-                                vLink = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + System.Text.RegularExpressions.Regex.Replace(modelCidade.Cep, "[^0-9a-zA-Z]+", "") + "&key=YOUR_GOOGLE_MAPS_API_KEY";
+                                vLink = vEnderecoGeocodificacao + "?address=" + System.Text.RegularExpressions.Regex.Replace(modelCidade.Cep, "[^0-9a-zA-Z]+", "") + "&key=" + vChaveGeocodificacao;
                                 using (var client = new System.Net.Http.HttpClient())
                                 {
                                     try
@@ -3088,7 +3093,8 @@ namespace progSuporteTorvaDex.Model
             return e;
         }
         /// <summary>
-        /// Crew names and leaders. The filter asks for situacao both 'A' and 'Z' at once.
+        /// Crew names and leaders, for the same crews as PreencheA09: situacao 'Z' with an active
+        /// executing member.
         /// </summary>
         public System.Collections.Generic.List<RegistroA08_OS> PreencheA08(Orgao cOrgao)
         {
@@ -3098,7 +3104,7 @@ namespace progSuporteTorvaDex.Model
                 try
                 {
                     sql = "SELECT  DISTINCT(EQUIPE.COD_EQUIPE),EQUIPE.descricao,EQUIPE.cod_membro";
-                    sql = sql + System.Environment.NewLine + " from EQUIPE with(nolock),EQUIPE_MEMBRO with(nolock) where EQUIPE.cod_membro_exec=EQUIPE_MEMBRO.cod_membro and equipe.situacao='A' and equipe.situacao ='Z' order by equipe.cod_equipe";
+                    sql = sql + System.Environment.NewLine + " from EQUIPE with(nolock),EQUIPE_MEMBRO with(nolock) where EQUIPE.cod_membro_exec=EQUIPE_MEMBRO.cod_membro and equipe_membro.situacao='A' and equipe.situacao ='Z' order by equipe.cod_equipe";
                     reader = conexao.funBDRetornaDataReader(sql);
                     if (reader.HasRows)
                     {
