@@ -554,6 +554,13 @@ namespace SqlServerStandIn
                     exprEnd = b;
                 }
                 if (alias == null && IsColRef(t, a, b)) continue;
+                // (T.col), as in SELECT DISTINCT(T.col): SQL Server keeps the column's name
+                if (alias == null && t[a].K == TK.LP && Match(t, a) == b - 1 && IsColRef(t, a + 1, b - 1))
+                {
+                    t.Insert(b, Id("AS"));
+                    t.Insert(b + 1, new Tok(TK.QIdent, t[b - 2].V));
+                    continue;
+                }
                 string hint = Hint(t, a, exprEnd);
                 if (alias == null)
                 {
