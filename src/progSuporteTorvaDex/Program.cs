@@ -328,17 +328,17 @@ namespace progSuporteTorvaDex
                                         try
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("4 - FrmIntegracaoCiello", "Main()");
-                                            // Values fixed in code. Changing them changes which
-                                            // payment account the form uses.
-                                            string merchant_id = "<CIELO_MERCHANT_ID>";
-                                            string merchant_key = "<CIELO_MERCHANT_KEY>";
-                                            string token_banco = "<TOKEN_BANCO>";
+                                            // The payment account, the guia and the service address come
+                                            // from the settings (App.config); the literals are the defaults.
+                                            string merchant_id = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantId"] ?? "<CIELO_MERCHANT_ID>";
+                                            string merchant_key = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantKey"] ?? "<CIELO_MERCHANT_KEY>";
+                                            string token_banco = System.Configuration.ConfigurationManager.AppSettings["CieloTokenBanco"] ?? "<TOKEN_BANCO>";
                                             // Condition type "2" is converted to Int16 for the
                                             // form's constructor.
                                             string condition_type_credit_card = "2";
-                                            // Points at the sandbox endpoint of the card service.
-                                            string servicoItegraCielo = "https://api.cielo.com.br/sandbox-lio/order-management/v1";
-                                            string lojasmapper_id = "<LOJA_ID>";
+                                            // Defaults to the sandbox endpoint of the card service.
+                                            string servicoItegraCielo = System.Configuration.ConfigurationManager.AppSettings["CieloServico"] ?? "https://api.cielo.com.br/sandbox-lio/order-management/v1";
+                                            string lojasmapper_id = System.Configuration.ConfigurationManager.AppSettings["CieloLojaId"] ?? "<LOJA_ID>";
                                             string requester_id = "MaquinaTeste";
 
                                             Application.EnableVisualStyles();

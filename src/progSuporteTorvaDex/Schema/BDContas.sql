@@ -67,10 +67,57 @@ GO
 
 
 -- Card payment (action 4)
+CREATE TABLE cielo (
+    guia NVARCHAR(50),
+    idPedidoCielo NVARCHAR(100),
+    situacaoCielo INT,
+    nomeMaqCartao NVARCHAR(50),
+    data DATETIME,
+    situacao INT
+)
+GO
+CREATE TABLE cieloBaixa (
+    guia NVARCHAR(50),
+    idPedidoCielo NVARCHAR(100),
+    data DATETIME,
+    situacao INT
+)
+GO
 
 
 -- E-mail and app notifications (actions 5, 6)
 
 
 -- Collection XML (action 1)
+CREATE TABLE histArrecadacao (
+    Indice INT IDENTITY(1,1) PRIMARY KEY,
+    AnoCompetencia INT,
+    CodContabil VARCHAR(30),
+    vlrLancto DECIMAL(12,2),
+    dtaLancto DATETIME,
+    codConta VARCHAR(30),
+    tipo INT,
+    historico VARCHAR(200),
+    Situacao CHAR(1),
+    codigoMensagem INT NULL,
+    mensagem VARCHAR(500) NULL,
+    dtEnvio DATETIME NULL,
+    xmlEnvio VARCHAR(MAX) NULL
+)
+GO
+CREATE TABLE auditoria (
+    Cod_Ligacao INT,
+    Operacao INT,
+    AltCad_CampoModif VARCHAR(100),
+    AltCad_Antigo VARCHAR(255),
+    AltCad_Novo VARCHAR(255),
+    Data_operacao DATETIME,
+    Auditoria VARCHAR(MAX),
+    Valor DECIMAL(12,2),
+    SujeitoCobr CHAR(1),
+    Id_operador VARCHAR(50),
+    Sistema VARCHAR(50),
+    NomeForm VARCHAR(100)
+)
+GO
 
