@@ -194,6 +194,9 @@ namespace progSuporteTorvaDex.Controller {
                 if (response.StatusCode == HttpStatusCode.OK) {
                     Stream stream = response.GetResponseStream();
                     string responeWebService = new StreamReader(stream).ReadToEnd();
+                    // Closing the response frees its connection: only two are kept per host, so
+                    // without this the third entry waited for one until it timed out.
+                    response.Close();
                     Response_XMLPrescomp response_XMLPrescomp = this.DeserializeObject(responeWebService, arrecadacaoServices);
 
                     // The sent XML is stored alongside the reply for this entry.
