@@ -92,6 +92,12 @@ namespace SqlServerStandIn
             return cols;
         }
 
+        public bool IsNumericParam(string name)
+        {
+            if (!Params.TryGetValue(name.TrimStart('@'), out var p)) return false;
+            return p.Value is long || p.Value is double;
+        }
+
         public bool IsStringParam(string name)
         {
             if (!Params.TryGetValue(name.TrimStart('@'), out var p)) return false;

@@ -51,6 +51,7 @@ namespace SqlServerStandIn
         string DbAlias(string dbName);                     // schema alias of another database (attached), null for the current one
         Dictionary<string, string> TableColumns(string schema, string table); // column -> declared type, null if no such table
         bool IsStringParam(string name);
+        bool IsNumericParam(string name);
         long LastIdentity { get; }
     }
 
@@ -934,6 +935,32 @@ namespace SqlServerStandIn
             return false;
         }
 
+        static bool IsNumericType(string decl)
+        {
+            if (decl == null) return false;
+            string u = decl.ToUpperInvariant();
+            return u.Contains("INT") || u.StartsWith("DECIMAL") || u.StartsWith("NUMERIC") || u.Contains("MONEY") || u.StartsWith("FLOAT") || u.StartsWith("REAL") || u == "BIT";
+        }
+
+        static bool Numeric(List<Tok> t, int s, int e, ITranslateContext ctx, Dictionary<string, string> cols)
+        {
+            if (s > e) return false;
+            if (t[s].K == TK.Op && (t[s].V == "-" || t[s].V == "+")) s++;
+            if (s > e) return false;
+            var a = t[s];
+            if (s == e)
+            {
+                if (a.K == TK.Num) return true;
+                if (a.K == TK.Param) return ctx.IsNumericParam(a.V);
+                if (a.IsName) return cols.TryGetValue(a.V, out var ty) && IsNumericType(ty);
+                return false;
+            }
+            if (a.K == TK.Ident && t[s + 1].K == TK.LP && (a.Is("COUNT") || a.Is("tsql_len") || a.Is("tsql_charindex"))) return true;
+            if (a.Is("CAST") && e - 2 > s && (t[e - 1].Is("INTEGER") || t[e - 1].Is("REAL")) && t[e - 2].Is("AS")) return true;
+            if (IsColRef(t, s, e + 1)) return cols.TryGetValue(t[e].V, out var ty2) && IsNumericType(ty2);
+            return false;
+        }
+
         static void Concat(List<Tok> t, ITranslateContext ctx, Dictionary<string, string> cols)
         {
             // chains of operands joined by '+'; a chain with a text operand becomes '||'
@@ -950,9 +977,13 @@ namespace SqlServerStandIn
             {
                 int j = i;
                 while (j + 1 < pluses.Count && pluses[j + 1].ls == pluses[j].rs && pluses[j + 1].le == pluses[j].re) j++;
-                bool text = false;
-                for (int k = i; k <= j && !text; k++)
-                    text = Texty(t, pluses[k].ls, pluses[k].le, ctx, cols) || Texty(t, pluses[k].rs, pluses[k].re, ctx, cols);
+                bool text = false, num = false;
+                for (int k = i; k <= j; k++)
+                {
+                    text |= Texty(t, pluses[k].ls, pluses[k].le, ctx, cols) || Texty(t, pluses[k].rs, pluses[k].re, ctx, cols);
+                    num |= Numeric(t, pluses[k].ls, pluses[k].le, ctx, cols) || Numeric(t, pluses[k].rs, pluses[k].re, ctx, cols);
+                }
+                if (num) text = false;   // as in SQL Server, int + varchar is an addition
                 if (text) for (int k = i; k <= j; k++) t[pluses[k].plus] = new Tok(TK.Op, "||");
                 i = j + 1;
             }
