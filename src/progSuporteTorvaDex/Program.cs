@@ -528,6 +528,12 @@ namespace progSuporteTorvaDex
                                                 Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), prefixoTenantConfiguracao, tenantConfiguracao, versaoApi, ""));
                                             }
                                         }
+                                        // The form's timer runs the job and disposes the form while
+                                        // its constructor pumps messages (Application.DoEvents), so
+                                        // Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
+                                        }
                                         catch (Exception e)
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("8 - Erro: " + e.Message.ToString(), "Main()", 1);
@@ -889,6 +895,12 @@ namespace progSuporteTorvaDex
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, primeiraOpcaoFalsa, refer, mis, indice, env_recebe, logerror));
+                                        }
+                                        // The form's timer runs the job and disposes the form while
+                                        // its constructor pumps messages (Application.DoEvents), so
+                                        // Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {

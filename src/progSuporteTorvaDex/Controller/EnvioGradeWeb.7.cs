@@ -288,6 +288,7 @@ namespace progSuporteTorvaDex.Controller
                                 // did not filter on it.
                                 gradeLeitBusca.Grade = gradeLeit.Grade;
                                 gradeLeitBusca.Data_ref = gradeLeit.Data_ref;
+                                gradeLeitBusca.Cod_gradeMista = gradeLeit.Cod_gradeMista;
                                 gradeLeitBusca.Indice = gradeLeit.Indice;
                                 // int.Parse needs a numeric value. A NULL column becomes an empty
                                 // string and throws, which ends in the generic exception.

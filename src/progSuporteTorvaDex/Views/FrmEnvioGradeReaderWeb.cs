@@ -701,7 +701,7 @@ namespace progSuporteTorvaDex.Views
                                     // yyyyMMddHHmmss timestamp is appended.
                                     nomeArquivoJson = pathLog + "\\Grade_RET_" + gradeLeit.NomeArquivo.Trim().Substring(0, gradeLeit.NomeArquivo.Trim().Length - 2) +
                                                      "_" + DateTime.Now.ToString("yyyyMMddHHmmss", minhaCultura) + ".json";
-                                    File.WriteAllText(nomeArquivoJson, result.ToString());
+                                    File.WriteAllText(nomeArquivoJson, result.Content);
                                 }
                                 catch (Exception ex)
                                 {
@@ -715,13 +715,13 @@ namespace progSuporteTorvaDex.Views
                                 {
                                     passo = 46;
                                     carrega_progressbar();
-                                    resultadoTransm = ((IRestResponse)result).ToString();
+                                    resultadoTransm = result.Content;
                                     serviceGradeWeb.gravarLogExterno(0, "Problema ao recuperar dados da API:\nStatusCode: " + status.ToString() +
                                                       "\nMensagem: " + resultadoTransm, 2);
                                 }
                                 else
                                 {
-                                    resultadoTransm = ((IRestResponse)result).ToString();
+                                    resultadoTransm = result.Content;
                                     serviceGradeWeb.gravarLogExterno(1, "Grade recebida com sucesso:\nStatusCode: " + status.ToString() +
                                                       "\nMensagem: " + resultadoTransm.Trim(), 2);
 
