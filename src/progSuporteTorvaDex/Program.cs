@@ -426,6 +426,11 @@ namespace progSuporteTorvaDex
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             Application.Run((Form)new FrmBuscaFotos_ReaderWeb_Inovacao(parametros, grade, mes, ano, prefixoTenantConfiguracao, tenantConfiguracao));
                                         }
+                                        // The form does its work in its constructor and closes
+                                        // itself, so Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
+                                        }
                                         catch (Exception e)
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("7 - Erro: " + e.Message.ToString(), "Main()", 1);

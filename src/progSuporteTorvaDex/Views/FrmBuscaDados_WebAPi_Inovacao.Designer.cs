@@ -110,7 +110,7 @@ namespace progSuporteTorvaDex.Views
 
         private System.Windows.Forms.PictureBox pictureBox1;
         private System.Windows.Forms.Timer timer1;
-        private System.Windows.Forms.TextBox tx_visor;
+        protected System.Windows.Forms.TextBox tx_visor;
         private System.Windows.Forms.Timer timer_finaliza;
         private System.Windows.Forms.ProgressBar progressProgresso;
         private System.Windows.Forms.Label lblProgresso;

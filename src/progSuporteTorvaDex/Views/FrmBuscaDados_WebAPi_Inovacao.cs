@@ -40,6 +40,14 @@ namespace progSuporteTorvaDex.Views
         #endregion
 
         /// <summary>
+        /// Só monta a janela: FrmBuscaFotos_ReaderWeb_Inovacao usa as mesmas chamadas de fotos.
+        /// </summary>
+        protected FrmBuscaDados_WebAPi_Inovacao()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
         /// Abre o formulario
         /// </summary>
         /// <param name="_cOrgao"></param>
