@@ -45,6 +45,11 @@ namespace progSuporteTorvaDex.Tests
                 ""d10"":[{""cliCodigo"":""5678"",""leiCodigo"":7,""tipoOperacao"":1,""dataHoraOperacao"":""10/06/2024 14:30:00"",""leitura"":345,""linha"":1}],
                 ""d08"":[{""codigoCliente"":""5678"",""txid"":""TX5678"",""tipopix"":1,""qrcode"":""000201""}]}");
 
+            // The form joins "Logs" straight onto BaseDirectory, which has no final separator in the test host.
+            var logs = AppDomain.CurrentDomain.BaseDirectory + "Logs";
+            foreach (var anterior in Directory.Exists(logs) ? Directory.GetFiles(logs, "Grade_RET_G0202202406_*.json") : new string[0])
+                File.Delete(anterior);
+
             Assert.Empty(Ui.Run(Ui.Args("8", "2", "202", "202406", "0", "1", "62", "MAQ01", Sistema, StandIns.FieldApi)));
 
             Assert.Equal(10, Convert.ToInt32(StandIns.Query("BDContas", "SELECT Situacao FROM GradeLeit WHERE Grade = 202").Single()["Situacao"]));
@@ -54,9 +59,8 @@ namespace progSuporteTorvaDex.Tests
             Assert.Equal("MARIA DA SILVA", StandIns.Query("BDContas", "SELECT nome FROM GradeLeit_D03 WHERE Grade = 202").Single()["nome"]);
             Assert.Equal("TX5678", StandIns.Query("BDContas", "SELECT txid FROM GradeLeit_D08 WHERE Grade = 202").Single()["txid"]);
             Assert.Equal(new DateTime(2024, 6, 10, 14, 30, 0), StandIns.Query("BDContas", "SELECT dataHoraOperacao FROM GradeLeit_D10 WHERE Grade = 202").Single()["dataHoraOperacao"]);
-            // The reply body is what Logs/Grade_RET_*.json keeps (the form joins "Logs" straight onto
-            // BaseDirectory, which has no final separator in the test host).
-            var retorno = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + "Logs", "Grade_RET_G0202202406_*.json").Single();
+            // The reply body is what Logs/Grade_RET_*.json keeps.
+            var retorno = Directory.GetFiles(logs, "Grade_RET_G0202202406_*.json").Single();
             Assert.Equal("G0202202406AB", (string)JObject.Parse(JToken.Parse(File.ReadAllText(retorno)).ToString())["nomeArquivo"]);
         }
 
