@@ -426,6 +426,11 @@ namespace progSuporteTorvaDex
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             Application.Run((Form)new FrmBuscaFotos_ReaderWeb_Inovacao(parametros, grade, mes, ano, prefixoTenantConfiguracao, tenantConfiguracao));
                                         }
+                                        // The form does its work in its constructor and closes
+                                        // itself, so Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
+                                        }
                                         catch (Exception e)
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("7 - Erro: " + e.Message.ToString(), "Main()", 1);
@@ -527,6 +532,12 @@ namespace progSuporteTorvaDex
                                                 // integers. The last argument is passed empty.
                                                 Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), prefixoTenantConfiguracao, tenantConfiguracao, versaoApi, ""));
                                             }
+                                        }
+                                        // The form's timer runs the job and disposes the form while
+                                        // its constructor pumps messages (Application.DoEvents), so
+                                        // Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {
@@ -889,6 +900,12 @@ namespace progSuporteTorvaDex
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, primeiraOpcaoFalsa, refer, mis, indice, env_recebe, logerror));
+                                        }
+                                        // The form's timer runs the job and disposes the form while
+                                        // its constructor pumps messages (Application.DoEvents), so
+                                        // Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {
