@@ -51,6 +51,7 @@ namespace SqlServerStandIn
         string DbAlias(string dbName);                     // schema alias of another database (attached), null for the current one
         Dictionary<string, string> TableColumns(string schema, string table); // column -> declared type, null if no such table
         bool IsStringParam(string name);
+        bool IsNumericParam(string name);
         long LastIdentity { get; }
     }
 
@@ -403,10 +404,15 @@ namespace SqlServerStandIn
                 t.RemoveAll(x => x.Is("CLUSTERED") || x.Is("NONCLUSTERED"));
                 Top(t);
                 p.Kind = "DDL";
-                p.Sql.Add(Emit(Functions(t, 0, t.Count, ctx)));
+                var ddl = Functions(t, 0, t.Count, ctx);
+                Concat(ddl, ctx, StatementColumns(ddl, ctx));
+                p.Sql.Add(Emit(ddl));
                 return p;
             }
 
+            // DELETE t WHERE ... / INSERT t (...) VALUES: FROM and INTO are optional in T-SQL
+            if (first == "DELETE" && t.Count > 1 && t[1].IsName && !t[1].Is("FROM")) t.Insert(1, Id("FROM"));
+            if (first == "INSERT" && t.Count > 1 && t[1].IsName && !t[1].Is("INTO")) t.Insert(1, Id("INTO"));
             Top(t);
             if (first == "SELECT") SelectList(t, ctx, p);
             var o = Functions(t, 0, t.Count, ctx);
@@ -539,7 +545,7 @@ namespace SqlServerStandIn
                 int exprEnd = b;
                 if (b - a >= 3 && t[b - 2].Is("AS") && (t[b - 1].IsName || t[b - 1].K == TK.Str)) { alias = t[b - 1].V; exprEnd = b - 2; }
                 else if (b - a >= 2 && (t[b - 1].IsName) && !NotAlias.Contains(t[b - 1].V) && t[b - 2].K != TK.Dot
-                         && (t[b - 2].K == TK.RP || t[b - 2].IsName || t[b - 2].K == TK.Str || t[b - 2].K == TK.Num || t[b - 2].K == TK.Param || t[b - 2].Is("END"))
+                         && (t[b - 2].K == TK.RP || t[b - 2].IsName || t[b - 2].K == TK.Str || t[b - 2].K == TK.Num || t[b - 2].K == TK.Param || t[b - 2].K == TK.Var)
                          && !(t[b - 2].K == TK.Ident && (t[b - 2].Is("DISTINCT") || t[b - 2].Is("ALL"))))
                 { alias = t[b - 1].V; exprEnd = b - 1; }
                 else if (b - a >= 3 && t[a].IsName && t[a + 1].K == TK.Op && t[a + 1].V == "=")
@@ -554,6 +560,13 @@ namespace SqlServerStandIn
                     exprEnd = b;
                 }
                 if (alias == null && IsColRef(t, a, b)) continue;
+                if (alias == null && t[a].K == TK.LP && Match(t, a) == b - 1 && IsColRef(t, a + 1, b - 1))
+                {
+                    // (col) as in SELECT DISTINCT(col): keeps the column's name
+                    t.Insert(b, Id("AS"));
+                    t.Insert(b + 1, new Tok(TK.QIdent, t[b - 2].V));
+                    continue;
+                }
                 string hint = Hint(t, a, exprEnd);
                 if (alias == null)
                 {
@@ -567,6 +580,8 @@ namespace SqlServerStandIn
 
         static string Hint(List<Tok> t, int a, int e)
         {
+            if (e - a == 1 && t[a].K == TK.Var && t[a].V.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase)) return "NUMERIC(38,0)";
+            if (e - a == 3 && t[a].Is("SCOPE_IDENTITY")) return "NUMERIC(38,0)";
             if (e - a < 3 || t[a].K != TK.Ident || t[a + 1].K != TK.LP || Match(t, a + 1) != e - 1) return null;
             string fn = t[a].Up;
             int close = e - 1;
@@ -588,6 +603,7 @@ namespace SqlServerStandIn
                         return args.Count > 0 ? TypeText(t, args[0].s, args[0].e) : null;
                     }
                 case "COUNT": return "INT";
+                case "GETDATE": case "SYSDATETIME": case "GETUTCDATE": case "DATEADD": return "DATETIME";
                 case "COUNT_BIG": return "BIGINT";
                 case "SUM": case "MIN": case "MAX": case "AVG": case "ISNULL": case "COALESCE":
                     {
@@ -919,6 +935,32 @@ namespace SqlServerStandIn
             return false;
         }
 
+        static bool IsNumericType(string decl)
+        {
+            if (decl == null) return false;
+            string u = decl.ToUpperInvariant();
+            return u.Contains("INT") || u.StartsWith("DECIMAL") || u.StartsWith("NUMERIC") || u.Contains("MONEY") || u.StartsWith("FLOAT") || u.StartsWith("REAL") || u == "BIT";
+        }
+
+        static bool Numeric(List<Tok> t, int s, int e, ITranslateContext ctx, Dictionary<string, string> cols)
+        {
+            if (s > e) return false;
+            if (t[s].K == TK.Op && (t[s].V == "-" || t[s].V == "+")) s++;
+            if (s > e) return false;
+            var a = t[s];
+            if (s == e)
+            {
+                if (a.K == TK.Num) return true;
+                if (a.K == TK.Param) return ctx.IsNumericParam(a.V);
+                if (a.IsName) return cols.TryGetValue(a.V, out var ty) && IsNumericType(ty);
+                return false;
+            }
+            if (a.K == TK.Ident && t[s + 1].K == TK.LP && (a.Is("COUNT") || a.Is("tsql_len") || a.Is("tsql_charindex"))) return true;
+            if (a.Is("CAST") && e - 2 > s && (t[e - 1].Is("INTEGER") || t[e - 1].Is("REAL")) && t[e - 2].Is("AS")) return true;
+            if (IsColRef(t, s, e + 1)) return cols.TryGetValue(t[e].V, out var ty2) && IsNumericType(ty2);
+            return false;
+        }
+
         static void Concat(List<Tok> t, ITranslateContext ctx, Dictionary<string, string> cols)
         {
             // chains of operands joined by '+'; a chain with a text operand becomes '||'
@@ -935,9 +977,13 @@ namespace SqlServerStandIn
             {
                 int j = i;
                 while (j + 1 < pluses.Count && pluses[j + 1].ls == pluses[j].rs && pluses[j + 1].le == pluses[j].re) j++;
-                bool text = false;
-                for (int k = i; k <= j && !text; k++)
-                    text = Texty(t, pluses[k].ls, pluses[k].le, ctx, cols) || Texty(t, pluses[k].rs, pluses[k].re, ctx, cols);
+                bool text = false, num = false;
+                for (int k = i; k <= j; k++)
+                {
+                    text |= Texty(t, pluses[k].ls, pluses[k].le, ctx, cols) || Texty(t, pluses[k].rs, pluses[k].re, ctx, cols);
+                    num |= Numeric(t, pluses[k].ls, pluses[k].le, ctx, cols) || Numeric(t, pluses[k].rs, pluses[k].re, ctx, cols);
+                }
+                if (num) text = false;   // as in SQL Server, int + varchar is an addition
                 if (text) for (int k = i; k <= j; k++) t[pluses[k].plus] = new Tok(TK.Op, "||");
                 i = j + 1;
             }
