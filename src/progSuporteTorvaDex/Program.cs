@@ -224,8 +224,8 @@ namespace progSuporteTorvaDex
                                             }
 
                                             string url = baseDados;
-                                            string inovaUser = "<USUARIO_INTEGRACAO>";
-                                            string SENHINHA = "<SENHA_INTEGRACAO>";
+                                            string inovaUser = System.Configuration.ConfigurationManager.AppSettings["UsuarioIntegracao"] ?? "<USUARIO_INTEGRACAO>";
+                                            string SENHINHA = System.Configuration.ConfigurationManager.AppSettings["SenhaIntegracao"] ?? "<SENHA_INTEGRACAO>";
 
                                             // Both credentials are trimmed before the request.
                                             // "-1" is passed as the last argument.
@@ -844,6 +844,9 @@ namespace progSuporteTorvaDex
                                             // 19.
                                             Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, idProcesso, inovaProduto, token, "N"));
                                         }
+                                        catch (ObjectDisposedException)
+                                        {
+                                        }
                                         catch (Exception e)
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("13 - Erro: " + e.Message.ToString(), "Main()", 1);
@@ -917,6 +920,9 @@ namespace progSuporteTorvaDex
                                             // "S" here, unlike "N" in action 13, with the last two
                                             // arguments empty.
                                             Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, grupoShow, token, "S", "", ""));
+                                        }
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {

@@ -58,6 +58,16 @@ GO
 
 
 -- Executed work orders and photos (actions 3, 13, 16, 19)
+CREATE TABLE GET_WEBAPI_INOVACAO (
+    CodBusca INT,
+    linha VARCHAR(MAX),
+    D VARCHAR(2),
+    Lote VARCHAR(20),
+    situacao INT,
+    numOs INT,
+    anoOs INT
+)
+GO
 
 
 -- Work orders (actions 10, 11, 12, 20)

@@ -17,6 +17,38 @@ GO
 
 
 -- Executed work orders and photos (actions 3, 13, 16, 19)
+-- (also the work orders' tables: the columns of actions 10, 11, 12, 20 are here too)
+CREATE TABLE tbOs_iServiceWeb (
+    cdOs_iService INT IDENTITY(1,1) PRIMARY KEY,
+    num_os INT,
+    ano_os INT,
+    json_gerado VARCHAR(MAX),
+    grupo VARCHAR(20),
+    dt_arquivo DATETIME,
+    situacao INT,
+    FotosBaixadas VARCHAR(1),
+    nuStatusWeb INT,
+    tentativas INT NULL
+)
+GO
+CREATE TABLE OS (
+    num_os INT,
+    ano_os INT,
+    Dv_OS INT,
+    situacao INT,
+    supervisao VARCHAR(1),
+    Numarq INT,
+    Dataprocarq VARCHAR(10),
+    num_requerimento INT,
+    data_ref_requerimento INT,
+    Natureza VARCHAR(50),
+    data_os_emissao DATETIME,
+    observacao VARCHAR(MAX),
+    cod_ligacao INT,
+    tipo INT,
+    leitura_hidrometro INT
+)
+GO
 
 
 -- Work orders (actions 10, 11, 12, 20)

@@ -991,11 +991,9 @@ namespace progSuporteTorvaDex.Views
                     palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.numeroOrdemServico, 15);
                     palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.codigoServico, 5);
                     palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.dataExecucaoServico.ToString("dd/MM/yyyy"), 10);
-                    // "hh" is the 12-hour clock with no AM/PM marker, so 14:30:00 is written as
-                    // "02:30:00".
-                    palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.horaInicialServico.ToString("hh:mm:ss"), 8);
-                    palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.horaFinalServico.ToString("hh:mm:ss"), 8);
-                    palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.tempoGastoServico.ToString("hh:mm:ss"), 8);
+                    palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.horaInicialServico.ToString("HH:mm:ss"), 8);
+                    palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.horaFinalServico.ToString("HH:mm:ss"), 8);
+                    palavra_montada = palavra_montada + preencheespaco("espaco_depois", documento.tempoGastoServico.ToString("HH:mm:ss"), 8);
 
                     if (dContas.conectar(cOrgao))
                     {
