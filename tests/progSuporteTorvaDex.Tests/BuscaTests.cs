@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace progSuporteTorvaDex.Tests
@@ -27,7 +28,10 @@ namespace progSuporteTorvaDex.Tests
                 if (Directory.Exists(pasta))
                     Directory.Delete(pasta, true);
             Directory.CreateDirectory(PastaFotos);
-            File.WriteAllText(Path.Combine(Api, "usuarios.json"), @"[{""username"": ""integracao"", ""password"": ""senha-integracao""}]");
+            var usuarios = Path.Combine(Api, "usuarios.json");
+            var lista = File.Exists(usuarios) ? JArray.Parse(File.ReadAllText(usuarios)) : new JArray();
+            if (!lista.Any(u => (string)u["username"] == "integracao"))
+                File.WriteAllText(usuarios, new JArray(lista.Concat(new[] { new JObject { ["username"] = "integracao", ["password"] = "senha-integracao" } })).ToString());
             StandIns.Exec("BDContas", "delete from GET_WEBAPI_INOVACAO");
             StandIns.Exec("BDContas", "delete from CONTROLETELAS where Sistema = 'SysWELTENEXContas' and Tela = 'CONTROLE_OS'");
             StandIns.Exec("BDContas", "insert into CONTROLETELAS (Sistema, Tela, Indice, Valor) values ('SysWELTENEXContas', 'CONTROLE_OS', 4, @v)", ("@v", PastaFotos));
@@ -50,7 +54,8 @@ namespace progSuporteTorvaDex.Tests
         [Fact]
         public void ActionMinus2ShowsTheVersionAndAToken()
         {
-            NaApi("versao.json", @"{""produto"": ""API"", ""versao"": ""7.5"", ""release"": ""6/2024"", ""compatibilidade"": ""7"", ""versaoBancoDados"": ""112"", ""codigoCliente"": ""42""}");
+            if (!File.Exists(Path.Combine(Api, "versao.json")))
+                NaApi("versao.json", @"{""produto"": ""API"", ""versao"": ""9.3"", ""release"": ""6/2024"", ""compatibilidade"": ""9"", ""versaoBancoDados"": ""112"", ""codigoCliente"": ""42""}");
             StandIns.Exec("BDContas", "delete from CONTROLETELAS where Sistema = 'WebApi'");
 
             var boxes = Ui.Run(Ui.Args("-2", "a_b_" + StandIns.FieldApi + "_c_d"));
