@@ -33,6 +33,10 @@ namespace progSuporteTorvaDex.Tests
             Exception failure = null;
             var thread = new Thread(() =>
             {
+                // Mono attaches a timer only to a thread whose message queue exists; without this a
+                // later run's timer ticks in modal loops but not in Application.DoEvents.
+                using (var fila = new Control())
+                    fila.CreateControl();
                 var timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
