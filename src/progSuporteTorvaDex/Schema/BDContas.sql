@@ -235,7 +235,7 @@ GO
 
 
 -- Reading grids and readings (actions 7, 8, 15)
--- vw_usuario_cliente_leitura is a view of the customers database, here a table with the columns the A11 query reads.
+-- vw_usuario_cliente_leitura and rota_leitura are in the work orders' section above.
 CREATE TABLE GradeLeit (
     Grade INT,
     Data_ref VARCHAR(6),
@@ -265,27 +265,6 @@ CREATE TABLE GradeLeit_Log (
     Mensagem NVARCHAR(MAX),
     Operador NVARCHAR(50),
     Operacao INT
-)
-GO
-CREATE TABLE vw_usuario_cliente_leitura (
-    cod_ligacao INT,
-    quadrante_zona INT,
-    sub_quadrante_rota INT,
-    setor INT,
-    quadra INT,
-    sub_quadra INT,
-    lote INT,
-    sub_lote INT,
-    sequencia INT
-)
-GO
-CREATE TABLE rota_leitura (
-    quadrante_zona INT,
-    sub_quadrante_rota INT,
-    setor INT,
-    quadra INT,
-    grade INT,
-    seq_grade INT
 )
 GO
 CREATE TABLE GradeLeit_A01 (
