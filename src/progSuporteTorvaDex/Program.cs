@@ -224,8 +224,8 @@ namespace progSuporteTorvaDex
                                             }
 
                                             string url = baseDados;
-                                            string inovaUser = "<USUARIO_INTEGRACAO>";
-                                            string SENHINHA = "<SENHA_INTEGRACAO>";
+                                            string inovaUser = System.Configuration.ConfigurationManager.AppSettings["UsuarioIntegracao"] ?? "<USUARIO_INTEGRACAO>";
+                                            string SENHINHA = System.Configuration.ConfigurationManager.AppSettings["SenhaIntegracao"] ?? "<SENHA_INTEGRACAO>";
 
                                             // Both credentials are trimmed before the request.
                                             // "-1" is passed as the last argument.
@@ -328,17 +328,17 @@ namespace progSuporteTorvaDex
                                         try
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("4 - FrmIntegracaoCiello", "Main()");
-                                            // Values fixed in code. Changing them changes which
-                                            // payment account the form uses.
-                                            string merchant_id = "<CIELO_MERCHANT_ID>";
-                                            string merchant_key = "<CIELO_MERCHANT_KEY>";
-                                            string token_banco = "<TOKEN_BANCO>";
+                                            // The payment account, the guia and the service address come
+                                            // from the settings (App.config); the literals are the defaults.
+                                            string merchant_id = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantId"] ?? "<CIELO_MERCHANT_ID>";
+                                            string merchant_key = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantKey"] ?? "<CIELO_MERCHANT_KEY>";
+                                            string token_banco = System.Configuration.ConfigurationManager.AppSettings["CieloTokenBanco"] ?? "<TOKEN_BANCO>";
                                             // Condition type "2" is converted to Int16 for the
                                             // form's constructor.
                                             string condition_type_credit_card = "2";
-                                            // Points at the sandbox endpoint of the card service.
-                                            string servicoItegraCielo = "https://api.cielo.com.br/sandbox-lio/order-management/v1";
-                                            string lojasmapper_id = "<LOJA_ID>";
+                                            // Defaults to the sandbox endpoint of the card service.
+                                            string servicoItegraCielo = System.Configuration.ConfigurationManager.AppSettings["CieloServico"] ?? "https://api.cielo.com.br/sandbox-lio/order-management/v1";
+                                            string lojasmapper_id = System.Configuration.ConfigurationManager.AppSettings["CieloLojaId"] ?? "<LOJA_ID>";
                                             string requester_id = "MaquinaTeste";
 
                                             Application.EnableVisualStyles();
@@ -425,6 +425,11 @@ namespace progSuporteTorvaDex
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             Application.Run((Form)new FrmBuscaFotos_ReaderWeb_Inovacao(parametros, grade, mes, ano, prefixoTenantConfiguracao, tenantConfiguracao));
+                                        }
+                                        // The form does its work in its constructor and closes
+                                        // itself, so Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {
@@ -527,6 +532,12 @@ namespace progSuporteTorvaDex
                                                 // integers. The last argument is passed empty.
                                                 Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), prefixoTenantConfiguracao, tenantConfiguracao, versaoApi, ""));
                                             }
+                                        }
+                                        // The form's timer runs the job and disposes the form while
+                                        // its constructor pumps messages (Application.DoEvents), so
+                                        // Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {
@@ -806,8 +817,13 @@ namespace progSuporteTorvaDex
                                             try
                                             {
                                                 // Mode "2". Unlike action 11, errors from the form
-                                                // are logged.
+                                                // are logged. The form closes itself in its
+                                                // constructor, so Application.Run finds it disposed,
+                                                // as in action 10.
                                                 Application.Run((Form)new FrmEnvioDeOS_iService(parametros, id_torvadexweb, token, "", "", prefixoTenant, tenant, baseDados, idProcesso, matricAdv, "", "", "", "", "2", 0));
+                                            }
+                                            catch (ObjectDisposedException)
+                                            {
                                             }
                                             catch (Exception e)
                                             {
@@ -843,6 +859,9 @@ namespace progSuporteTorvaDex
                                             // "N", not the nine-argument form of actions 3, 16 and
                                             // 19.
                                             Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, idProcesso, inovaProduto, token, "N"));
+                                        }
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {
@@ -890,6 +909,12 @@ namespace progSuporteTorvaDex
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, primeiraOpcaoFalsa, refer, mis, indice, env_recebe, logerror));
                                         }
+                                        // The form's timer runs the job and disposes the form while
+                                        // its constructor pumps messages (Application.DoEvents), so
+                                        // Application.Run gets a disposed form.
+                                        catch (ObjectDisposedException)
+                                        {
+                                        }
                                         catch (Exception e)
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("15 - Erro: " + e.Message.ToString(), "Main()", 1);
@@ -917,6 +942,9 @@ namespace progSuporteTorvaDex
                                             // "S" here, unlike "N" in action 13, with the last two
                                             // arguments empty.
                                             Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, grupoShow, token, "S", "", ""));
+                                        }
+                                        catch (ObjectDisposedException)
+                                        {
                                         }
                                         catch (Exception e)
                                         {

@@ -8,7 +8,7 @@
 //                   DataHoraRecebimento / DataHoraLeitura to mark a message received / read on the phone
 //   iaguas.json     the messages posted for the IAGUAS app
 // Endpoints (their addresses are given to the program in args[10]; the status one by the
-// NotifAppStatusURL setting):
+// NotifAppStatusUrl setting):
 //   GET  /cliente?codclientelink=C          {"id":"<client id>"}, "0" for an unknown code
 //   POST /mensagens                         {"data":[{"Mensagem","Ligacao"}],"CidadeID":N}, 202
 //   POST /iaguas/mensagens                  {"id","titulo","corpo","tipo","codigoUsuarios":[..]}, 200
