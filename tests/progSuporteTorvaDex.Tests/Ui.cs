@@ -33,12 +33,10 @@ namespace progSuporteTorvaDex.Tests
             Exception failure = null;
             var thread = new Thread(() =>
             {
-                // Mono attaches a timer only to a thread whose message queue exists; without this a
-                // later run's timer ticks in modal loops but not in Application.DoEvents.
-                using (var fila = new Control())
-                    fila.CreateControl();
                 // Mono posts every await continuation to one control, made on the first thread that
                 // ran a form; each run is a new thread, so that control is made again on this one.
+                // Making it also creates this thread's message queue, without which Mono does not
+                // tick the timer below in Application.DoEvents.
                 var marshal = new Control();
                 marshal.CreateControl();
                 typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, marshal);
