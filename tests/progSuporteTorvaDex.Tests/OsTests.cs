@@ -115,11 +115,12 @@ namespace progSuporteTorvaDex.Tests
             Ordem(903, 1);
             Ordem(904, 9);
             foreach (var num in new[] { 903, 904 })
-                StandIns.Exec("BDRequerim", "insert into tbEnviaOS (idSessaoSistema, Parametros, situacao) values ('SESSAO42', @p, 0)", ("@p", Acesso + num + "_2024_20_1_2406_7_1__"));
+                StandIns.Exec("BDRequerim", "insert into tbEnviaOS (idSessaoSistema, Parametros, situacao) values ('SESSAO42', @p, 0)", ("@p", Acesso + num + "_2024_20_1_2406_7___"));
+            // SHOW is empty, so each order's reply is a box, and the progress window is open on the tick that closes it.
             string progresso = null;
             Ui.OnForm = f => progresso = f.GetType().Name == "FrmEnvioDeOS_iService_Progresso" ? f.Controls.OfType<TextBox>().Single().Text : progresso;
 
-            Assert.Empty(Ui.Run(Ui.Args("10", "integracao_senha-integracao_" + StandIns.FieldApi, "tbEnviaOS.idSessaoSistema=SESSAO42")));
+            Assert.Equal(new[] { "Exportação realizada com sucesso.", "Exportação realizada com sucesso." }, Ui.Run(Ui.Args("10", "integracao_senha-integracao_" + StandIns.FieldApi, "tbEnviaOS.idSessaoSistema=SESSAO42")));
 
             Assert.Equal(new[] { Numero(903, 1), Numero(904, 9) }, JArray.Parse(File.ReadAllText(Path.Combine(Api, "ordens.json"))).Select(o => (string)o["numeroOrdemServico"]));
             Assert.All(StandIns.Query("BDRequerim", "select situacao, idSessao from tbEnviaOS"), r => Assert.Equal((1, true), (Convert.ToInt32(r["situacao"]), r["idSessao"] != null)));
