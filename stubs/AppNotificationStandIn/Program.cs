@@ -17,13 +17,7 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-var data = Path.GetFullPath(ArgValue("--data") ?? "data");
-Directory.CreateDirectory(data);
-var builder = WebApplication.CreateBuilder();
-builder.Logging.ClearProviders();
-var url = "http://127.0.0.1:" + (ArgValue("--port") ?? "5083");
-builder.WebHost.UseUrls(url);
-var app = builder.Build();
+var app = StandInWeb.Build(args, "5083", out var data);
 var gate = new object();
 var json = new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
@@ -88,14 +82,7 @@ app.MapGet("/suporteTorvaDex/Rest/listMsmApp.php", (string codclientelink) =>
     return Results.Text(lista.ToJsonString(json), "application/json");
 });
 
-Console.WriteLine("listening on " + url);
-app.Run();
-
-string ArgValue(string name)
-{
-    var i = Array.IndexOf(args, name);
-    return i >= 0 && i + 1 < args.Length ? args[i + 1] : null;
-}
+StandInWeb.Run(app);
 
 // The app's client id of a client code, or null when the service does not know the code.
 string IdCliente(string codigo) =>
@@ -109,11 +96,7 @@ async Task<JsonNode> Body(HttpRequest req)
 
 string Agora() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-JsonArray ReadArray(string name)
-{
-    var path = Path.Combine(data, name);
-    return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)).AsArray() : new JsonArray();
-}
+JsonArray ReadArray(string name) => StandInWeb.ReadArray(Path.Combine(data, name));
 
 void Write(string name, JsonNode node) =>
     File.WriteAllText(Path.Combine(data, name), node.ToJsonString(json));

@@ -11,13 +11,8 @@
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-var data = Path.GetFullPath(ArgValue("--data") ?? "data");
+var app = StandInWeb.Build(args, "5082", out var data);
 Directory.CreateDirectory(Path.Combine(data, "orders"));
-var builder = WebApplication.CreateBuilder();
-builder.Logging.ClearProviders();
-var url = "http://127.0.0.1:" + (ArgValue("--port") ?? "5082");
-builder.WebHost.UseUrls(url);
-var app = builder.Build();
 
 // The order, with its status.
 app.MapGet("/orders/{id}", (string id, HttpRequest req) =>
@@ -46,14 +41,7 @@ app.MapPut("/orders/{id}", (string id, string operation, HttpRequest req) =>
     return Results.Ok();
 });
 
-Console.WriteLine("listening on " + url);
-app.Run();
-
-string ArgValue(string name)
-{
-    var i = Array.IndexOf(args, name);
-    return i >= 0 && i + 1 < args.Length ? args[i + 1] : null;
-}
+StandInWeb.Run(app);
 
 string OrderPath(string id) => Path.Combine(data, "orders", id + ".json");
 

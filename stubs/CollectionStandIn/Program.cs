@@ -10,17 +10,11 @@
 //   accepted; 3 the same entry was already received.
 using System.Globalization;
 using System.Security;
-using System.Text.Json.Nodes;
 using System.Xml;
 
-var data = Path.GetFullPath(ArgValue("--data") ?? "data");
+var app = StandInWeb.Build(args, "5084", out var data);
 var recebidos = Path.Combine(data, "recebidos");
 Directory.CreateDirectory(recebidos);
-var builder = WebApplication.CreateBuilder();
-builder.Logging.ClearProviders();
-var url = "http://127.0.0.1:" + (ArgValue("--port") ?? "5084");
-builder.WebHost.UseUrls(url);
-var app = builder.Build();
 var campos = new[] { "token", "instituicao", "idExerins", "codRubrica", "vlrLancto", "dtaLancto", "codConta", "tipo", "historico" };
 var gate = new object();
 
@@ -30,9 +24,7 @@ app.MapPost("/arrecadacao", async (HttpRequest req) =>
     var doc = Ler(xml);
     if (doc == null)
         return Resposta(1, "Documento de arrecadação inválido.");
-    var instituicoes = File.Exists(Path.Combine(data, "instituicoes.json"))
-        ? JsonNode.Parse(File.ReadAllText(Path.Combine(data, "instituicoes.json"))).AsArray()
-        : new JsonArray();
+    var instituicoes = StandInWeb.ReadArray(Path.Combine(data, "instituicoes.json"));
     if (!instituicoes.Any(i => i["instituicao"]?.ToString() == doc["instituicao"] && (string)i["token"] == doc["token"]))
         return Resposta(2, "Token ou instituição não autorizados.");
     lock (gate)
@@ -46,14 +38,7 @@ app.MapPost("/arrecadacao", async (HttpRequest req) =>
     }
 });
 
-Console.WriteLine("listening on " + url);
-app.Run();
-
-string ArgValue(string name)
-{
-    var i = Array.IndexOf(args, name);
-    return i >= 0 && i + 1 < args.Length ? args[i + 1] : null;
-}
+StandInWeb.Run(app);
 
 // The fields of an <arrecadacao> document, or null when it is not one: a field missing, an amount
 // that is not a number with a '.' decimal point, a date that is not dd/MM/yyyy, or a non-integer

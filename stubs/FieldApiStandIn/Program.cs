@@ -6,13 +6,7 @@
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-var data = Path.GetFullPath(ArgValue("--data") ?? "data");
-Directory.CreateDirectory(data);
-var builder = WebApplication.CreateBuilder();
-builder.Logging.ClearProviders();
-var url = "http://127.0.0.1:" + (ArgValue("--port") ?? "5080");
-builder.WebHost.UseUrls(url);
-var app = builder.Build();
+var app = StandInWeb.Build(args, "5080", out var data);
 var store = new Store(data);
 
 app.MapPost("/api/seguranca/token", (HttpRequest req) =>
@@ -33,14 +27,7 @@ Endpoints.MapBusca(app, store);
 Endpoints.MapOs(app, store);
 Endpoints.MapGrade(app, store);
 
-Console.WriteLine("listening on " + url);
-app.Run();
-
-string ArgValue(string name)
-{
-    var i = Array.IndexOf(args, name);
-    return i >= 0 && i + 1 < args.Length ? args[i + 1] : null;
-}
+StandInWeb.Run(app);
 
 /// <summary>The data folder: files the tester or the tests put there, and what the API keeps.</summary>
 public class Store(string folder)
@@ -49,8 +36,7 @@ public class Store(string folder)
 
     public string PathOf(string name) => Path.Combine(folder, name);
 
-    public JsonArray ReadArray(string name) =>
-        File.Exists(PathOf(name)) ? JsonNode.Parse(File.ReadAllText(PathOf(name))).AsArray() : new JsonArray();
+    public JsonArray ReadArray(string name) => StandInWeb.ReadArray(PathOf(name));
 
     public void Write(string name, JsonNode node)
     {

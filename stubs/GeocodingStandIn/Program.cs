@@ -7,15 +7,8 @@
 //   dotnet GeocodingStandIn.dll --data <folder> [--port 5081]
 using System.Globalization;
 using System.Security;
-using System.Text.Json.Nodes;
 
-var data = Path.GetFullPath(ArgValue("--data") ?? "data");
-Directory.CreateDirectory(data);
-var builder = WebApplication.CreateBuilder();
-builder.Logging.ClearProviders();
-var url = "http://127.0.0.1:" + (ArgValue("--port") ?? "5081");
-builder.WebHost.UseUrls(url);
-var app = builder.Build();
+var app = StandInWeb.Build(args, "5081", out var data);
 
 app.MapGet("/maps/api/geocode/xml", (string address, string key) =>
 {
@@ -23,8 +16,7 @@ app.MapGet("/maps/api/geocode/xml", (string address, string key) =>
         return Xml("<status>REQUEST_DENIED</status>\n <error_message>You must use an API key to authenticate each request to Google Maps Platform APIs.</error_message>");
     if (string.IsNullOrWhiteSpace(address))
         return Xml("<status>INVALID_REQUEST</status>");
-    var arquivo = Path.Combine(data, "enderecos.json");
-    var enderecos = File.Exists(arquivo) ? JsonNode.Parse(File.ReadAllText(arquivo)).AsArray() : new JsonArray();
+    var enderecos = StandInWeb.ReadArray(Path.Combine(data, "enderecos.json"));
     var achado = enderecos.FirstOrDefault(e => Chave((string)e["endereco"]) == Chave(address));
     if (achado == null)
         return Xml("<status>ZERO_RESULTS</status>");
@@ -35,17 +27,10 @@ app.MapGet("/maps/api/geocode/xml", (string address, string key) =>
                "</lng>\n   </location>\n   <location_type>ROOFTOP</location_type>\n  </geometry>\n </result>");
 });
 
-Console.WriteLine("listening on " + url);
-app.Run();
+StandInWeb.Run(app);
 
 static IResult Xml(string corpo) =>
     Results.Text("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<GeocodeResponse>\n " + corpo + "\n</GeocodeResponse>\n", "application/xml; charset=UTF-8");
 
 static string Chave(string endereco) =>
     new string((endereco ?? "").Where(char.IsLetterOrDigit).ToArray()).ToUpperInvariant();
-
-string ArgValue(string name)
-{
-    var i = Array.IndexOf(args, name);
-    return i >= 0 && i + 1 < args.Length ? args[i + 1] : null;
-}
