@@ -1,8 +1,10 @@
 using System;
-using System.Data.SqlClient;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using progSuporteTorvaDex.Model;
 using progSuporteTorvaDex.Repository;
+using progSuporteTorvaDex.Service;
 
 namespace progSuporteTorvaDex.Views
 {
@@ -21,9 +23,16 @@ namespace progSuporteTorvaDex.Views
             Visible = true;
             mostra("Recebendo parâmetros. Grade " + grade + " - " + mes + "/" + ano + ".");
 
-            BaseUrl = buscaControleTelas(tenantConfiguracao, 4);
-            username = buscaControleTelas(tenantConfiguracao, 5);
-            password = buscaControleTelas(tenantConfiguracao, 6);
+            List<ControleTelas> telas = null;
+            ConexaoBD conexao = new ConexaoBD();
+            if (conexao.conectar(cOrgao))
+            {
+                telas = new controleTelasService().listaControleTelas(tenantConfiguracao.Trim(), "WEBAPIINOVACAO", conexao);
+                conexao.desconectar();
+            }
+            BaseUrl = valorControleTelas(telas, 4);
+            username = valorControleTelas(telas, 5);
+            password = valorControleTelas(telas, 6);
 
             mostra("Buscando token de acesso na API.");
             string token = Program.inovacaoIntegracao.postToken(BaseUrl, username, password, cOrgao, "-1");
@@ -65,30 +74,13 @@ namespace progSuporteTorvaDex.Views
         }
 
         /// <summary>
-        /// Valor de ControleTelas(sistema, 'WEBAPIINOVACAO', indice), sem a barra final, como
+        /// Valor do índice nas linhas de ControleTelas, sem a barra final, como
         /// EnvioGradeWeb.buscaURLEnvio; "" quando não há.
         /// </summary>
-        private string buscaControleTelas(string sistema, int indice)
+        private static string valorControleTelas(List<ControleTelas> telas, int indice)
         {
-            string valor = "";
-            ConexaoBD conexao = new ConexaoBD();
-            if (conexao.conectar(cOrgao))
-            {
-                SqlCommand cmd = new SqlCommand("SELECT * FROM ControleTelas WHERE sistema = @sistema AND tela = 'WEBAPIINOVACAO' AND indice = @indice", conexao.conexaoSQL);
-                cmd.Parameters.AddWithValue("@sistema", sistema.Trim());
-                cmd.Parameters.AddWithValue("@indice", indice);
-                SqlDataReader dr = cmd.ExecuteReader();
-                if (dr.Read())
-                {
-                    valor = dr["valor"].ToString().Trim();
-                    if (valor.EndsWith("/"))
-                        valor = valor.Substring(0, valor.Length - 1);
-                }
-                dr.Close();
-                cmd.Dispose();
-                conexao.desconectar();
-            }
-            return valor;
+            string valor = telas?.FirstOrDefault(t => t.Indice == indice)?.Valor.Trim() ?? "";
+            return valor.EndsWith("/") ? valor.Substring(0, valor.Length - 1) : valor;
         }
     }
 }
