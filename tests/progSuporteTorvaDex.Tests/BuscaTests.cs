@@ -28,10 +28,7 @@ namespace progSuporteTorvaDex.Tests
                 if (Directory.Exists(pasta))
                     Directory.Delete(pasta, true);
             Directory.CreateDirectory(PastaFotos);
-            var usuarios = Path.Combine(Api, "usuarios.json");
-            var lista = File.Exists(usuarios) ? JArray.Parse(File.ReadAllText(usuarios)) : new JArray();
-            if (!lista.Any(u => (string)u["username"] == "integracao"))
-                File.WriteAllText(usuarios, new JArray(lista.Concat(new[] { new JObject { ["username"] = "integracao", ["password"] = "senha-integracao" } })).ToString());
+            StandIns.ApiUser("integracao", "senha-integracao");
             StandIns.Exec("BDContas", "delete from GET_WEBAPI_INOVACAO");
             StandIns.Exec("BDContas", "delete from CONTROLETELAS where Sistema = 'SysWELTENEXContas' and Tela = 'CONTROLE_OS'");
             StandIns.Exec("BDContas", "insert into CONTROLETELAS (Sistema, Tela, Indice, Valor) values ('SysWELTENEXContas', 'CONTROLE_OS', 4, @v)", ("@v", PastaFotos));

@@ -119,13 +119,7 @@ namespace progSuporteTorvaDex.Tests
         /// <summary>The API user, its version and the tenant's ControleTelas rows (4 address, 5 user, 6 password).</summary>
         static void ApiDaGrade()
         {
-            var usuarios = Path.Combine(Api, "usuarios.json");
-            var lista = File.Exists(usuarios) ? JArray.Parse(File.ReadAllText(usuarios)) : new JArray();
-            if (!lista.Any(u => (string)u["username"] == "leitura"))
-            {
-                lista.Add(new JObject { ["username"] = "leitura", ["password"] = "segredo" });
-                File.WriteAllText(usuarios, lista.ToString());
-            }
+            StandIns.ApiUser("leitura", "segredo");
             if (!File.Exists(Path.Combine(Api, "versao.json")))
                 File.WriteAllText(Path.Combine(Api, "versao.json"), "{\"produto\":\"ReaderWeb\",\"versao\":\"9.3\",\"release\":\"6/2024\"}");
             if (StandIns.Query("BDContas", "SELECT Valor FROM CONTROLETELAS WHERE Sistema = '" + Sistema + "'").Count == 0)

@@ -12,15 +12,13 @@ namespace progSuporteTorvaDex.Tests
     public class OsTests
     {
         static readonly string Api = StandIns.DataOf("FieldApiStandIn");
+        static readonly string Ordens = Path.Combine(Api, "ordens.json");
         static readonly string Acesso = "integracao_senha-integracao_" + StandIns.FieldApi + "_-1_";
 
         public OsTests()
         {
-            var usuarios = Path.Combine(Api, "usuarios.json");
-            var lista = File.Exists(usuarios) ? JArray.Parse(File.ReadAllText(usuarios)) : new JArray();
-            if (!lista.Any(u => (string)u["username"] == "integracao"))
-                File.WriteAllText(usuarios, new JArray(lista.Concat(new[] { new JObject { ["username"] = "integracao", ["password"] = "senha-integracao" } })).ToString());
-            File.Delete(Path.Combine(Api, "ordens.json"));
+            StandIns.ApiUser("integracao", "senha-integracao");
+            File.Delete(Ordens);
             File.WriteAllText(Path.Combine(StandIns.DataOf("GeocodingStandIn"), "enderecos.json"),
                 @"[{""endereco"": ""RUA DAS FLORES, 120 SAO CARLOS 13560000"", ""lat"": -22.0175, ""lng"": -47.8908}]");
             StandIns.Exec("BDContas", "delete from CONTROLETELAS where Sistema = 'WebApi'");
@@ -52,15 +50,18 @@ namespace progSuporteTorvaDex.Tests
             StandIns.Exec("BDRequerim", "update OS set Numarq = 2406, Dataprocarq = '202406' where num_os = @n", ("@n", num));
             StandIns.Exec("BDRequerim", "insert into tbOs_iServiceWeb (num_os, ano_os, grupo, dt_arquivo, situacao, FotosBaixadas, nuStatusWeb) values (@n, 2024, '2406', GETDATE(), 1, 'N', @s)",
                 ("@n", num), ("@s", nuStatusWeb));
-            var ordens = File.Exists(Path.Combine(Api, "ordens.json")) ? JArray.Parse(File.ReadAllText(Path.Combine(Api, "ordens.json"))) : new JArray();
+            var ordens = OrdensNaApi();
             ordens.Add(new JObject { ["numeroOrdemServico"] = Numero(num, dv), ["grupo"] = "2406", ["situacao"] = "disponivel" });
-            File.WriteAllText(Path.Combine(Api, "ordens.json"), ordens.ToString());
+            File.WriteAllText(Ordens, ordens.ToString());
         }
+
+        /// <summary>The orders the field API stand-in holds.</summary>
+        static JArray OrdensNaApi() => File.Exists(Ordens) ? JArray.Parse(File.ReadAllText(Ordens)) : new JArray();
 
         static string Numero(int num, int dv) => num.ToString("000000") + "2024" + dv;
 
         static string SituacaoNaApi(int num, int dv) =>
-            (string)JArray.Parse(File.ReadAllText(Path.Combine(Api, "ordens.json"))).Single(o => (string)o["numeroOrdemServico"] == Numero(num, dv))["situacao"];
+            (string)OrdensNaApi().Single(o => (string)o["numeroOrdemServico"] == Numero(num, dv))["situacao"];
 
         static string Controle(int num) =>
             string.Join(" ", StandIns.Query("BDRequerim", "select situacao, FotosBaixadas, nuStatusWeb from tbOs_iServiceWeb where num_os = " + num).Single().Values);
@@ -85,7 +86,7 @@ namespace progSuporteTorvaDex.Tests
             Assert.Equal("1 N 101", Controle(901));
             Assert.Equal("2406 202406", string.Join(" ", StandIns.Query("BDRequerim", "select Numarq, Dataprocarq from OS where num_os = 901").Single().Values));
             Assert.Equal(new object[] { 1000, 101 }, StandIns.Query("BDRequerim", "select nuStatusWeb from tbOs_LOG_iServiceWeb where Num_os = 901 order by cdOs_LOG_iServiceWeb").Select(r => r["nuStatusWeb"]));
-            var ordem = JArray.Parse(File.ReadAllText(Path.Combine(Api, "ordens.json"))).Single();
+            var ordem = OrdensNaApi().Single();
             Assert.Equal(Numero(901, 5) + " disponivel", ordem["numeroOrdemServico"] + " " + ordem["situacao"]);
             var arquivo = JObject.Parse(File.ReadAllText(Path.Combine(Api, (string)ordem["arquivo"])));
             Assert.Equal("24062406.REM", (string)arquivo["nomeArquivo"]);
@@ -122,7 +123,7 @@ namespace progSuporteTorvaDex.Tests
 
             Assert.Equal(new[] { "Exportação realizada com sucesso.", "Exportação realizada com sucesso." }, Ui.Run(Ui.Args("10", "integracao_senha-integracao_" + StandIns.FieldApi, "tbEnviaOS.idSessaoSistema=SESSAO42")));
 
-            Assert.Equal(new[] { Numero(903, 1), Numero(904, 9) }, JArray.Parse(File.ReadAllText(Path.Combine(Api, "ordens.json"))).Select(o => (string)o["numeroOrdemServico"]));
+            Assert.Equal(new[] { Numero(903, 1), Numero(904, 9) }, OrdensNaApi().Select(o => (string)o["numeroOrdemServico"]));
             Assert.All(StandIns.Query("BDRequerim", "select situacao, idSessao from tbEnviaOS"), r => Assert.Equal((1, true), (Convert.ToInt32(r["situacao"]), r["idSessao"] != null)));
             Assert.Equal(new[] { "1 N 101", "1 N 101" }, new[] { Controle(903), Controle(904) });
             Assert.Contains("Enviando Ordem de Serviço 000903/2024", progresso);

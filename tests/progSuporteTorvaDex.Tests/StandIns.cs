@@ -4,6 +4,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace progSuporteTorvaDex.Tests
@@ -32,6 +34,17 @@ namespace progSuporteTorvaDex.Tests
 
         /// <summary>The data folder of one stand-in, where a test puts what the service holds.</summary>
         public static string DataOf(string standIn) => Path.Combine(Data, standIn);
+
+        /// <summary>Adds a user to the field API stand-in's usuarios.json, unless it is there.</summary>
+        public static void ApiUser(string username, string password)
+        {
+            var usuarios = Path.Combine(DataOf("FieldApiStandIn"), "usuarios.json");
+            var lista = File.Exists(usuarios) ? JArray.Parse(File.ReadAllText(usuarios)) : new JArray();
+            if (lista.Any(u => (string)u["username"] == username))
+                return;
+            lista.Add(new JObject { ["username"] = username, ["password"] = password });
+            File.WriteAllText(usuarios, lista.ToString());
+        }
 
         /// <summary>A stand-in's port: the one stubs/start.sh is given in that variable, or its default.</summary>
         public static int Port(string variable, int standard) =>
