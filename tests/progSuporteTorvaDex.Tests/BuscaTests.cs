@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace progSuporteTorvaDex.Tests
