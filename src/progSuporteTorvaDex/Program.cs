@@ -161,13 +161,24 @@ namespace progSuporteTorvaDex
                                 {
                                     // The full command line is rebuilt only to be logged.
                                     string parametrosForaLog = "";
+                                    int acao = int.Parse(args[9]);
+                                    char separador = acao == 19 ? '+' : '_';
                                     for (int i = 0; i < args.Length; i++)
                                     {
                                         // Index 3 is PWD_Conn and is replaced with "****". For
                                         // "srv db sa pw0 ..." the log line reads "srv db sa ****
-                                        // ...". Every other argument is written exactly as
-                                        // received.
-                                        parametrosForaLog += (i == 3 ? "****" : args[i]) + " ";
+                                        // ...". So are the API password, the second field of
+                                        // args[10] in actions 3, 10-13, 16, 19 and 20, and the
+                                        // token of action 1 (args[11]). Every other argument is
+                                        // written exactly as received.
+                                        string valor = args[i];
+                                        string[] campos = valor.Split(separador);
+                                        if (i == 10 && campos.Length > 1 && Array.IndexOf(new[] { 3, 10, 11, 12, 13, 16, 19, 20 }, acao) >= 0)
+                                        {
+                                            campos[1] = "****";
+                                            valor = string.Join(separador.ToString(), campos);
+                                        }
+                                        parametrosForaLog += (i == 3 || (i == 11 && acao == 1) ? "****" : valor) + " ";
                                     }
                                     // This is the first log entry of the run, written before the
                                     // action is chosen.
