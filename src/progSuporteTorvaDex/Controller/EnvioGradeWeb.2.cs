@@ -647,7 +647,7 @@ using System.Data.SqlClient;
                                 aux.ImprimeServicoDiscriminado = dr["ImprimeServicoDiscriminado"].ToString().Trim();
                                 aux.ServicoVinculado = dr["ServicoVinculado"].ToString().Trim();
                                 aux.ConsideraServicoCalculoPercentualTotalConta = dr["ConsideraServicoCalculoPercentualTotalConta"].ToString().Trim();
-                                aux.ConsideraServicoCalculoEsgotoGrupoCalculo = dr["FaturaValorOutrosServicosMaiorZero"].ToString().Trim(); 
+                                aux.ConsideraServicoCalculoEsgotoGrupoCalculo = dr["ConsideraServicoCalculoEsgotoGrupoCalculo"].ToString().Trim(); 
                                 aux.FaturaValorOutrosServicosMaiorZero = dr["FaturaValorOutrosServicosMaiorZero"].ToString().Trim();
                                 aux.StringEspecial = dr["StringEspecial"].ToString().Trim();
                                 aux.ConsideraServicoCalculoTotalConta = dr["ConsideraServicoCalculoTotalConta"].ToString().Trim();

@@ -764,9 +764,9 @@ namespace progSuporteTorvaDex.Controller
 	                                    WHERE a14.CliCodigo NOT IN (SELECT a11.Codigo FROM GradeLeit_A11 a11 WHERE a11.Grade=a14.Grade AND a11.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI=a14.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI AND a11.Cod_gradeMista=a14.Cod_gradeMista AND a11.Indice=a14.Indice)                              
                                     AND a14.Grade=@Grade AND a14.Data_ref=@Data_ref AND a14.Cod_gradeMista=@Cod_gradeMista AND a14.Indice=@Indice
                                 UNION ALL
-                                SELECT 'A14' tab, COUNT(*) qte FROM GradeLeit_A14 a14
-	                                WHERE a14.CliCodigo NOT IN (SELECT a11.Codigo FROM GradeLeit_A11 a11 WHERE a11.Grade=a14.Grade AND a11.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI=a14.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI AND a11.Cod_gradeMista=a14.Cod_gradeMista AND a11.Indice=a14.Indice) 
-                                    AND a14.Grade=@Grade AND a14.Data_ref=@Data_ref AND a14.Cod_gradeMista=@Cod_gradeMista AND a14.Indice=@Indice
+                                SELECT 'A16' tab, COUNT(*) qte FROM GradeLeit_A16 a16
+	                                WHERE a16.CliCodigo NOT IN (SELECT a11.Codigo FROM GradeLeit_A11 a11 WHERE a11.Grade=a16.Grade AND a11.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI=a16.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI AND a11.Cod_gradeMista=a16.Cod_gradeMista AND a11.Indice=a16.Indice) 
+                                    AND a16.Grade=@Grade AND a16.Data_ref=@Data_ref AND a16.Cod_gradeMista=@Cod_gradeMista AND a16.Indice=@Indice
                                 UNION ALL
                                 SELECT 'A15' tab, COUNT(*) qte FROM GradeLeit_A15 a15
 	                                WHERE a15.CliCodigo NOT IN (SELECT a11.Codigo FROM GradeLeit_A11 a11 WHERE a11.Grade=a15.Grade AND a11.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI=a15.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI AND a11.Cod_gradeMista=a15.Cod_gradeMista AND a11.Indice=a15.Indice)
@@ -827,19 +827,15 @@ namespace progSuporteTorvaDex.Controller
                     if (registrosInvalidos.Count > 0)
                     {
                         pontoTeste = "08";
-                        // Because the count query lists A14 twice, A14 can be queued twice; the
-                        // second DELETE then finds nothing left and removes zero rows, which is
-                        // harmless.
                         foreach (RegistrosValidar aux in registrosInvalidos)
                         {
                             pontoTeste = "08 - " + aux.tab;
                             // The table name is concatenated into the DELETE because identifiers
                             // cannot be SQL parameters; aux.tab only comes from the literal labels
                             // of the count query above. The delete reuses the same orphan rule as
-                            // the count but without the explicit collation on Data_ref, so it
-                            // matches under the columns' own collation.
+                            // the count, with the same explicit collation on Data_ref.
                             querySQL = "DELETE FROM GradeLeit_" + aux.tab.ToString() + @" WHERE CliCodigo NOT IN (SELECT a11.Codigo FROM GradeLeit_A11 a11 
-                                WHERE a11.Grade=GradeLeit_" + aux.tab.ToString() + @".Grade AND a11.Data_ref=GradeLeit_" + aux.tab.ToString() + @".Data_ref AND a11.Cod_gradeMista=GradeLeit_" + aux.tab.ToString() + @".Cod_gradeMista AND a11.Indice=GradeLeit_" + aux.tab.ToString() + @".Indice)
+                                WHERE a11.Grade=GradeLeit_" + aux.tab.ToString() + @".Grade AND a11.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI=GradeLeit_" + aux.tab.ToString() + @".Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI AND a11.Cod_gradeMista=GradeLeit_" + aux.tab.ToString() + @".Cod_gradeMista AND a11.Indice=GradeLeit_" + aux.tab.ToString() + @".Indice)
                                 AND GradeLeit_" + aux.tab.ToString() + @".Grade=@Grade AND GradeLeit_" + aux.tab.ToString() + @".Data_ref=@Data_ref AND GradeLeit_" + aux.tab.ToString() + @".Cod_gradeMista=@Cod_gradeMista AND GradeLeit_" + aux.tab.ToString() + @".Indice=@Indice";
 
                             cmd = new SqlCommand(querySQL, cConexao.conexaoSQL);

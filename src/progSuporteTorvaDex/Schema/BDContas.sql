@@ -575,6 +575,7 @@ CREATE TABLE GradeLeit_A12 (
     ImprimeServicoDiscriminado VARCHAR(100),
     ServicoVinculado VARCHAR(100),
     ConsideraServicoCalculoPercentualTotalConta VARCHAR(100),
+    ConsideraServicoCalculoEsgotoGrupoCalculo VARCHAR(100),
     FaturaValorOutrosServicosMaiorZero VARCHAR(100),
     StringEspecial VARCHAR(100),
     ConsideraServicoCalculoTotalConta VARCHAR(100),
