@@ -279,6 +279,7 @@ namespace progSuporteTorvaDex.Service
                                             oSQLCommand.Parameters.AddWithValue("@indice", w["indice"]);
                                             oSQLCommand.ExecuteNonQuery();
                                             oSQLCommand.Dispose();
+                                            qrCodeImage.Dispose();
                                         }
                                     }
                                 }
@@ -391,10 +392,10 @@ namespace progSuporteTorvaDex.Service
                                         strPayLoad = "";
                                         Bitmap qrCodeImage = null;
 
-                                        // Only this branch isolates payload and QR failures. Even
-                                        // so, the update below still runs: with an empty payload
-                                        // the QR step may still render, and a failed QR leaves the
-                                        // image null, which makes ImageToByteArray throw.
+                                        // Only this branch isolates payload and QR failures. A
+                                        // failed payload skips the row, so its stored QR code is
+                                        // kept; a failed QR leaves the image null, which makes
+                                        // ImageToByteArray throw.
                                         try
                                         {
                                             //Setando os parametros do payload
@@ -412,6 +413,7 @@ namespace progSuporteTorvaDex.Service
                                         catch (Exception ex)
                                         {
                                             logExecucao("Erro ao gerar o PayLoad: " + ex.Message);
+                                            continue;
                                         }
 
                                         try
@@ -455,6 +457,7 @@ namespace progSuporteTorvaDex.Service
                                         oSQLCommand.Parameters.AddWithValue("@Cod_cliente", w["Cod_cliente"]);
                                         oSQLCommand.ExecuteNonQuery();
                                         oSQLCommand.Dispose();
+                                        qrCodeImage.Dispose();
                                     }
                                 }
                             }
@@ -586,6 +589,7 @@ namespace progSuporteTorvaDex.Service
                                         oSQLCommand.Parameters.AddWithValue("@INDICE", w["INDICE"]);
                                         oSQLCommand.ExecuteNonQuery();
                                         oSQLCommand.Dispose();
+                                        qrCodeImage.Dispose();
                                     }
                                 }
                             }
@@ -717,6 +721,7 @@ namespace progSuporteTorvaDex.Service
                                         oSQLCommand.Parameters.AddWithValue("@Cod_cliente", w["Cod_cliente"]);
                                         oSQLCommand.ExecuteNonQuery();
                                         oSQLCommand.Dispose();
+                                        qrCodeImage.Dispose();
                                     }
                                 }
                             }
@@ -816,15 +821,15 @@ namespace progSuporteTorvaDex.Service
         /// <summary>
         /// Builds one TLV field: two-character ID, two-digit length, then the value. Example:
         /// getValue("58", "BR") gives "5802BR". Length uses "00" formatting, so a value of 100 or
-        /// more characters yields a three-digit length and breaks the field layout. Length counts
-        /// UTF-16 chars, not bytes. A null value throws.
+        /// more bytes yields a three-digit length and breaks the field layout. Length counts the
+        /// UTF-8 bytes of the value, the same bytes the CRC covers. A null value throws.
         /// </summary>
         private string getValue(string id, string value)
         {
             // A null value throws here. That happens when a query column came back empty but was
             // read through ToString on DBNull, which gives "" rather than null, so in practice an
             // empty field becomes "<id>00".
-            var size = value.Length;
+            var size = System.Text.Encoding.UTF8.GetByteCount(value);
             return id + size.ToString("00") + value;
         }
 
