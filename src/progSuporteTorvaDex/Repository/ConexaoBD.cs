@@ -209,8 +209,8 @@ namespace progSuporteTorvaDex.Repository
         /// <returns>O campo que foi retornado pelo select do sql.</returns>
         public string funBDRetornaValor(string strSQL, string strPadrao = "")
         {
-            // The default is returned when no row comes back, when the first column is DB null, or
-            // when the query fails; errors are never raised here.
+            // The default is returned when no row comes back or when the first column is DB null;
+            // a failing query raises its error to the caller.
             string lsRetorno = strPadrao;
             try
             {
@@ -236,8 +236,9 @@ namespace progSuporteTorvaDex.Repository
                 cmd.Dispose();
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                throw e; //joga o erro para ser tratado na função anterior
             }
             return lsRetorno;
         }
@@ -251,8 +252,7 @@ namespace progSuporteTorvaDex.Repository
         public DataSet funBDRetornaDataSet(string strSQL)
         {
 
-            // Errors never reach the caller, who gets the DataSet as far as it was filled, empty
-            // if nothing came back.
+            // Errors go on to the caller, so a DataSet is returned only when it was filled in full.
             DataSet dtsRetorno = new DataSet();
 
             try
@@ -270,6 +270,7 @@ namespace progSuporteTorvaDex.Repository
                 }
                 catch (Exception e2)
                 {
+                    throw e2;
                 }
             }
             finally
