@@ -111,18 +111,18 @@ namespace progSuporteTorvaDex.Controller {
 
                                 while (vRS_Prescomp.Read()) {
                                     vXmlWriter = "<arrecadacao>";
-                                    vXmlWriter = vXmlWriter + "\r\n<token>" + token + "</token>";
+                                    vXmlWriter = vXmlWriter + "\r\n<token>" + System.Security.SecurityElement.Escape(token) + "</token>";
                                     vXmlWriter = vXmlWriter + "\r\n<instituicao>" + instituicao.ToString() + "</instituicao>";
-                                    vXmlWriter = vXmlWriter + "\r\n<idExerins>" + vRS_Prescomp["idExerins"].ToString() + "</idExerins>";
-                                    vXmlWriter = vXmlWriter + "\r\n<codRubrica>" + vRS_Prescomp["codRubrica"].ToString() + "</codRubrica>";
+                                    vXmlWriter = vXmlWriter + "\r\n<idExerins>" + System.Security.SecurityElement.Escape(vRS_Prescomp["idExerins"].ToString()) + "</idExerins>";
+                                    vXmlWriter = vXmlWriter + "\r\n<codRubrica>" + System.Security.SecurityElement.Escape(vRS_Prescomp["codRubrica"].ToString()) + "</codRubrica>";
                                     // The amount is parsed with the current culture, then written
                                     // with minhaCultura. For example, 10 becomes "10.00".
                                     vXmlWriter = vXmlWriter + "\r\n<vlrLancto>" + string.Format(this.minhaCultura, "{0:N}", double.Parse(vRS_Prescomp["vlrLancto"].ToString())) + "</vlrLancto>";
                                     // The date is parsed with the current culture and always
                                     // written as dd/MM/yyyy.
                                     vXmlWriter = vXmlWriter + "\r\n<dtaLancto>" + Convert.ToDateTime(vRS_Prescomp["dtaLancto"].ToString()).ToString("dd/MM/yyyy") + "</dtaLancto>";
-                                    vXmlWriter = vXmlWriter + "\r\n<codConta>" + vRS_Prescomp["codConta"].ToString() + "</codConta>";
-                                    vXmlWriter = vXmlWriter + "\r\n<tipo>" + vRS_Prescomp["tipo"].ToString() + "</tipo>";
+                                    vXmlWriter = vXmlWriter + "\r\n<codConta>" + System.Security.SecurityElement.Escape(vRS_Prescomp["codConta"].ToString()) + "</codConta>";
+                                    vXmlWriter = vXmlWriter + "\r\n<tipo>" + System.Security.SecurityElement.Escape(vRS_Prescomp["tipo"].ToString()) + "</tipo>";
                                     // The historico column is selected, but a fixed text is always
                                     // sent.
                                     vXmlWriter += "\r\n<historico>VALOR ARRECADADO NESTA DATA</historico>";
@@ -163,6 +163,7 @@ namespace progSuporteTorvaDex.Controller {
                 } catch (Exception e) {
                     // The suffixes (a) to (d) in the log messages mark where the failure happened.
                     arrecadacaoServices.gravarLogProcesso("Erro ao enviar dados para Prescomp(a): " + e.Message, 1);
+                    vBanco.desconectar();
                     return false;
                 }
             } else {
@@ -198,6 +199,9 @@ namespace progSuporteTorvaDex.Controller {
                     // without this the third entry waited for one until it timed out.
                     response.Close();
                     Response_XMLPrescomp response_XMLPrescomp = this.DeserializeObject(responeWebService, arrecadacaoServices);
+                    // A reply that could not be parsed was already logged as "(d)".
+                    if (response_XMLPrescomp == null)
+                        return false;
 
                     // The sent XML is stored alongside the reply for this entry.
                     response_XMLPrescomp.xmlEnvio = xmlWriter;
@@ -209,6 +213,7 @@ namespace progSuporteTorvaDex.Controller {
                     }
 
                 } else {
+                    response.Close();
                     arrecadacaoServices.gravarLogProcesso("Erro ao enviar dados para Prescomp(c)", 1);
                     return false;
                 }

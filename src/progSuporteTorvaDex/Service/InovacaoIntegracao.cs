@@ -116,6 +116,8 @@ namespace progSuporteTorvaDex.Service
                     try { Program.log_ProgSuporteTorvaDex.subGravaLOG("ReasonPhrase: " + vMensagem, "postToken()", 1); } catch (Exception) { }
                     try { Program.log_ProgSuporteTorvaDex.subGravaLOG("StatusCode: " + vstResultado.ToString(), "postToken()", 1); } catch (Exception) { }
                 }
+                result.Dispose();
+                client.Dispose();
                 // Grava no banco a data e o token acima para ser reaproveitado por 4 horas (240 minutos)
                 string sTela = (URLBase ?? "").Replace("'", "''");
                 if (conexaoBD.conectar(cOrgao))

@@ -24,8 +24,8 @@ namespace progSuporteTorvaDex.Service
         }
 
         /// <summary>
-        /// Loads one queued command by id. When the row is missing or an error occurs it returns a
-        /// blank object, whose dsComando is the field's default.
+        /// Loads one queued command by id. When the row is missing it returns a blank object, whose
+        /// dsComando is the field's default; an error goes on to the caller.
         /// </summary>
         public tbProgSuporteTorvaDexFilaSQL getConsulta(int idProgSuporteTorvaDexFilaSQL)
         {
@@ -62,14 +62,15 @@ namespace progSuporteTorvaDex.Service
             catch (Exception)
 
             {
+                throw;
             }
 
             return retorno;
         }
 
         /// <summary>
-        /// Arguments that are not positive integers are skipped. A null dsComando here would throw
-        /// on Trim.
+        /// Arguments that are not positive integers are skipped, and so are ids with no queued row
+        /// (null dsComando).
         /// </summary>
         public void subProcessarParametros(string[] parametros)
         {
@@ -80,7 +81,7 @@ namespace progSuporteTorvaDex.Service
                 if (parametroTemp > 0)
                 {
                     var query = getConsulta(parametroTemp);
-                    if (query.dsComando.Trim() != "")
+                    if (query.dsComando != null && query.dsComando.Trim() != "")
                         subExecutarQuery(query);
                 }
             }
