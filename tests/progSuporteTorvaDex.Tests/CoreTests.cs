@@ -29,6 +29,28 @@ namespace progSuporteTorvaDex.Tests
         }
 
         [Fact]
+        public void StartLogHidesTheApiPassword()
+        {
+            Ui.Run(Ui.Args("3", "integracao_senha-integracao_" + StandIns.FieldApi + "_01/1999/0001_7"));
+
+            var inicio = (string)StandIns.Query("BDContas", "SELECT dsLog FROM tbLOG_progSuporteTorvaDex WHERE dsLog LIKE 'Inicializacao:%' ORDER BY cdLOG_progSuporteTorvaDex").Last()["dsLog"];
+            Assert.Contains(" 3 integracao_****_" + StandIns.FieldApi + "_01/1999/0001_7", inicio);
+            Assert.DoesNotContain("senha-integracao", inicio);
+        }
+
+        [Fact]
+        public void QueueSkipsAnIdWithNoRowAndRunsTheNext()
+        {
+            StandIns.Exec("BDContas", "CREATE TABLE tbFilaSemLinha (nome VARCHAR(20))");
+            StandIns.Exec("BDContas", "INSERT INTO tbProgSuporteTorvaDexFilaSQL (dsComando, dtInclusao) VALUES ('INSERT INTO tbFilaSemLinha (nome) VALUES (''executado'')', @d)", ("@d", DateTime.Now));
+            var id = (int)StandIns.Query("BDContas", "SELECT MAX(idProgSuporteTorvaDexFilaSQL) id FROM tbProgSuporteTorvaDexFilaSQL")[0]["id"];
+
+            Ui.Run(Ui.Args("17", (id + 1000) + "+" + id));
+
+            Assert.Equal("executado", StandIns.Query("BDContas", "SELECT nome FROM tbFilaSemLinha").Single()["nome"]);
+        }
+
+        [Fact]
         public void QueueRunsEachCommandAndKeepsTheOneThatFails()
         {
             StandIns.Exec("BDContas", "CREATE TABLE tbFilaTeste (nome VARCHAR(20))");
@@ -66,6 +88,36 @@ namespace progSuporteTorvaDex.Tests
             var jpeg = (byte[])contas[0]["imgQRCode"];
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
             Assert.Null(contas[1]["QRCode"]);
+        }
+
+        [Fact]
+        public void PixLengthOfAnAccentedCityCountsItsBytes()
+        {
+            Pix("SÃO CARLOS");
+            StandIns.Exec("BDContas", "INSERT INTO ESPELHO_CONTA (cod_ligacao, data_ref, tipo_conta, indice_conta, Cod_cliente, valor_conta, InfoAdicPIX, TxIDEstatico) VALUES (4322, 202401, 1, 0, 7, 10, '', 'TX0003')");
+
+            Ui.Run(Ui.Args("18", "BDContas.ESPELHO_CONTA+4322-202401"));
+
+            Assert.Contains("5910SAAE TESTE6011SÃO CARLOS6210", (string)StandIns.Query("BDContas", "SELECT QRCode FROM ESPELHO_CONTA WHERE cod_ligacao = 4322").Single()["QRCode"]);
+        }
+
+        [Fact]
+        public void PixKeepsTheStoredCodeOfABillWithNoAmount()
+        {
+            Pix("CIDADE");
+            StandIns.Exec("BDContas", "INSERT INTO ESPELHO_CONTA (cod_ligacao, data_ref, tipo_conta, indice_conta, Cod_cliente, valor_conta, InfoAdicPIX, TxIDEstatico, QRCode) VALUES (4323, 202401, 1, 0, 7, NULL, '', 'TX0004', 'ANTERIOR')");
+
+            Ui.Run(Ui.Args("18", "BDContas.ESPELHO_CONTA+4323-202401"));
+
+            Assert.Equal("ANTERIOR", StandIns.Query("BDContas", "SELECT QRCode FROM ESPELHO_CONTA WHERE cod_ligacao = 4323").Single()["QRCode"]);
+        }
+
+        /// <summary>The CONTROLE_PIX rows: key, agreement, receiver name and the city given.</summary>
+        static void Pix(string cidade)
+        {
+            StandIns.Exec("BDContas", "DELETE FROM CONTROLETELAS WHERE Tela = 'CONTROLE_PIX'");
+            foreach (var (indice, valor) in new[] { (3, "12345678000199"), (4, "1"), (5, "SAAE TESTE"), (6, cidade) })
+                StandIns.Exec("BDContas", "INSERT INTO CONTROLETELAS (Sistema, Tela, Indice, Valor) VALUES ('SysMGFContas', 'CONTROLE_PIX', @i, @v)", ("@i", indice), ("@v", valor));
         }
     }
 }
