@@ -111,6 +111,16 @@ namespace progSuporteTorvaDex.Tests
         }
 
         [Fact]
+        public void Action10ShowsOneReplyWhenTheApiKeepsRefusingTheOrder()
+        {
+            // An order number BDRequerim does not hold: the file has no orders, and the API answers 400 to every try.
+            var boxes = Ui.Run(Ui.Args("10", Acesso + "909_2024_20_1_2406_7___"));
+
+            Assert.Equal(new[] { "Problemas ao importar os dados do arquivo. Descrição: O arquivo não contém ordens de serviço." }, boxes);
+            Assert.Equal(21, StandIns.Query("BDRequerim", "select * from tbOs_iServiceWeb").Count);
+        }
+
+        [Fact]
         public void Action10BatchSendsTheSessionsOrdersInTurn()
         {
             Ordem(903, 1);

@@ -195,13 +195,15 @@ namespace progSuporteTorvaDex.Views
             }
             catch (Exception ee)
             {
-                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, " + response.Content.ToString(), "CancelarOS()", 1, response);
+                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, " + client.BaseUrl.ToString(), "CancelarOS()", 1, response);
 
                 // Substring(0, 6) assumes num_os is already in the padded 11-character form built
                 // from the query. A shorter num_os throws here.
                 Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os.Substring(0, 6), this.ano_os, this.vDataRef, bodyApi, ee.ToString(), 110);
 
                 Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message.ToString(), "CancelarOS()", 1, response);
+                // No reply to compare; the failure is logged above with status 110.
+                return;
             }
 
 
@@ -218,7 +220,7 @@ namespace progSuporteTorvaDex.Views
                 @"""")
             {
                 // An order the API already reports as cancelled is treated as a successful cancel.
-                // Switching vAcao to "3" also suppresses the warning box later in this method.
+                // Switching vAcao to "3" also keeps the warning box from any later failure of this form.
                 vAcao = "3";
 
 
@@ -296,9 +298,9 @@ namespace progSuporteTorvaDex.Views
                             int xtent = comando.ExecuteNonQuery();
                         }
                     }
-                    catch
+                    catch (Exception e)
                     {
-
+                        Program.log_ProgSuporteTorvaDex.subGravaLOG("Dados NÃO atualizados - " + e.Message + " -- " + sql, "CancelarOS()", 1, response);
                     }
 
                 }
@@ -307,7 +309,7 @@ namespace progSuporteTorvaDex.Views
             // A "does not exist" reply also enters this branch, but only the exact success text
             // updates status. The "does not exist" case falls to the inner else and only adds an
             // attempt, so it is retried until tentativas reaches 5.
-            if (response.Content == @""""+ "A ordem de serviço "+ num_os + " foi cancelada com sucesso."+@"""" ||
+            else if (response.Content == @""""+ "A ordem de serviço "+ num_os + " foi cancelada com sucesso."+@"""" ||
                 response.Content == @""""+"A ordem de serviço " + num_os + " (" +
                      this.vDataRef.Trim().Substring(2, 2) + "/" + this.ano_os +
                     " - " + this.vDataRef.Trim() + ") não existe no sistema."+@"""")
@@ -382,9 +384,9 @@ namespace progSuporteTorvaDex.Views
 
 
                     }
-                    catch
+                    catch (Exception e)
                     {
-
+                        Program.log_ProgSuporteTorvaDex.subGravaLOG("Dados NÃO atualizados - " + e.Message + " -- " + sql, "CancelarOS()", 1, response);
                     }
 
                 }
@@ -462,12 +464,14 @@ namespace progSuporteTorvaDex.Views
 
             Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, " + client.BaseUrl.ToString(), "BaixaOS()");
             IRestResponse response = null;
+            string erroExecute = "";
             try
             {
                 response = client.Execute(request);
             }
             catch (Exception ee)
             {
+                erroExecute = ee.Message;
                 Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os.Substring(0, 6), this.ano_os, this.vDataRef, bodyApi, ee.ToString(), 120);
                 Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message.ToString(), "BaixaOS()", 1, response);
             }
@@ -552,9 +556,9 @@ namespace progSuporteTorvaDex.Views
                                 int xtent = comando.ExecuteNonQuery();
                             }
                         }
-                        catch
+                        catch (Exception e)
                         {
-
+                            Program.log_ProgSuporteTorvaDex.subGravaLOG("Dados NÃO atualizados - " + e.Message + " -- " + sql, "BaixaOS()", 1, response);
                         }
 
                     }
@@ -596,9 +600,9 @@ namespace progSuporteTorvaDex.Views
             }
             else
             {
-                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, " + response.Content.ToString(), "BaixaOS()", 1, response);
-                Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os.Substring(0, 6), this.ano_os, this.vDataRef, bodyApi, response.Content, 120);
-                System.Windows.Forms.MessageBox.Show(response.Content, "Controle de Dados", MessageBoxButtons.OK,
+                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, " + erroExecute, "BaixaOS()", 1, response);
+                Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os.Substring(0, 6), this.ano_os, this.vDataRef, bodyApi, erroExecute, 120);
+                System.Windows.Forms.MessageBox.Show(erroExecute, "Controle de Dados", MessageBoxButtons.OK,
                                                   MessageBoxIcon.Warning);
             }
             Program.log_ProgSuporteTorvaDex.subGravaLOG("Finalizado BaixaOS()", "BaixaOS()", 0, response);
@@ -751,6 +755,7 @@ namespace progSuporteTorvaDex.Views
 
             Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, " + client.BaseUrl.ToString(), "EnviaOS()");
             IRestResponse response = null;
+            string erroExecute = "";
             try
             {
                 // Status 1000 is logged just before the request goes out, and 100 if Execute
@@ -763,7 +768,7 @@ namespace progSuporteTorvaDex.Views
             }
             catch (Exception ee)
             {
-
+                erroExecute = ee.Message;
                 Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os, this.ano_os,
                 this.vDataRef, bodyApi, ee.ToString(), 100);
 
@@ -781,9 +786,10 @@ namespace progSuporteTorvaDex.Views
                     if (conexao.conectarRequerim(cOrgao))
                     {
                         // The loop repeats until all updates succeed, waiting 4 seconds and
-                        // reconnecting between tries. It has no attempt limit, so a persistent
-                        // database error keeps the form here indefinitely.
+                        // reconnecting between tries. After the fifth failure the error is
+                        // thrown to the caller, which logs it.
                         bool tentativa = true;
+                        int nuFalhas = 0;
                         while (tentativa == true)
                         {
                             try
@@ -853,6 +859,8 @@ namespace progSuporteTorvaDex.Views
                             {
                                 tentativa = true;
                                 Program.log_ProgSuporteTorvaDex.subGravaLOG("Dados NÃO atualizados - " + e.Message + " -- " + sql, "EnviaOS()", 1, response);
+                                if (++nuFalhas >= 5)
+                                    throw;
                                 System.Threading.Thread.Sleep(4000);
                             }
 
@@ -925,6 +933,7 @@ namespace progSuporteTorvaDex.Views
                             + this.num_os + ano_os + nDV + " existem na base de dados e não podem ser exportadas novamente." + @"""")
                         {
                             bool tentativa = true;
+                            int nuFalhas = 0;
                             while (tentativa == true)
                             {
                                 try
@@ -985,6 +994,8 @@ namespace progSuporteTorvaDex.Views
                                 {
                                     tentativa = true;
                                     Program.log_ProgSuporteTorvaDex.subGravaLOG("Dados NÃO atualizados - " + e.Message + " -- " + sql, "EnviaOS()", 1, response);
+                                    if (++nuFalhas >= 5)
+                                        throw;
                                     System.Threading.Thread.Sleep(4000);
                                 }
 
@@ -1007,6 +1018,8 @@ namespace progSuporteTorvaDex.Views
                         {
                             Program.log_ProgSuporteTorvaDex.subGravaLOG("Tentativa " + this.nuTentativaEnvioOS.ToString() + ", response.Content='" + response.Content.ToString() + "'", "EnviaOS()", 1, response);
                             this.EnviaOS();
+                            // The retry shows its own reply and closes the form.
+                            return;
                         }
                         else if (response.StatusCode == HttpStatusCode.BadRequest &&
                             this.nuTentativaEnvioOS > 20)
@@ -1023,8 +1036,8 @@ namespace progSuporteTorvaDex.Views
 
                     
 
-                        // comando is disposed again here. On the retry and error paths it is the
-                        // last command created or the reader's command.
+                        // comando is disposed again here. On the error paths it is the last
+                        // command created or the reader's command.
                         comando.Dispose();
                     }
                     else
@@ -1044,10 +1057,12 @@ namespace progSuporteTorvaDex.Views
             }
             else
             {
-                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, status_code <> 200, " + response.Content.ToString(), "EnviaOS()", 1, response);
+                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, status_code <> 200, " + erroExecute, "EnviaOS()", 1, response);
 
                 Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os, this.ano_os,
-                    this.vDataRef, bodyApi, response.Content, 100);
+                    this.vDataRef, bodyApi, erroExecute, 100);
+                // The message below then shows the error in place of a reply.
+                response = new RestResponse { Content = erroExecute };
             }
 
             // An empty or "0" vMostrarMensage shows the API reply in a box with its quotes
