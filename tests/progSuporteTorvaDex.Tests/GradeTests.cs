@@ -80,6 +80,50 @@ namespace progSuporteTorvaDex.Tests
         }
 
         [Fact]
+        public void CancelWithATokenRefusedWithoutDescriptionShowsTheStatus()
+        {
+            ApiDaGrade();
+            // The address has a path the API does not serve, so the token request gets a 404 with no body.
+            Telas("GradeTestsUrl", (4, StandIns.FieldApi + "/x"), (5, "leitura"), (6, "segredo"));
+            Grade(205, 0, "G0205202406AB", 3, new DateTime(2024, 6, 1, 8, 0, 0));
+
+            Assert.Equal(new[] { "Retorno do token inválido da API(b). StatusCode=NotFound, MensgemAPI=" },
+                Ui.Run(Ui.Args("8", "6", "205", "202406", "0", "1", "65", "MAQ01", "GradeTestsUrl", StandIns.FieldApi), 60));
+            Assert.Equal(3, Convert.ToInt32(StandIns.Query("BDContas", "SELECT Situacao FROM GradeLeit WHERE Grade = 205").Single()["Situacao"]));
+        }
+
+        [Fact]
+        public void CancelWithATimeoutSettingThatIsNoWholeNumberIsLogged()
+        {
+            ApiDaGrade();
+            Telas("GradeTestsTempo", (4, StandIns.FieldApi), (5, "leitura"), (6, "segredo"), (10, "30.5"));
+            Grade(206, 0, "G0206202406AB", 3, new DateTime(2024, 6, 1, 8, 0, 0));
+
+            Assert.Empty(Ui.Run(Ui.Args("8", "6", "206", "202406", "0", "1", "66", "MAQ01", "GradeTestsTempo", StandIns.FieldApi), 60));
+            Assert.Contains(Log(66), m => m.StartsWith("Problema ao cancelar grade"));
+        }
+
+        [Fact]
+        public void OneReadingWithATokenRefusedWithoutDescriptionShowsTheStatus()
+        {
+            ApiDaGrade();
+            StandIns.Exec("BDContas", "DELETE FROM CONTROLETELAS WHERE Sistema = 'SysMGFContas' AND Tela = 'WEBAPIINOVACAO'");
+            Telas("SysMGFContas", (5, "leitura"), (6, "segredo"));
+
+            Assert.Contains("Retorno do token inválido da API(b). StatusCode=NotFound, MensgemAPI=",
+                Ui.Run(Ui.Args("15", StandIns.FieldApi + "/x_06_2024_5681_88"), 60));
+        }
+
+        [Fact]
+        public void OneReadingFromAnApiThatCannotBeReachedIsLogged()
+        {
+            StandIns.Exec("BDContas", "DELETE FROM CONTROLETELAS WHERE Sistema = 'SysMGFContas' AND Tela = 'WEBAPIINOVACAO'");
+
+            Assert.Empty(Ui.Run(Ui.Args("15", "http://127.0.0.1:1_06_2024_5682_88"), 60));
+            Assert.NotEmpty(StandIns.Query("BDContas", "SELECT * FROM tbLOG_progSuporteTorvaDex WHERE dsLog LIKE 'consultarLeituraIndividual - Erro%'"));
+        }
+
+        [Fact]
         public void OneReadingGoesIntoLeiturasAndNoneWhenTheFieldHasNone()
         {
             ApiDaGrade();
@@ -125,6 +169,13 @@ namespace progSuporteTorvaDex.Tests
             if (StandIns.Query("BDContas", "SELECT Valor FROM CONTROLETELAS WHERE Sistema = '" + Sistema + "'").Count == 0)
                 foreach (var (indice, valor) in new[] { (4, StandIns.FieldApi), (5, "leitura"), (6, "segredo") })
                     StandIns.Exec("BDContas", "INSERT INTO CONTROLETELAS (Sistema, Tela, Indice, Valor) VALUES (@s, 'WEBAPIINOVACAO', @i, @v)", ("@s", Sistema), ("@i", indice), ("@v", valor));
+        }
+
+        static void Telas(string sistema, params (int indice, string valor)[] linhas)
+        {
+            StandIns.Exec("BDContas", "DELETE FROM CONTROLETELAS WHERE Sistema = @s AND Tela = 'WEBAPIINOVACAO'", ("@s", sistema));
+            foreach (var (indice, valor) in linhas)
+                StandIns.Exec("BDContas", "INSERT INTO CONTROLETELAS (Sistema, Tela, Indice, Valor) VALUES (@s, 'WEBAPIINOVACAO', @i, @v)", ("@s", sistema), ("@i", indice), ("@v", valor));
         }
 
         static void Grade(int grade, int mista, string nomeArquivo, int situacao, DateTime? envio) =>

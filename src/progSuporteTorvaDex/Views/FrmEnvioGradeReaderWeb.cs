@@ -360,10 +360,10 @@ namespace progSuporteTorvaDex.Views
                                         // A token is rejected when the reply carries an error
                                         // description or the status is not 200. Either one aborts
                                         // the operation.
-                                        if (retorno.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
+                                        if (retorno?.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
                                         {
-                                            serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), 2);
-                                            MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), "Mensagem API");
+                                            serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), 2);
+                                            MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), "Mensagem API");
                                             // This break leaves the whole switch, not just the
                                             // using block. The payload is never sent, and the
                                             // handler goes straight to Dispose at the end.
@@ -403,8 +403,7 @@ namespace progSuporteTorvaDex.Views
                             {
                                 // int.Parse throws on text that is not a whole number, such as
                                 // "30.5". Here that lands in the outer catch, which stops the
-                                // send. In the cancel path only an AggregateException is caught,
-                                // so such text escapes the handler.
+                                // send. In the cancel path it is logged and stops the cancel.
                                 if (int.Parse(tempControleTelas.Trim()) > 0)
                                 {
                                     utilizaTimeOut = true;
@@ -435,7 +434,7 @@ namespace progSuporteTorvaDex.Views
                                 IRestResponse resposta = client.Execute(request);                               
                                 DateTime dtFimTrans = DateTime.Now;
                                 // The elapsed time is only logged and does not affect the outcome.
-                                int nuTempoDecorrido=(dtFimTrans - dtIniTrans).Seconds;
+                                int nuTempoDecorrido=(int)(dtFimTrans - dtIniTrans).TotalSeconds;
                                 serviceGradeWeb.gravarLogExterno(1, "Tempo decorrido: " + nuTempoDecorrido.ToString() + " segundos", 1);
                                 passo = 211;
                                 carrega_progressbar();
@@ -494,7 +493,7 @@ namespace progSuporteTorvaDex.Views
                                     serviceGradeWeb.gravarLogExterno(1, "Consultando Grade na API: " + urlBase.ToString(), 1);
                                     IRestResponse result = client.Execute(request);
                                     DateTime dtFimTrans = DateTime.Now;
-                                    int nuTempoDecorrido = (dtFimTrans - dtIniTrans).Seconds;
+                                    int nuTempoDecorrido = (int)(dtFimTrans - dtIniTrans).TotalSeconds;
                                     serviceGradeWeb.gravarLogExterno(1, "Tempo decorrido: " + nuTempoDecorrido.ToString() + " segundos", 1);
                                     passo = 2112;
                                     carrega_progressbar();
@@ -634,10 +633,10 @@ namespace progSuporteTorvaDex.Views
 
                                         string resultContent = result.Content.ReadAsStringAsync().Result;
                                         postToken retorno = Newtonsoft.Json.JsonConvert.DeserializeObject<postToken>(resultContent);
-                                        if (retorno.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
+                                        if (retorno?.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
                                         {
-                                            serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), 2);
-                                            MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), "Mensagem API");
+                                            serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), 2);
+                                            MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), "Mensagem API");
                                             break;
                                         }
                                         passo = 39;
@@ -920,10 +919,10 @@ namespace progSuporteTorvaDex.Views
                                     var result = client.PostAsync(urlBase + "/api/seguranca/token", dadosPost).Result;
                                     string resultContent = result.Content.ReadAsStringAsync().Result;
                                     postToken retorno = Newtonsoft.Json.JsonConvert.DeserializeObject<postToken>(resultContent);
-                                    if (retorno.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
+                                    if (retorno?.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
                                     {
-                                        serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), 2);
-                                        MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), "Mensagem API");
+                                        serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), 2);
+                                        MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), "Mensagem API");
                                         break;
                                     }
                                     passo = 111;
@@ -1044,6 +1043,11 @@ namespace progSuporteTorvaDex.Views
                             }
                             passo = 130;
                         }
+                        catch (Exception ex)
+                        {
+                            serviceGradeWeb.gravarLogExterno(0, "Problema ao cancelar grade [" + passo.ToString() + "]:\n" + ex.Message, 6);
+                            passo = 130;
+                        }
                         passo = 131;
                     }
 
@@ -1092,10 +1096,10 @@ namespace progSuporteTorvaDex.Views
                                 postToken retorno = Newtonsoft.Json.JsonConvert.DeserializeObject<postToken>(resultContent);
 
 
-                                if (retorno.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
+                                if (retorno?.error_description != null || result.StatusCode != System.Net.HttpStatusCode.OK)
                                 {
-                                    serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), 2);
-                                    MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno.error_description.ToString().Trim(), "Mensagem API");
+                                    serviceGradeWeb.gravarLogExterno(0, "Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), 2);
+                                    MessageBox.Show("Retorno do token inválido da API(b). StatusCode=" + result.StatusCode.ToString() + ", MensgemAPI=" + retorno?.error_description?.Trim(), "Mensagem API");
                                     // An invalid token reply leaves the switch, so no reading is
                                     // requested.
                                     break;
@@ -1117,8 +1121,8 @@ namespace progSuporteTorvaDex.Views
                     Console.WriteLine(response.Content);
                     // Index 1 skips the opening quote of a JSON string body, so a reply whose
                     // message text starts with "Não" is taken as "no reading" and nothing is
-                    // stored. The body must be at least 4 characters long.
-                    if (response.Content.Substring(1, 3) != "Não")
+                    // stored. A shorter body, as from a failed request, goes on to the parse below.
+                    if (response.Content.Length < 4 || response.Content.Substring(1, 3) != "Não")
                     {
                         try
                         {
@@ -1131,9 +1135,9 @@ namespace progSuporteTorvaDex.Views
                         }
                         catch (Exception ex)
                         {
-                            // A failure while parsing or storing the reading is not logged. The
-                            // form is closed instead.
-                            var er = ex;
+                            // A failure while parsing or storing the reading is logged, and the
+                            // form is closed.
+                            Program.log_ProgSuporteTorvaDex.subGravaLOG("consultarLeituraIndividual - Erro: " + ex.Message, "FrmEnvioGradeReaderWeb", 1);
                             Dispose();
                         }
                     }                        
