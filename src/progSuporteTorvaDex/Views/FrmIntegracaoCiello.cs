@@ -150,6 +150,7 @@ namespace progSuporteTorvaDex.Views
             SqlDataReader drrr;
             string strr;
             ConexaoBD conc = new ConexaoBD();
+            ConexaoBD conu = new ConexaoBD();
             if (conc.conectar(cOrgao))
             {
                 // States 4 and 5 are the two final states written below, so orders already settled
@@ -162,9 +163,9 @@ namespace progSuporteTorvaDex.Views
                 {
                     while (drrr.Read())
                     {
-                        // The outer reader stays open while this loop makes HTTP calls and
-                        // reconnects for updates. The updates go through conc.conectar, which is
-                        // called again for each row.
+                        // The outer reader stays open on conc while this loop makes HTTP calls.
+                        // The updates go through conu.conectar, which is called again for each
+                        // row.
                         switch (Get_VerificaPagamento_Simp(drrr["idPedidoCielo"].ToString()))
                         {
                             case 0:
@@ -179,14 +180,13 @@ namespace progSuporteTorvaDex.Views
                                         //gravar no sql
 
                                         string idp = drrr["idPedidoCielo"].ToString();
-                                        // The cieloBaixa row records a payment against NumGuia,
-                                        // the guia this form was opened with, together with the id
-                                        // of the order being settled.
-                                        if (conc.conectar(cOrgao))
+                                        // The cieloBaixa row records a payment against the guia
+                                        // of the order being settled, together with its id.
+                                        if (conu.conectar(cOrgao))
                                         {
                                             strr = "insert into cieloBaixa(guia, idPedidoCielo, data, situacao) values(@guia, @id, GETDATE(), 0)";
-                                            cmdd = new SqlCommand(strr, conc.conexaoSQL);
-                                            cmdd.Parameters.AddWithValue("@guia", NumGuia ?? "");
+                                            cmdd = new SqlCommand(strr, conu.conexaoSQL);
+                                            cmdd.Parameters.AddWithValue("@guia", drrr["guia"].ToString());
                                             cmdd.Parameters.AddWithValue("@id", idp);
                                             int iid = cmdd.ExecuteNonQuery();
                                             if (iid > 0)
@@ -201,10 +201,10 @@ namespace progSuporteTorvaDex.Views
                                             // The order is marked finalized (situacaoCielo 4,
                                             // situacao 1) only after the cieloBaixa insert
                                             // reported at least one row.
-                                            if (conc.conectar(cOrgao))
+                                            if (conu.conectar(cOrgao))
                                             {
                                                 strr = "update cielo set situacaoCielo=4, situacao=1, data=getdate() where idPedidoCielo=@id";
-                                                cmdd = new SqlCommand(strr, conc.conexaoSQL);
+                                                cmdd = new SqlCommand(strr, conu.conexaoSQL);
                                                 cmdd.Parameters.AddWithValue("@id", idp);
                                                 cmdd.ExecuteNonQuery();
                                                 cmdd.Dispose();
@@ -233,14 +233,14 @@ namespace progSuporteTorvaDex.Views
                                     try
                                     {
                                         //finalizar o pedido em caso de baixa na bd da prefeitura
-                                        if (conc.conectar(cOrgao))
+                                        if (conu.conectar(cOrgao))
                                         {
                                             // Unpaid closures use situacaoCielo 5 and situacao 4.
                                             // The situacao value keeps the row out of the
                                             // "situacao < 4" lookups used by the per-guia
                                             // operations.
                                             strr = "update cielo set situacaoCielo=5, situacao=4, data=getdate() where idPedidoCielo=@id";
-                                            cmdd = new SqlCommand(strr, conc.conexaoSQL);
+                                            cmdd = new SqlCommand(strr, conu.conexaoSQL);
                                             cmdd.Parameters.AddWithValue("@id", drrr["idPedidoCielo"].ToString());
                                             cmdd.ExecuteNonQuery();
                                             cmdd.Dispose();
@@ -260,6 +260,9 @@ namespace progSuporteTorvaDex.Views
                         }
                     }
                 }
+                drrr.Close();
+                conu.Dispose();
+                conc.Dispose();
             }
             // rfinalizarpedido is never set, so this always returns false. Callers cannot use the
             // result to detect success.
@@ -306,7 +309,8 @@ namespace progSuporteTorvaDex.Views
                             if (fg == false)
                             {
                                 MessageBox.Show("Erro ao enviar Debitos em bloco!");
-                                // Returning from inside the loop skips the dispose calls below.
+                                dr.Close();
+                                cmd.Dispose();
                                 return false;
                             }
                         }
@@ -314,6 +318,8 @@ namespace progSuporteTorvaDex.Views
                     catch
                     {
                         MessageBox.Show("Erro ao enviar Debitos em bloco!");
+                        dr.Close();
+                        cmd.Dispose();
                         return false;
                     }
                 }
@@ -321,6 +327,8 @@ namespace progSuporteTorvaDex.Views
                 {
                     // An empty table counts as a failure of the batch.
                     MessageBox.Show("Tabela temporaria vazia! - envio em bloco.");
+                    dr.Close();
+                    cmd.Dispose();
                     return false;
                 }
                 dr.Dispose();
@@ -984,10 +992,11 @@ namespace progSuporteTorvaDex.Views
                 string resp_ped = postPedido_(pedido);
                 // The response is expected to be a small JSON object whose first colon is followed
                 // by the new order id. For example, {"id":"abc"} gives abc. A reply without a
-                // colon, such as "0", makes resp[1] throw, and the catch then returns false.
+                // colon, such as "0", is kept whole and the method returns false.
                 var dayJson = JsonConvert.DeserializeObject<object>(resp_ped);
                 string[] resp = resp_ped.Split(':');
-                resp_ped = resp[1].Replace("\"", "").Replace("}", "");
+                if (resp.Length > 1)
+                    resp_ped = resp[1].Replace("\"", "").Replace("}", "");
                 string idpPed = "";
                 // postPedido_ returns "0" for a non-success status and "-1" for an exception.
                 // Neither is an order id.
@@ -1381,9 +1390,9 @@ namespace progSuporteTorvaDex.Views
                 string resp_ped = postPedido_(pedido);
                 var dayJson = JsonConvert.DeserializeObject<object>(resp_ped);
                 string[] resp = resp_ped.Split(':');
-                resp_ped = resp[1].Replace("\"", "").Replace("}", "");
-                // The error branch below is reached only for "0" or "-1". Because those values
-                // have no colon, the Split above throws first and the catch reports it instead.
+                if (resp.Length > 1)
+                    resp_ped = resp[1].Replace("\"", "").Replace("}", "");
+                // "0" and "-1" have no colon, so they are kept whole for the error branch below.
                 if (resp_ped != "0" && resp_ped != "-1")
                 {
                     bool achouguia = false;
@@ -1431,6 +1440,13 @@ namespace progSuporteTorvaDex.Views
                                 cmd.Parameters.AddWithValue("@id", idpPed);
                                 int iid = cmd.ExecuteNonQuery();
                                 cmd.Dispose();
+                            }
+                            else
+                            {
+                                // The new order exists on the service but is not recorded
+                                // locally, so it is not released to the terminal.
+                                MessageBox.Show("Pedido criado na Cielo (" + resp_ped + "), mas não alterado no sql.");
+                                return false;
                             }
                         }
                     }
