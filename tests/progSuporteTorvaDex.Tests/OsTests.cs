@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -24,7 +25,7 @@ namespace progSuporteTorvaDex.Tests
             StandIns.Exec("BDContas", "delete from CONTROLETELAS where Sistema = 'WebApi'");
             foreach (var tabela in new[] { "tbOs_iServiceWeb", "OS", "tbOs_LOG_iServiceWeb", "tbEnviaOS", "REQUERIMENTO", "TIPO_REQUERIMENTO", "EQUIPE", "EQUIPE_MEMBRO" })
                 StandIns.Exec("BDRequerim", "delete from " + tabela);
-            foreach (var tabela in new[] { "VW_USUARIO_CLIENTE", "LOGRADOURO", "BAIRRO", "LOCALIDADE", "MUNICIPIO", "DadosAdicionaisUsuarioLayout" })
+            foreach (var tabela in new[] { "VW_USUARIO_CLIENTE", "VW_USUARIO_CLIENTE_LEITURA", "ocorrencias", "LOGRADOURO", "BAIRRO", "LOCALIDADE", "MUNICIPIO", "DadosAdicionaisUsuarioLayout" })
                 StandIns.Exec("BDContas", "delete from " + tabela);
             StandIns.Exec("BDContas", "delete from rota_leitura where grade = 922");
             StandIns.Exec("BDContas", "insert into LOGRADOURO (cod_logradouro, tipo, nome_logradouro, cod_bairro, cep, valor_m2) values (501, 'RUA', 'DAS FLORES', 11, '13560000', 0)");
@@ -94,6 +95,81 @@ namespace progSuporteTorvaDex.Tests
             Assert.Equal("EQUIPE NORTE", (string)arquivo["a08"].Single()["nomeEquipe"]);
             var padrao = arquivo["a60"].Single(q => (string)q["textoPergunta"] == "Padrão");
             Assert.Equal("Alto Médio Baixo", padrao["textoResposta1"] + " " + padrao["textoResposta2"] + " " + padrao["textoResposta3"]);
+        }
+
+        /// <summary>Customer 1001 at 501 RUA DAS FLORES, 120, in grid 922; request type 10 with the codes tipoOs.</summary>
+        static void Cliente(string tipoOs)
+        {
+            StandIns.Exec("BDContas", "insert into VW_USUARIO_CLIENTE (cod_ligacao, nome, end_imo, num_imo, quadrante_zona, sub_quadrante_rota, economia_dom, economia_com, economia_ind, economia_pub, economia_out, servico, Situacao, leitura14) " +
+                "values (1001, 'MARIA SOUZA', 501, '120', 1, 3, 1, 0, 0, 0, 0, 2, 'A', '0000012340015052024')");
+            StandIns.Exec("BDContas", "insert into rota_leitura (quadrante_zona, sub_quadrante_rota, grade) values (1, 3, 922)");
+            StandIns.Exec("BDRequerim", "insert into TIPO_REQUERIMENTO values (10, 'TROCA DE HIDROMETRO', 1, @t, 'NNNN', 'N', 'S', 'N', 'S', 'A')", ("@t", tipoOs));
+        }
+
+        /// <summary>The records of the one order the API stand-in holds.</summary>
+        static JObject Arquivo() => JObject.Parse(File.ReadAllText(Path.Combine(Api, (string)OrdensNaApi().Single()["arquivo"])));
+
+        [Fact]
+        public void Action10SendsTheSurveyOfATriageTypeWhoseCodesAreSpacePadded()
+        {
+            Ordem(910, 6, 1001);
+            Cliente("13  ");
+            StandIns.Exec("BDContas", "insert into DadosAdicionaisUsuarioLayout values (1, 'Padrão', 'Caixa Opção', 'Alto;Médio;Baixo;', 30, 1)");
+
+            Assert.Equal(new[] { "Exportação realizada com sucesso." }, Ui.Run(Ui.Args("10", Acesso + "910_2024_20_1_2406_7___")));
+
+            Assert.Equal("Padrão", (string)Arquivo()["a60"].Single()["textoPergunta"]);
+        }
+
+        [Fact]
+        public void Action10TakesTheRolloverBaseOfAnEarlierReadingFromItsPreviousReading()
+        {
+            Ordem(911, 4, 1001);
+            Cliente("");
+            // Meter Z (no prefix rule) turned over between the 4th reading (15, occurrence 11, on 15/05/2024) and the
+            // 3rd (99990, no date): 5 digits, so the base is 100000. The other readings are empty.
+            StandIns.Exec("BDContas", "insert into ocorrencias values (11, 'VIRADA DE HIDROMETRO', 'S', 'N')");
+            StandIns.Exec("BDContas", "insert into VW_USUARIO_CLIENTE_LEITURA (cod_ligacao, hidrometro, leitura8, leitura9, leitura10, leitura11, leitura12, leitura13, leitura14) " +
+                "values (1001, 'Z123', @z, @z, @z, '0000999900000000000', '0000000150115052024', @z, @z)", ("@z", "0000000000000000000"));
+
+            Assert.Equal(new[] { "Exportação realizada com sucesso." }, Ui.Run(Ui.Args("10", Acesso + "911_2024_20_1_2406_7___")));
+
+            var leitura = Arquivo()["a15"].Single();
+            Assert.Equal((new DateTime(2024, 5, 15), 25), ((DateTime)leitura["dataLeitura"], (int)leitura["consumo"]));
+        }
+
+        [Fact]
+        public void TheLookupsOfTheOrderRecordsGiveTheirConnectionsBack()
+        {
+            Cliente("");
+            StandIns.Exec("BDContas", "insert into ocorrencias values (11, 'VIRADA DE HIDROMETRO', 'S', 'N')");
+            var orgao = new progSuporteTorvaDex.Model.Orgao { NomeServidor = StandIns.SqlServer, UID_Conn = "sa", PWD_Conn = "senha", BDContas = "BDContas", BDRequerim = "BDRequerim" };
+            var os = new progSuporteTorvaDex.Model.iServiceWeb();
+            var antes = ConexoesAbertas();
+
+            Assert.Equal("MARIA SOUZA", progSuporteTorvaDex.Model.Usuario_OS.BuscarUsuario(orgao, "1001").nome);
+            Assert.Equal("DAS FLORES", progSuporteTorvaDex.Model.Logradouro_OS.BuscaLogradouro(orgao, "501").nome_logradouro);
+            Assert.Equal("SAO CARLOS", progSuporteTorvaDex.Model.OS_Municipio.BuscaMunicipioOS(orgao, "501").nome_municipio);
+            progSuporteTorvaDex.Model.OS_Corte.BuscaOSCorte(orgao, "1001");
+            Assert.Equal(0, os.HidrometrosA15(orgao, "Z123"));
+            Assert.Equal("11", os.OcorrenciaA15(orgao, "select * from ocorrencias where ViradaHidr = 'S'"));
+            Assert.Equal("11 - VIRADA DE HIDROMETRO", os.OcorrenciaA15_desc(orgao, "select cod_ocorrencia, descricao from ocorrencias where cod_ocorrencia = 11"));
+            Assert.Equal("0", os.BuscaCodReferenciaRamal(orgao, "ESQUERDO", "6"));
+
+            Assert.Equal(antes, ConexoesAbertas());
+        }
+
+        /// <summary>
+        /// Connections this process still holds to the SQL Server stand-in once the pools have closed the ones
+        /// given back to them (Linux: the established TCP connections to its port).
+        /// </summary>
+        static int ConexoesAbertas()
+        {
+            SqlConnection.ClearAllPools();
+            var porta = ":" + StandIns.Port("SQL_PORT", 1433).ToString("X4");
+            return new[] { "/proc/net/tcp", "/proc/net/tcp6" }.Where(File.Exists).SelectMany(File.ReadAllLines)
+                .Select(linha => linha.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                .Count(colunas => colunas.Length > 3 && colunas[2].EndsWith(porta) && colunas[3] == "01");
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace progSuporteTorvaDex.Model
             SqlDataReader dataReader;
             String sql;
 
-            ConexaoBD cBD = new ConexaoBD();
+            using ConexaoBD cBD = new ConexaoBD();
             Logradouro_OS oLogradouro = new Logradouro_OS();
             if (cBD.conectar(cOrgao))
             {

@@ -20,7 +20,7 @@ namespace progSuporteTorvaDex.Model
             SqlDataReader dataReader;
             String sql;
 
-            ConexaoBD cBD = new ConexaoBD();
+            using ConexaoBD cBD = new ConexaoBD();
             OS_Corte oOSCorte = new OS_Corte();
             // Uses conectarRequerim, not conectar, so the OS table is read through that
             // connection.

@@ -23,7 +23,7 @@ namespace progSuporteTorvaDex.Model
             SqlDataReader dataReader;
             String sql;
 
-            ConexaoBD cBD = new ConexaoBD();
+            using ConexaoBD cBD = new ConexaoBD();
             OS_Municipio oMunicipio = new OS_Municipio();
             // When the connection fails, the caller gets an object whose fields are all null, not
             // an error.

@@ -59,7 +59,7 @@ namespace progSuporteTorvaDex.Model
             SqlDataReader dataReader;
             String sql;
 
-            ConexaoBD cBD = new ConexaoBD();
+            using ConexaoBD cBD = new ConexaoBD();
             Usuario_OS oUsuario = new Usuario_OS();
             // If the connection fails or no row matches, every property stays null.
             if (cBD.conectar(cOrgao))

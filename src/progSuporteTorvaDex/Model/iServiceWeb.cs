@@ -347,9 +347,9 @@ namespace progSuporteTorvaDex.Model
                                 {
                                     if (reader["tipo_os"].ToString().Trim().Length > 0)
                                     {
-                                        for (int i = 1; i <= reader["tipo_os"].ToString().Length; i += 2)
+                                        for (int i = 1; i <= reader["tipo_os"].ToString().Trim().Length; i += 2)
                                         {
-                                            switch (Convert.ToInt32(reader["tipo_os"].ToString().Substring(i - 1, 2)))
+                                            switch (Convert.ToInt32(reader["tipo_os"].ToString().Trim().Substring(i - 1, 2)))
                                             {
                                                 // Code 13 sends the whole user survey layout from
                                                 // the accounts database (conexao2), sorted by
@@ -1877,14 +1877,13 @@ namespace progSuporteTorvaDex.Model
                                         }
                                         else
                                         {
-                                            // From this block onward, the size test reads the same
-                                            // field as the current reading, not the previous one
-                                            // as in the two blocks above.
-                                            if (Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) < 10000)
+                                            // As in the blocks above, the size test reads the
+                                            // previous reading.
+                                            if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 10000)
                                             {
                                                 id = 10000;
                                             }
-                                            else if (Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) < 100000)
+                                            else if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 100000)
                                             {
                                                 id = 100000;
                                             }
@@ -1973,11 +1972,11 @@ namespace progSuporteTorvaDex.Model
                                         }
                                         else
                                         {
-                                            if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 10000)
+                                            if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 10000)
                                             {
                                                 id = 10000;
                                             }
-                                            else if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 100000)
+                                            else if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 100000)
                                             {
                                                 id = 100000;
                                             }
@@ -2066,11 +2065,11 @@ namespace progSuporteTorvaDex.Model
                                         }
                                         else
                                         {
-                                            if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 10000)
+                                            if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 10000)
                                             {
                                                 id = 10000;
                                             }
-                                            else if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 100000)
+                                            else if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 100000)
                                             {
                                                 id = 100000;
                                             }
@@ -2159,11 +2158,11 @@ namespace progSuporteTorvaDex.Model
                                         }
                                         else
                                         {
-                                            if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 10000)
+                                            if (Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9)) < 10000)
                                             {
                                                 id = 10000;
                                             }
-                                            else if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 100000)
+                                            else if (Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9)) < 100000)
                                             {
                                                 id = 100000;
                                             }
@@ -2221,7 +2220,7 @@ namespace progSuporteTorvaDex.Model
             System.Data.SqlClient.SqlCommand comando;
             System.Data.SqlClient.SqlDataReader reader;
             string vReturn = "0";
-            ConexaoBD conCheck = new ConexaoBD();
+            using ConexaoBD conCheck = new ConexaoBD();
             if (conCheck.conectar(cOrgao))
             {
                 sql = "select * from MaterialRedeRamal with(nolock) where descricao = @descricao and tipo = @tipo";
@@ -2253,7 +2252,7 @@ namespace progSuporteTorvaDex.Model
             string vQtdeDigitos;
             vReturn = 0;
             vUtilizaCadHd = false;
-            ConexaoBD conCheck = new ConexaoBD();
+            using ConexaoBD conCheck = new ConexaoBD();
             if (conCheck.conectar(cOrgao))
             {
                 sql = "SELECT * FROM Hidrometro with(nolock) WHERE Hidrometro = @hidrometro";
@@ -2284,7 +2283,7 @@ namespace progSuporteTorvaDex.Model
             System.Data.SqlClient.SqlCommand comando;
             System.Data.SqlClient.SqlDataReader reader;
             string vReturn = "";
-            ConexaoBD conCheck = new ConexaoBD();
+            using ConexaoBD conCheck = new ConexaoBD();
             if (conCheck.conectar(cOrgao))
             {
                 comando = new System.Data.SqlClient.SqlCommand(query, conCheck.conexaoSQL);
@@ -2307,7 +2306,7 @@ namespace progSuporteTorvaDex.Model
             System.Data.SqlClient.SqlCommand comando;
             System.Data.SqlClient.SqlDataReader reader;
             string vReturn = "";
-            ConexaoBD conCheck = new ConexaoBD();
+            using ConexaoBD conCheck = new ConexaoBD();
             if (conCheck.conectar(cOrgao))
             {
                 comando = new System.Data.SqlClient.SqlCommand(query, conCheck.conexaoSQL);
