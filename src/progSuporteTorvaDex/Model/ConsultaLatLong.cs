@@ -16,7 +16,7 @@ namespace progSuporteTorvaDex.Model
             System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex(pattern);
             string result = rgx.Replace(endereco, replacement);
 
-            string url = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + endereco + "&key=" + "YOUR_GOOGLE_MAPS_API_KEY";
+            string url = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + Uri.EscapeDataString(result) + "&key=" + "YOUR_GOOGLE_MAPS_API_KEY";
             var client = new RestSharp.RestClient(url);
             var request = new RestSharp.RestRequest(RestSharp.Method.GET);
             request.AddHeader("cache-control", "no-cache");

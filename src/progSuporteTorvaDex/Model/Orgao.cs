@@ -77,7 +77,7 @@ namespace progSuporteTorvaDex.Model
                             // example, "001 1" selects the SysPRO tables.
                             if (linha.Substring(0, 3) == "001")
                             {
-                                string Retorno = linha.Substring(4, 1);
+                                string Retorno = linha.Length > 4 ? linha.Substring(4, 1) : "";
 
                                 if (Retorno == "1")
                                 {
