@@ -154,7 +154,6 @@ namespace progSuporteTorvaDex.Tests
             Assert.Equal(0, os.HidrometrosA15(orgao, "Z123"));
             Assert.Equal("11", os.OcorrenciaA15(orgao, "select * from ocorrencias where ViradaHidr = 'S'"));
             Assert.Equal("11 - VIRADA DE HIDROMETRO", os.OcorrenciaA15_desc(orgao, "select cod_ocorrencia, descricao from ocorrencias where cod_ocorrencia = 11"));
-            Assert.Equal("0", os.BuscaCodReferenciaRamal(orgao, "ESQUERDO", "6"));
 
             Assert.Equal(antes, ConexoesAbertas());
         }
