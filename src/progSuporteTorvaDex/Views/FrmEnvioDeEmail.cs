@@ -139,13 +139,12 @@ namespace progSuporteTorvaDex.Views
                                         AtualizaEstatusError();
 
                                         MessageBox.Show("Processo concluído com ADVERTÊNCIAS! Verifique:...", "Envio de email", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                                        // The run ends at the first failed e-mail; the rows after it stay pending.
-                                        Close();
-                                        return;
+                                        // The run goes on with the next rows; the form closes after the loop.
                                     }
                                 }
                                 catch
                                 {
+                                    cont_Error++;
                                     txt_log.Text = txt_log.Text + DateTime.Now.ToString() + " - Erro ao Enviar Email - Cod_lig: " + reader["Cod_ligacao"].ToString() + " - destinatário : " + destinatario + " \r\n";
                                 }
                             }
@@ -157,6 +156,7 @@ namespace progSuporteTorvaDex.Views
                     {
                         txt_log.Text = txt_log.Text + DateTime.Now.ToString() + " - Não exite e-mail a ser enviado . \r\n"; cont_Error++;
                     }
+                    conexao.desconectar();
                 }
 
                 // Ao finalizar todos os processos
@@ -175,9 +175,10 @@ namespace progSuporteTorvaDex.Views
             }
             catch (Exception ex)
             {
-                // An exception here is only written to the console. No message is shown and the
-                // form is not closed.
+                // An exception here is written to the console and shown, and the form is closed.
                 Console.WriteLine(ex.Message);
+                MessageBox.Show(ex.Message, "Envio de email", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Close();
             }
         }
 
@@ -276,6 +277,7 @@ namespace progSuporteTorvaDex.Views
 
                     //### Envia o email do cliente.
                     await smtpClient.SendMailAsync(mailMessage);
+                    mailMessage.Dispose(); smtpClient.Dispose();
 
                     // Every successful send waits 5 seconds. A run of 100 messages therefore takes
                     // at least 500 seconds, a little over 8 minutes.
@@ -380,6 +382,7 @@ namespace progSuporteTorvaDex.Views
                 // updated.
                 comandoSQL.Parameters.AddWithValue("@ControleLogId", (object)Id ?? DBNull.Value);
                 comandoSQL.ExecuteNonQuery();
+                comandoSQL.Dispose(); clsBanco.desconectar();
             }
         }
 
@@ -400,6 +403,7 @@ namespace progSuporteTorvaDex.Views
                 comandoSQL.Parameters.AddWithValue("situacao", "6");
                 comandoSQL.Parameters.AddWithValue("@ControleLogId", (object)Id ?? DBNull.Value);
                 comandoSQL.ExecuteNonQuery();
+                comandoSQL.Dispose(); clsBanco.desconectar();
             }
         }
 
@@ -441,6 +445,7 @@ namespace progSuporteTorvaDex.Views
                 {
                 }
                 reader.Dispose(); reader.Close(); comando.Dispose();
+                clsBanco.desconectar();
             }
         }
 
@@ -505,6 +510,7 @@ namespace progSuporteTorvaDex.Views
                 }
 
                 reader.Dispose(); reader.Close(); comando.Dispose();
+                clsBanco.desconectar();
             }
         }
 
