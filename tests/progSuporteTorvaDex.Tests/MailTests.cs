@@ -90,6 +90,23 @@ namespace progSuporteTorvaDex.Tests
         }
 
         [Fact]
+        public void Action5GoesOnWithTheMailsAfterAFailedOne()
+        {
+            Smtp(StandIns.Port("SMTP_PORT", 2525));
+            Mensagem(1, 1, DateTime.Today.AddHours(9), "ana@cliente.example", 1001, "Aviso", "<p>1001</p>");
+            Mensagem(1, 1, DateTime.Today.AddHours(10), "rui.cliente.example", 1002, "Aviso", "<p>1002</p>");
+            Mensagem(1, 1, DateTime.Today.AddHours(11), "eva@cliente.example", 1003, "Aviso", "<p>1003</p>");
+            if (Directory.Exists(Caixa))
+                foreach (var arquivo in Directory.GetFiles(Caixa)) File.Delete(arquivo);
+
+            var boxes = Ui.Run(Ui.Args("5", "x"));
+
+            Assert.Equal(new[] { 4, 6, 4 }, Situacoes());
+            Assert.Single(Directory.GetFiles(Caixa).Select(File.ReadAllText), m => m.Contains("To: eva@cliente.example"));
+            Assert.Equal("Processo concluído com ADVERTÊNCIAS! Verifique:...", boxes.Last());
+        }
+
+        [Fact]
         public void Action6PushesTheAppMessagesAndMarksThem()
         {
             Mensagem(3, 4, DateTime.Today, "", 1001, "Aviso", "Sua conta vence hoje");
@@ -119,6 +136,32 @@ namespace progSuporteTorvaDex.Tests
             var recebidas = JArray.Parse(File.ReadAllText(Path.Combine(Dados, "iaguas.json")));
             Assert.Equal(new[] { ids[0] + "|Aviso|Sua conta vence hoje|1|1001", ids[1] + "|Notificação App|Falta de água amanhã|1|1002" },
                 recebidas.Select(m => m["id"] + "|" + m["titulo"] + "|" + m["corpo"] + "|" + m["tipo"] + "|" + string.Join(",", m["codigoUsuarios"])));
+        }
+
+        [Fact]
+        public void Action6IaguasLeavesAMessageWithoutContentPending()
+        {
+            Mensagem(3, 4, DateTime.Today, "", 1001, "Aviso", "Sua conta vence hoje");
+            Mensagem(3, 4, DateTime.Today, "", 1002, "Aviso", "Falta de água amanhã");
+            Mensagem(3, 4, DateTime.Today, "", 1003, "Aviso", "Leitura amanhã");
+            StandIns.Exec("BDContas", "update mensagemLog set MensagemConteudoId = 9999 where Cod_ligacao = 1002");
+
+            var boxes = Ui.Run(Ui.Args("6", "555++" + App + "/iaguas/mensagens++IAGUAS"), 90);
+
+            Assert.Empty(boxes);
+            Assert.Equal(new[] { 1, 4, 1 }, Situacoes());
+            Assert.Equal(new[] { "1001", "1003" }, JArray.Parse(File.ReadAllText(Path.Combine(Dados, "iaguas.json"))).Select(m => (string)m["codigoUsuarios"][0]));
+        }
+
+        [Fact]
+        public void Action6ShowsAPostThatDoesNotReachTheService()
+        {
+            Mensagem(3, 4, DateTime.Today, "", 1001, "Aviso", "Sua conta vence hoje");
+
+            var boxes = Ui.Run(Ui.Args("6", "123+" + App + "/cliente+http://127.0.0.1:1/mensagens++OUTRO"), 90);
+
+            Assert.StartsWith("Falha ao enviar mensagem.", Assert.Single(boxes));
+            Assert.Equal(new[] { 4 }, Situacoes());
         }
 
         [Fact]

@@ -109,10 +109,12 @@ namespace progSuporteTorvaDex.Views
                             data = new data();
                             dataIAguas2 = new dataIAguas();
                             // The result is "ConteudoMsg*Assunto", so [0] is the body and [1] is
-                            // the subject. If the content row is missing the string is empty,
-                            // Split returns one element, and texto[1] throws. A '*' inside the
-                            // body shifts the parts.
+                            // the subject. If the content row is missing the string is empty and
+                            // Split returns one element; that row is skipped and stays pending. A
+                            // '*' inside the body shifts the parts.
                             var texto = BuscaMensegem(dataReader["MensagemConteudoId"].ToString()).Split('*');
+                            if (texto.Length < 2)
+                                continue;
 
                             if (tipoAPP == "IAGUAS")
                             {
@@ -158,40 +160,48 @@ namespace progSuporteTorvaDex.Views
 
                 if (tipoAPP != "IAGUAS")
                 {
-                    using (var clientApi = new HttpClient())
+                    try
                     {
-                        clientApi.DefaultRequestHeaders.Accept.Add(
-                            new MediaTypeWithQualityHeaderValue("application/json"));
-
-                        var teste = JsonConvert.SerializeObject(lista);
-                        // The body is built by hand. idCliApp goes in unquoted, so it must be
-                        // numeric text for the JSON to parse, e.g. {"data":[...],"CidadeID":42}.
-                        var teste2 = "{\"data\":" + teste + ",\"CidadeID\":" + idCliApp + "}";
-
-                        var data4 = new StringContent(teste2, System.Text.Encoding.UTF8, "application/json");
-                        var response = clientApi.PostAsync(linkPost, data4).Result;
-                        // This API reports success with 202 Accepted. Any other code leaves the
-                        // rows at Situacao 4 so they are picked up on the next run.
-                        if (response.StatusCode == HttpStatusCode.Accepted)
+                        using (var clientApi = new HttpClient())
                         {
-                            if (idLista.Length > 0)
+                            clientApi.DefaultRequestHeaders.Accept.Add(
+                                new MediaTypeWithQualityHeaderValue("application/json"));
+
+                            var teste = JsonConvert.SerializeObject(lista);
+                            // The body is built by hand. idCliApp goes in unquoted, so it must be
+                            // numeric text for the JSON to parse, e.g. {"data":[...],"CidadeID":42}.
+                            var teste2 = "{\"data\":" + teste + ",\"CidadeID\":" + idCliApp + "}";
+
+                            var data4 = new StringContent(teste2, System.Text.Encoding.UTF8, "application/json");
+                            var response = clientApi.PostAsync(linkPost, data4).Result;
+                            // This API reports success with 202 Accepted. Any other code leaves the
+                            // rows at Situacao 4 so they are picked up on the next run.
+                            if (response.StatusCode == HttpStatusCode.Accepted)
                             {
-                                // Strips the trailing comma, so "12,15," becomes "12,15", which
-                                // the IN clause needs.
-                                idLista = idLista.Substring(0, idLista.Length - 1);
-                                var altera = AlteraSituacao(idLista);
-                            }
+                                if (idLista.Length > 0)
+                                {
+                                    // Strips the trailing comma, so "12,15," becomes "12,15", which
+                                    // the IN clause needs.
+                                    idLista = idLista.Substring(0, idLista.Length - 1);
+                                    var altera = AlteraSituacao(idLista);
+                                }
 
-                            Close();
-                            tx_visor.Text = DateTime.Now + " - Fim do Processo. \r\n";
+                                Close();
+                                tx_visor.Text = DateTime.Now + " - Fim do Processo. \r\n";
+                            }
+                            else
+                            {
+                                MessageBox.Show(
+                                    "Erro ao enviar mensagem para API do Aplicativo! Entre em contato com o suporte.");
+                                Close();
+                                return;
+                            }
                         }
-                        else
-                        {
-                            MessageBox.Show(
-                                "Erro ao enviar mensagem para API do Aplicativo! Entre em contato com o suporte.");
-                            Close();
-                            return;
-                        }
+                    }
+                    catch (Exception err)
+                    {
+                        MessageBox.Show("Falha ao enviar mensagem." + err);
+                        Close();
                     }
                 }
                 else
@@ -213,15 +223,9 @@ namespace progSuporteTorvaDex.Views
                                 var response = clientApi.PostAsync(linkPost, data4).Result;
                                 if (response.StatusCode == HttpStatusCode.OK)
                                 {
-                                    // The comma check makes only the first successful post update
-                                    // the rows, because the trim removes the comma. That update
-                                    // covers every collected id, including messages not yet posted
-                                    // or posted later with an error.
-                                    if (idLista.EndsWith(","))
-                                    {
-                                        idLista = idLista.Substring(0, idLista.Length - 1);
-                                        var altera = AlteraSituacao(idLista);
-                                    }
+                                    // Each successful post marks only its own row; idLista holds
+                                    // the ids in the order of lista.
+                                    var altera = AlteraSituacao(idLista.Split(',')[count]);
 
                                     Close();
                                     tx_visor.Text = DateTime.Now + " - Fim do Processo. \r\n";
@@ -398,25 +402,33 @@ namespace progSuporteTorvaDex.Views
 
         /// <summary>
         /// Returns the app's client id from the lookup endpoint, or "-1" when the status is not
-        /// 200. A JSON body without "id" gives null.
+        /// 200 or the call fails. A JSON body without "id" gives null.
         /// </summary>
         private string GetIDClienteApp(string idTorvaDex)
         {
             var idCliente = "-1";
-            using (var cliente = new HttpClient())
+            try
             {
-                var response = cliente.GetAsync(linkBusca + "?codclientelink=" + idTorvaDex).Result;
-                if (response.StatusCode == HttpStatusCode.OK)
+                using (var cliente = new HttpClient())
                 {
-                    var responseString = response.Content.ReadAsStringAsync().Result;
-                    var parser = JsonConvert.DeserializeObject<jsonID>(responseString);
-                    idCliente = parser.id;
+                    var response = cliente.GetAsync(linkBusca + "?codclientelink=" + idTorvaDex).Result;
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        var responseString = response.Content.ReadAsStringAsync().Result;
+                        var parser = JsonConvert.DeserializeObject<jsonID>(responseString);
+                        idCliente = parser.id;
+                    }
+                    else
+                    {
+                        MessageBox.Show("Api de buscar ID do Cliente no APP sem resposta! Tente novamente ou Entre em contato com o suporte.");
+                        Close();
+                    }
                 }
-                else
-                {
-                    MessageBox.Show("Api de buscar ID do Cliente no APP sem resposta! Tente novamente ou Entre em contato com o suporte.");
-                    Close();
-                }
+            }
+            catch
+            {
+                // A call that fails, such as one that does not reach the service, gives "-1", as a
+                // failed status does.
             }
 
             return idCliente;
@@ -424,8 +436,8 @@ namespace progSuporteTorvaDex.Views
 
         /// <summary>
         /// Fetches the status list. When the response is a single entry with a null Cod_ligacao,
-        /// the server found nothing and the whole application exits. On HTTP failure or an
-        /// exception it returns an empty list.
+        /// the server found nothing, the whole application exits and the list comes back empty.
+        /// On HTTP failure or an exception it returns an empty list.
         /// </summary>
         private List<jsonConsultaStatus> GetStatusMsgAPP(string idTorvaDex)
         {
@@ -448,6 +460,7 @@ namespace progSuporteTorvaDex.Views
                             {
                                 MessageBox.Show("Nenhum registro encontrado!", "Controle de Dados");
                                 Application.Exit();
+                                retorno.Clear();
                             }
 
                         return retorno;
