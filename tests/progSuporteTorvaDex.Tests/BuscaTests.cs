@@ -147,6 +147,33 @@ namespace progSuporteTorvaDex.Tests
         }
 
         [Fact]
+        public void Action16FlagsAnOrderWithSixDigits()
+        {
+            StandIns.Exec("BDRequerim", "delete from tbOs_iServiceWeb");
+            StandIns.Exec("BDRequerim", "delete from OS");
+            StandIns.Exec("BDRequerim", "insert into OS (num_os, ano_os, Dv_OS) values (123456, 2023, 4)");
+            StandIns.Exec("BDRequerim", "insert into tbOs_iServiceWeb (num_os, ano_os, grupo, situacao, FotosBaixadas) values (123456, 2023, '2305', 1, 'N')");
+            NaApi("fotos/2023/05/2305/12345620234/frente.jpg", "foto 123456");
+
+            Assert.Empty(Ui.Run(Ui.Args("16", "integracao_senha-integracao_" + StandIns.FieldApi + "_x_7")));
+
+            Assert.Equal("foto 123456", File.ReadAllText(Path.Combine(PastaFotos, "12345620234", "frente.jpg")));
+            Assert.Equal("S", StandIns.Query("BDRequerim", "select FotosBaixadas from tbOs_iServiceWeb").Single()["FotosBaixadas"]);
+        }
+
+        [Fact]
+        public void Action3ShowsAnOrderItCouldNotSaveAndKeepsNoPartOfIt()
+        {
+            // OS 124 is executed too, but the field sent no observation for it.
+            NaApi("executadas/2023/05/0012.json", Executadas.Replace(@"""tipoStatusExecutado"": ""00"", ""observacao"": """"", @"""tipoStatusExecutado"": ""01"""));
+
+            var boxes = Ui.Run(Ui.Args("3", "integracao_senha-integracao_" + StandIns.FieldApi + "_05/2023/0012_7"));
+
+            Assert.StartsWith("Erro ao salvar os dados das Ordens de Serviço!", Assert.Single(boxes));
+            Assert.Empty(StandIns.Query("BDContas", "select linha from GET_WEBAPI_INOVACAO"));
+        }
+
+        [Fact]
         public void Action19QueriesEveryOrderOfTheTableAgain()
         {
             StandIns.Exec("BDRequerim", "delete from tbOs_iServiceWeb");

@@ -174,9 +174,8 @@ namespace progSuporteTorvaDex.Views
                         _sqlGetAll = "UPDATE tbOs_IserviceWeb set FotosBaixadas = 'S' where num_os = @numOs and ano_os = @anoOs;";
 
                         SqlCommand _cSql2 = new SqlCommand(_sqlGetAll, dContas.conexaoSQL);
-                        // Substring(1, 5) drops the first of the six padded digits. It matches the
-                        // stored num_os only while the order number has at most 5 digits.
-                        _cSql2.Parameters.AddWithValue("@numOs", num_os.Substring(1, 5));
+                        // The order number as read, before it was padded into num_os.
+                        _cSql2.Parameters.AddWithValue("@numOs", reader["num_os"].ToString());
                         _cSql2.Parameters.AddWithValue("@anoOs", reader["ano_os"].ToString());
                         _cSql2.ExecuteNonQuery();
                         _cSql2.Dispose();
@@ -267,7 +266,8 @@ namespace progSuporteTorvaDex.Views
                         this.progressProgresso.Visible = true;
                         this.progressProgresso.Maximum = nuCont;
                         this.progressProgresso.Value = i;
-                        while (reader.Read())
+                        // The loop stops once the form has closed on an import error.
+                        while (!this.IsDisposed && reader.Read())
                         {
                             // numarq must be numeric; Convert.ToInt32 throws on other text, and
                             // leading zeros are lost before the length check.
@@ -286,9 +286,9 @@ namespace progSuporteTorvaDex.Views
 
                                 if (this.progressProgresso.Value < this.progressProgresso.Maximum)
                                 {
-                                    // i++ is a post-increment, so the bar shows the count before
-                                    // this record; it never reaches its maximum inside the loop.
-                                    this.progressProgresso.Value = i++;
+                                    // ++i counts this record, so the last one brings the bar to
+                                    // its maximum.
+                                    this.progressProgresso.Value = ++i;
                                 }
                             }
                             else
@@ -379,10 +379,11 @@ namespace progSuporteTorvaDex.Views
                     _sddCmd.Dispose();
                 }
 
-                // All keys in this run share the single nCodBusca reserved above.
+                // All keys in this run share the single nCodBusca reserved above. Once an import
+                // error has closed the form, the keys left are not imported.
                 for (int i = 0; i < conj.Length; i++)
                 {
-                    if (conj[i] != "")
+                    if (conj[i] != "" && !this.IsDisposed)
                     {
 
                         tx_visor.Text = DateTime.Now.ToString() + " - Buscando Dados de OS. \r\n" + tx_visor.Text;
@@ -871,8 +872,8 @@ namespace progSuporteTorvaDex.Views
         /// <summary>
         /// Writes one fixed-width line per API item into GET_WEBAPI_INOVACAO. The first 3
         /// characters are the record type and the next 15 the order number. Every insert shares
-        /// codBusca and has situacao 0. An exception closes the form, and rows already inserted
-        /// stay in the table.
+        /// codBusca and has situacao 0. An exception removes the rows of codBusca, is shown and
+        /// closes the form.
         /// </summary>
         private void insereRetornoNoBD(RootObject dadosRetornoApi, Orgao cOrgao, string Lote, string codBusca)
         {
@@ -1258,8 +1259,18 @@ namespace progSuporteTorvaDex.Views
                 tx_visor.Text = DateTime.Now.ToString() + " - Processo finalizado. \r\n" + tx_visor.Text;
                 salvaLogTxt();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // The lines this CodBusca already wrote are removed, so no partial import stays
+                // behind, and the error is shown before the form closes.
+                if (dContas.conectar(cOrgao))
+                {
+                    _ddd = new SqlCommand("delete from GET_WEBAPI_INOVACAO where CodBusca = @codBusca", dContas.conexaoSQL);
+                    _ddd.Parameters.AddWithValue("@codBusca", codBusca);
+                    _ddd.ExecuteNonQuery();
+                    _ddd.Dispose();
+                }
+                MessageBox.Show("Erro ao salvar os dados das Ordens de Serviço! Favor entrar em contato com o Suporte.\r\n" + ex.Message);
                 this.Close();
             }
         }
@@ -1276,9 +1287,8 @@ namespace progSuporteTorvaDex.Views
                 Directory.CreateDirectory(sPath);
             }
             StreamWriter _testData;
-            // "hh" is the 12-hour clock, so two runs 12 hours apart on the same day produce the
-            // same name and the later one overwrites the earlier log.
-            var fileName = AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\Logs\\BuscaApi" + string.Format("{0:yyyyMMdd_hhmmss}", DateTime.Now) + ".txt";
+            // "HH" is the 24-hour clock, so runs 12 hours apart on the same day get different names.
+            var fileName = AppDomain.CurrentDomain.BaseDirectory.ToString() + "\\Logs\\BuscaApi" + string.Format("{0:yyyyMMdd_HHmmss}", DateTime.Now) + ".txt";
             _testData = File.CreateText(fileName);
             _testData.WriteLine(tx_visor.Text);
             _testData.Close();
