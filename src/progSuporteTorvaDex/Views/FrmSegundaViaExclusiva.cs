@@ -228,8 +228,8 @@ namespace progSuporteTorvaDex.Views
                                         iTextSharp.text.pdf.PdfContentByte cb = escritor.DirectContent;
 
                                       // Every ShowTextAligned call below must come between
-                                      // BeginText and EndText. ColumnText.Go is also called inside
-                                      // this block.
+                                      // BeginText and EndText. The barcode image and ColumnText.Go
+                                      // write outside it, so the text object is closed around them.
                                       cb.BeginText();
 
 
@@ -371,7 +371,9 @@ namespace progSuporteTorvaDex.Views
 
                                             // The transform matrix keeps the image at its natural
                                             // width and height.
+                                            cb.EndText();
                                             cb.AddImage(imgCode25Writing, imgCode25Writing.Width, 0, 0, imgCode25Writing.Height, X, Y);
+                                            cb.BeginText();
                                                                                     
                                         }
                                         else
@@ -631,7 +633,9 @@ namespace progSuporteTorvaDex.Views
                                             // from y 482, in 6-point font.
                                             ct.SetSimpleColumn(X11_vl, Y11_vl, X11_vl + XLarguraF, Y11_vl - 500);
                                             ct.AddElement(ph1);
+                                            cb.EndText();
                                             ct.Go();
+                                            cb.BeginText();
                                         }
 
 
@@ -679,7 +683,9 @@ namespace progSuporteTorvaDex.Views
                                             ct_2.SetSimpleColumn(X13_vl, Y13_vl, X13_vl + XLarguraF_1, Y13_vl - 500);
                                             ct_2.AddElement(ph1_2);
 
+                                            cb.EndText();
                                             ct_2.Go();
+                                            cb.BeginText();
 
                                             // The cut-off date position depends on whether the
                                             // messages were printed: 408 - 39 - 89 = 280 with
@@ -750,11 +756,11 @@ namespace progSuporteTorvaDex.Views
                                                 // The "Vol_Fatura1" value marks the first history
                                                 // row, which is measured against the current bill's
                                                 // reading date. Later rows are measured against the
-                                                // previous history row. dataLeitura must then be a
-                                                // date text, not its placeholder label.
+                                                // previous history row. While dataLeitura still
+                                                // holds its placeholder label, no days are counted.
                                                 if(vVol_FatRef13_txt == "Vol_Fatura1")
                                                 { 
-                                                    dias = (dataAuxiliar - Convert.ToDateTime(dataLeitura)).Days;
+                                                    dias = DateTime.TryParse(dataLeitura, out DateTime dataLeituraConta) ? (dataAuxiliar - dataLeituraConta).Days : 0;
                                                 }
                                                 else
                                                 {
@@ -774,9 +780,7 @@ namespace progSuporteTorvaDex.Views
                                                 vVol_FatRef13_txt = Convert.ToString(Math.Abs(dias));
 
                                                 // Months with zero consumption are not printed.
-                                                if (vConsumo13Fat == 0)
-                                                { registro.Read(); }
-                                                else
+                                                if (vConsumo13Fat != 0)
                                                 {
 
                                                     // Reference, volume and day columns each move down
@@ -919,6 +923,8 @@ namespace progSuporteTorvaDex.Views
                         // Opens the PDF with the program Windows has set up for .pdf files.
                         System.Diagnostics.Process.Start(caminho);
                     }
+                    registro2.Close(); comando.Dispose();
+                    clsBD.desconectar(); conexaoSQLLeitura.desconectar();
                 }
             
         }
