@@ -127,6 +127,19 @@ namespace progSuporteTorvaDex.Tests
         }
 
         [Fact]
+        public void Action13ShowsPhotosItCouldNotExtract()
+        {
+            NaApi("fotos/2023/05/0012/00012420235/frente.jpg", "foto 124");
+            NaApi("fotos/2023/05/0012/00012420235/verso.jpg", "verso 124");
+            Directory.CreateDirectory(Path.Combine(PastaFotos, "00012420235"));
+            File.WriteAllText(Path.Combine(PastaFotos, "00012420235", "frente.jpg"), "baixada antes");
+
+            var boxes = Ui.Run(Ui.Args("13", "integracao_senha-integracao_" + StandIns.FieldApi + "_05/2023/0012_7_00012420235"));
+
+            Assert.StartsWith("Erro ao extrair as fotos! Diretório (" + PastaFotos + ")", Assert.Single(boxes));
+        }
+
+        [Fact]
         public void Action16FetchesThePendingPhotosAndFlagsThem()
         {
             StandIns.Exec("BDRequerim", "delete from tbOs_iServiceWeb");

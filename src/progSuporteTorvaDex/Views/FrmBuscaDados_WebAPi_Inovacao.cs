@@ -642,9 +642,10 @@ namespace progSuporteTorvaDex.Views
                                     entrada.Extract(caminho);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
-
+                                // The photos not extracted are named in a box, not dropped unseen.
+                                MessageBox.Show("Erro ao extrair as fotos! Diretório (" + caminho + ")\r\n" + ex.Message);
                             }
                         }
                         else
