@@ -36,28 +36,28 @@ namespace progSuporteTorvaDex.Tests
         public void SendRemovesA16RowsOfACustomerTheGridDoesNotHold()
         {
             ApiDaGrade();
-            Grade(205, 0, "G0205202406AB", 1, null);
+            Grade(207, 0, "G0207202406AB", 1, null);
             StandIns.Exec("BDContas", "INSERT INTO GradeLeit_A16 (Grade, Data_ref, Cod_gradeMista, Indice, CliCodigo, TipoCategoria, SubCategoria, FracaoCategoria, CobraEsgotoCategoria, TipoCobrancaEsgoto, PercCobrancaEsgoto, TipoDescontoFaixa, TipoAcaoPrimeiraFaixa, IsentaFaturaTarifaMinima, ImprimeFaturaIsenta, TipoCriterioFaturaIsenta) " +
-                "VALUES (205, '202406', 0, 1, 9999, 1, 0, 1, 'S', 0, 0, 0, 0, 'N', 'N', 0)");
+                "VALUES (207, '202406', 0, 1, 9999, 1, 0, 1, 'S', 0, 0, 0, 0, 'N', 'N', 0)");
 
-            Assert.Empty(Ui.Run(Ui.Args("8", "1", "205", "202406", "0", "1", "65", "MAQ01", Sistema, StandIns.FieldApi)));
+            Assert.Empty(Ui.Run(Ui.Args("8", "1", "207", "202406", "0", "1", "67", "MAQ01", Sistema, StandIns.FieldApi)));
 
-            Assert.Empty(StandIns.Query("BDContas", "SELECT * FROM GradeLeit_A16 WHERE Grade = 205"));
-            Assert.Contains(Log(65), m => m.StartsWith("Grade enviada com sucesso!"));
+            Assert.Empty(StandIns.Query("BDContas", "SELECT * FROM GradeLeit_A16 WHERE Grade = 207"));
+            Assert.Contains(Log(67), m => m.StartsWith("Grade enviada com sucesso!"));
         }
 
         [Fact]
         public void SendCarriesTheSewageFlagOfEachService()
         {
             ApiDaGrade();
-            Grade(206, 0, "G0206202406AB", 1, null);
-            StandIns.Exec("BDContas", "INSERT INTO GradeLeit_A11 (Grade, Data_ref, Cod_gradeMista, Indice, Codigo) VALUES (206, '202406', 0, 1, 1234)");
+            Grade(208, 0, "G0208202406AB", 1, null);
+            StandIns.Exec("BDContas", "INSERT INTO GradeLeit_A11 (Grade, Data_ref, Cod_gradeMista, Indice, Codigo) VALUES (208, '202406', 0, 1, 1234)");
             StandIns.Exec("BDContas", "INSERT INTO GradeLeit_A12 (Grade, Data_ref, Cod_gradeMista, Indice, CliCodigo, Codigo, DescricaoServico, Tipo, TipoAplicacao, TipoValor, ValorPercentualConsumo, " +
-                "ConsideraServicoCalculoEsgotoGrupoCalculo, FaturaValorOutrosServicosMaiorZero, ValorMaximoAcrescimoDesconto, TipoServicoImposto, ConsumoLimite) VALUES (206, '202406', 0, 1, 1234, 5, 'TAXA', 1, 1, 1, 2.5, 'S', 'N', 0, 0, 0)");
+                "ConsideraServicoCalculoEsgotoGrupoCalculo, FaturaValorOutrosServicosMaiorZero, ValorMaximoAcrescimoDesconto, TipoServicoImposto, ConsumoLimite) VALUES (208, '202406', 0, 1, 1234, 5, 'TAXA', 1, 1, 1, 2.5, 'S', 'N', 0, 0, 0)");
 
-            Assert.Empty(Ui.Run(Ui.Args("8", "1", "206", "202406", "0", "1", "66", "MAQ01", Sistema, StandIns.FieldApi)));
+            Assert.Empty(Ui.Run(Ui.Args("8", "1", "208", "202406", "0", "1", "68", "MAQ01", Sistema, StandIns.FieldApi)));
 
-            var a12 = JObject.Parse(File.ReadAllText(Path.Combine(Api, "grades", "G0206202406AB.json")))["A12"].Single();
+            var a12 = JObject.Parse(File.ReadAllText(Path.Combine(Api, "grades", "G0208202406AB.json")))["A12"].Single();
             Assert.Equal(("S", "N"), ((string)a12["ConsideraServicoCalculoEsgotoGrupoCalculo"], (string)a12["FaturaValorOutrosServicosMaiorZero"]));
         }
 

@@ -873,8 +873,8 @@ namespace progSuporteTorvaDex.Views
         /// <summary>
         /// Writes one fixed-width line per API item into GET_WEBAPI_INOVACAO. The first 3
         /// characters are the record type and the next 15 the order number. Every insert shares
-        /// codBusca and has situacao 0. An exception removes the rows of codBusca, is shown and
-        /// closes the form.
+        /// codBusca and has situacao 0. An exception removes the rows of codBusca and Lote, is shown
+        /// and closes the form.
         /// </summary>
         private void insereRetornoNoBD(RootObject dadosRetornoApi, Orgao cOrgao, string Lote, string codBusca)
         {
@@ -1262,12 +1262,13 @@ namespace progSuporteTorvaDex.Views
             }
             catch (Exception ex)
             {
-                // The lines this CodBusca already wrote are removed, so no partial import stays
-                // behind, and the error is shown before the form closes.
+                // The lines this key (CodBusca and Lote) already wrote are removed, so no partial
+                // import stays behind, and the error is shown before the form closes.
                 if (dContas.conectar(cOrgao))
                 {
-                    _ddd = new SqlCommand("delete from GET_WEBAPI_INOVACAO where CodBusca = @codBusca", dContas.conexaoSQL);
+                    _ddd = new SqlCommand("delete from GET_WEBAPI_INOVACAO where CodBusca = @codBusca and Lote = @lote", dContas.conexaoSQL);
                     _ddd.Parameters.AddWithValue("@codBusca", codBusca);
+                    _ddd.Parameters.AddWithValue("@lote", Lote);
                     _ddd.ExecuteNonQuery();
                     _ddd.Dispose();
                 }
