@@ -75,9 +75,7 @@ namespace progSuporteTorvaDex.Tests
         [Fact]
         public void PixWritesTheBrCodeAndItsQrImageIntoTheBill()
         {
-            StandIns.Exec("BDContas", "DELETE FROM CONTROLETELAS WHERE Tela = 'CONTROLE_PIX'");
-            foreach (var (indice, valor) in new[] { (3, "12345678000199"), (4, "1"), (5, "SAAE TESTE"), (6, "CIDADE") })
-                StandIns.Exec("BDContas", "INSERT INTO CONTROLETELAS (Sistema, Tela, Indice, Valor) VALUES ('SysMGFContas', 'CONTROLE_PIX', @i, @v)", ("@i", indice), ("@v", valor));
+            Pix("CIDADE");
             StandIns.Exec("BDContas", "INSERT INTO ESPELHO_CONTA (cod_ligacao, data_ref, tipo_conta, indice_conta, Cod_cliente, valor_conta, InfoAdicPIX, TxIDEstatico) VALUES (4321, 202401, 1, 0, 7, 123.40, '', 'TX0001')");
             StandIns.Exec("BDContas", "INSERT INTO ESPELHO_CONTA (cod_ligacao, data_ref, tipo_conta, indice_conta, Cod_cliente, valor_conta, InfoAdicPIX, TxIDEstatico) VALUES (4321, 202402, 1, 0, 7, 50, '', 'TX0002')");
 

@@ -196,8 +196,7 @@ namespace progSuporteTorvaDex.Tests
             if (!File.Exists(Path.Combine(Api, "versao.json")))
                 File.WriteAllText(Path.Combine(Api, "versao.json"), "{\"produto\":\"ReaderWeb\",\"versao\":\"9.3\",\"release\":\"6/2024\"}");
             if (StandIns.Query("BDContas", "SELECT Valor FROM CONTROLETELAS WHERE Sistema = '" + Sistema + "'").Count == 0)
-                foreach (var (indice, valor) in new[] { (4, StandIns.FieldApi), (5, "leitura"), (6, "segredo") })
-                    StandIns.Exec("BDContas", "INSERT INTO CONTROLETELAS (Sistema, Tela, Indice, Valor) VALUES (@s, 'WEBAPIINOVACAO', @i, @v)", ("@s", Sistema), ("@i", indice), ("@v", valor));
+                Telas(Sistema, (4, StandIns.FieldApi), (5, "leitura"), (6, "segredo"));
         }
 
         static void Telas(string sistema, params (int indice, string valor)[] linhas)

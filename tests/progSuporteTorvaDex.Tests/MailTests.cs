@@ -35,6 +35,13 @@ namespace progSuporteTorvaDex.Tests
         static int[] Situacoes() =>
             StandIns.Query("BDContas", "select Situacao from mensagemLog order by ControleLogId").Select(r => Convert.ToInt32(r["Situacao"])).ToArray();
 
+        /// <summary>Empties the SMTP server's mailbox before a run.</summary>
+        static void EsvaziaCaixa()
+        {
+            if (Directory.Exists(Caixa))
+                foreach (var arquivo in Directory.GetFiles(Caixa)) File.Delete(arquivo);
+        }
+
         static void Smtp(int porta)
         {
             StandIns.Exec("BDContas", "delete from CONTROLETELAS where Tela = 'CONTROLE_SMSEMAIL'");
@@ -60,8 +67,7 @@ namespace progSuporteTorvaDex.Tests
             Mensagem(1, 1, DateTime.Today.AddHours(9), "ana@cliente.example", 1001, "Aviso de debito", "<p>Conta 1001 em aberto</p>");
             Mensagem(1, 1, DateTime.Today.AddHours(10), "rui@cliente.example", 1002, "Aviso de corte", "<p>Conta 1002</p>");
             Mensagem(1, 1, DateTime.Today.AddDays(-1), "ontem@cliente.example", 1003, "Ontem", "<p>x</p>");
-            if (Directory.Exists(Caixa))
-                foreach (var arquivo in Directory.GetFiles(Caixa)) File.Delete(arquivo);
+            EsvaziaCaixa();
 
             var boxes = Ui.Run(Ui.Args("5", "x"));
 
@@ -96,8 +102,7 @@ namespace progSuporteTorvaDex.Tests
             Mensagem(1, 1, DateTime.Today.AddHours(9), "ana@cliente.example", 1001, "Aviso", "<p>1001</p>");
             Mensagem(1, 1, DateTime.Today.AddHours(10), "rui.cliente.example", 1002, "Aviso", "<p>1002</p>");
             Mensagem(1, 1, DateTime.Today.AddHours(11), "eva@cliente.example", 1003, "Aviso", "<p>1003</p>");
-            if (Directory.Exists(Caixa))
-                foreach (var arquivo in Directory.GetFiles(Caixa)) File.Delete(arquivo);
+            EsvaziaCaixa();
 
             var boxes = Ui.Run(Ui.Args("5", "x"));
 

@@ -71,11 +71,8 @@ namespace progSuporteTorvaDex.Tests
         public void Action10SendsTheOrderWithItsRecords()
         {
             Ordem(901, 5, 1001);
-            StandIns.Exec("BDContas", "insert into VW_USUARIO_CLIENTE (cod_ligacao, nome, end_imo, num_imo, quadrante_zona, sub_quadrante_rota, economia_dom, economia_com, economia_ind, economia_pub, economia_out, servico, Situacao, leitura14) " +
-                "values (1001, 'MARIA SOUZA', 501, '120', 1, 3, 1, 0, 0, 0, 0, 2, 'A', '0000012340015052024')");
-            StandIns.Exec("BDContas", "insert into rota_leitura (quadrante_zona, sub_quadrante_rota, grade) values (1, 3, 922)");
             // A triage request (survey 13) with two option questions; a crew 'Z' with an active executing member.
-            StandIns.Exec("BDRequerim", "insert into TIPO_REQUERIMENTO values (10, 'TROCA DE HIDROMETRO', 1, '13', 'NNNN', 'N', 'S', 'N', 'S', 'A')");
+            Cliente("13");
             StandIns.Exec("BDContas", "insert into DadosAdicionaisUsuarioLayout values (1, 'Tipo de imóvel', 'Caixa Opção', 'Casa;Apartamento;', 30, 1)");
             StandIns.Exec("BDContas", "insert into DadosAdicionaisUsuarioLayout values (2, 'Padrão', 'Caixa Opção', 'Alto;Médio;Baixo;', 30, 2)");
             StandIns.Exec("BDRequerim", "insert into EQUIPE values (7, 'EQUIPE NORTE', 31, 31, 'Z')");
