@@ -94,7 +94,7 @@ namespace progSuporteTorvaDex.Views
                 string query;
                 var conexaoBD = new ConexaoBD();
                 data data = null;
-                dataIAguas dataIAguas2 = null;
+                dataIAguas notificacaoIAguas = null;
                 var lista = new ArrayList();
                 if (conexaoBD.conectar(cOrgao))
                 {
@@ -107,7 +107,7 @@ namespace progSuporteTorvaDex.Views
                         while (dataReader.Read())
                         {
                             data = new data();
-                            dataIAguas2 = new dataIAguas();
+                            notificacaoIAguas = new dataIAguas();
                             // The result is "ConteudoMsg*Assunto", so [0] is the body and [1] is
                             // the subject. If the content row is missing the string is empty and
                             // Split returns one element; that row is skipped and stays pending. A
@@ -118,20 +118,20 @@ namespace progSuporteTorvaDex.Views
 
                             if (tipoAPP == "IAGUAS")
                             {
-                                dataIAguas2.id = Convert.ToInt32(dataReader["MensagemConteudoId"]);
+                                notificacaoIAguas.id = Convert.ToInt32(dataReader["MensagemConteudoId"]);
                                 if (texto[1].Length > 0)
                                 {
-                                    dataIAguas2.titulo = texto[1];
+                                    notificacaoIAguas.titulo = texto[1];
                                 }
                                 else
                                 {
-                                    dataIAguas2.titulo = "Notificação App";
+                                    notificacaoIAguas.titulo = "Notificação App";
                                 }
 
-                                dataIAguas2.corpo = texto[0];
-                                dataIAguas2.tipo = 1;
-                                dataIAguas2.codigoUsuarios = new[] { dataReader["cod_ligacao"].ToString() };
-                                lista.Add(dataIAguas2);
+                                notificacaoIAguas.corpo = texto[0];
+                                notificacaoIAguas.tipo = 1;
+                                notificacaoIAguas.codigoUsuarios = new[] { dataReader["cod_ligacao"].ToString() };
+                                lista.Add(notificacaoIAguas);
                             }
                             else
                             {
@@ -167,13 +167,13 @@ namespace progSuporteTorvaDex.Views
                             clientApi.DefaultRequestHeaders.Accept.Add(
                                 new MediaTypeWithQualityHeaderValue("application/json"));
 
-                            var teste = JsonConvert.SerializeObject(lista);
+                            var json = JsonConvert.SerializeObject(lista);
                             // The body is built by hand. idCliApp goes in unquoted, so it must be
                             // numeric text for the JSON to parse, e.g. {"data":[...],"CidadeID":42}.
-                            var teste2 = "{\"data\":" + teste + ",\"CidadeID\":" + idCliApp + "}";
+                            var corpo = "{\"data\":" + json + ",\"CidadeID\":" + idCliApp + "}";
 
-                            var data4 = new StringContent(teste2, System.Text.Encoding.UTF8, "application/json");
-                            var response = clientApi.PostAsync(linkPost, data4).Result;
+                            var conteudo = new StringContent(corpo, System.Text.Encoding.UTF8, "application/json");
+                            var response = clientApi.PostAsync(linkPost, conteudo).Result;
                             // This API reports success with 202 Accepted. Any other code leaves the
                             // rows at Situacao 4 so they are picked up on the next run.
                             if (response.StatusCode == HttpStatusCode.Accepted)
@@ -216,11 +216,10 @@ namespace progSuporteTorvaDex.Views
                             // IAGUAS takes one POST per message and expects 200 OK.
                             while (count < lista.Count)
                             {
-                                var teste = JsonConvert.SerializeObject(lista[count]);
-                                var teste2 = teste;
+                                var json = JsonConvert.SerializeObject(lista[count]);
 
-                                var data4 = new StringContent(teste2, System.Text.Encoding.UTF8, "application/json");
-                                var response = clientApi.PostAsync(linkPost, data4).Result;
+                                var conteudo = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+                                var response = clientApi.PostAsync(linkPost, conteudo).Result;
                                 if (response.StatusCode == HttpStatusCode.OK)
                                 {
                                     // Each successful post marks only its own row; idLista holds
@@ -290,7 +289,7 @@ namespace progSuporteTorvaDex.Views
                         sqlcmd.Parameters.AddWithValue("@DataHoraRecebimento", (object)valor.DataHoraRecebimento ?? "");
                         sqlcmd.Parameters.AddWithValue("@DataHoraLeitura", (object)valor.DataHoraLeitura ?? "");
                         sqlcmd.Parameters.AddWithValue("@Status", (object)valor.Status ?? "");
-                        var myreader = sqlcmd.ExecuteNonQuery();
+                        sqlcmd.ExecuteNonQuery();
                     }
 
                     // Only the command from the last loop iteration is disposed here. Earlier ones
