@@ -132,7 +132,7 @@ namespace progSuporteTorvaDex.Views
 
                         // num_os is built as a 6-digit order number, then the year, then the check
                         // digit. Example: 123 with year 2023 and digit 4 gives "00012320234".
-                        num_os = Convert.ToString(reader["num_os"].ToString());
+                        num_os = reader["num_os"].ToString();
 
                         if (num_os.Length < 6)
                         {
@@ -141,10 +141,10 @@ namespace progSuporteTorvaDex.Views
                             num_os = num_os.PadLeft(6, '0');
                         }
 
-                        num_os += Convert.ToString(reader["ano_os"].ToString());
-                        num_os += Convert.ToString(reader["Dv_OS"].ToString());
+                        num_os += reader["ano_os"].ToString();
+                        num_os += reader["Dv_OS"].ToString();
 
-                        string lote = Convert.ToString(reader["grupo"].ToString());
+                        string lote = reader["grupo"].ToString();
 
                         tx_visor.Text = DateTime.Now.ToString() + " - Iniciando Processo. \r\n";
                         tx_visor.Text = DateTime.Now.ToString() + " - Verifica se existe Fotos. \r\n" + tx_visor.Text;
@@ -1208,7 +1208,7 @@ namespace progSuporteTorvaDex.Views
                     // becomes "10142". The code must be numeric or int.Parse throws.
                     if (int.Parse(documento.codigoCadastroVistoria) < 100)
                     {
-                        palavra_montada = palavra_montada + preencheespaco("espaco_antes", 101.ToString() + documento.codigoCadastroVistoria, 5);
+                        palavra_montada = palavra_montada + preencheespaco("espaco_antes", "101" + documento.codigoCadastroVistoria, 5);
 
                     }
                     else

@@ -241,7 +241,7 @@ namespace progSuporteTorvaDex.Views
                     formatacamposimagem = formatacamposimagem + _cautarquia.logradouro + " - " + _cautarquia.bairro + "<br />";
                     formatacamposimagem = formatacamposimagem + "Cep: " + _cautarquia.cep + " - " + _cautarquia.cidade + " - " + _cautarquia.uf + "<br />";
                     // A blank phone is replaced by a fixed placeholder number.
-                    formatacamposimagem = formatacamposimagem + "Telefone:" + Convert.ToString(_cautarquia.fone.Trim().Length > 0 ? _cautarquia.fone : "(000)0000-0000");
+                    formatacamposimagem = formatacamposimagem + "Telefone:" + (_cautarquia.fone.Trim().Length > 0 ? _cautarquia.fone : "(000)0000-0000");
                     formatacamposimagem += "</td>";
                     formatacamposimagem += "</tr>";
                     formatacamposimagem += "</table>";
@@ -289,7 +289,7 @@ namespace progSuporteTorvaDex.Views
                 {
                     // The exception text is compared word for word. A different wording or
                     // language of the message falls through to showing the raw text.
-                    if (Convert.ToString(error.Message) == "Falha ao enviar email.")
+                    if (error.Message == "Falha ao enviar email.")
                         MessageBox.Show("Erro ao conectar com servidor de envio(SMTP). Verifique!", "Erro Envio de email", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     else
                         MessageBox.Show(error.Message);
@@ -301,7 +301,7 @@ namespace progSuporteTorvaDex.Views
             {
                 // This outer catch handles failures outside the message-building block. It shows
                 // the same dialogs and also returns false.
-                if (Convert.ToString(error.Message) == "Falha ao enviar email.")
+                if (error.Message == "Falha ao enviar email.")
                     MessageBox.Show("Erro ao conectar com servidor de envio(SMTP). Verifique!", "Erro Envio de email", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 else
                     MessageBox.Show(error.Message);
