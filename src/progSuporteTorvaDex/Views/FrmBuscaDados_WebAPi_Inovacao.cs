@@ -832,24 +832,24 @@ namespace progSuporteTorvaDex.Views
             {
                 palavra = "";
             }
-            string trinta_espacos = "";
+            string espacos = "";
             string retorno = "";
 
             if (espacos_antesdepois == "espaco_antes")
             {
                 for (int i = 0; i < numero - palavra.Length; i++)
                 {
-                    trinta_espacos = trinta_espacos + " ";
+                    espacos = espacos + " ";
                 }
-                retorno = trinta_espacos + palavra;
+                retorno = espacos + palavra;
             }
             else
             {
                 for (int i = 0; i < numero - palavra.Length; i++)
                 {
-                    trinta_espacos = trinta_espacos + " ";
+                    espacos = espacos + " ";
                 }
-                retorno = palavra + trinta_espacos;
+                retorno = palavra + espacos;
             }
 
             return retorno;
