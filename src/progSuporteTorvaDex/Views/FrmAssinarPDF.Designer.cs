@@ -18,7 +18,7 @@ namespace progSuporteTorvaDex.Views
         private void InitializeComponent()
         {
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblTitulo = new System.Windows.Forms.Label();
             this.lblArquivoPdf = new System.Windows.Forms.Label();
             this.txtArquivoPdf = new System.Windows.Forms.TextBox();
             this.btnProcurarPdf = new System.Windows.Forms.Button();
@@ -41,15 +41,15 @@ namespace progSuporteTorvaDex.Views
             this.pictureBox1.TabIndex = 0;
             this.pictureBox1.TabStop = false;
             // 
-            // label1
+            // lblTitulo
             // 
-            this.label1.AutoSize = true;
-            this.label1.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label1.Location = new System.Drawing.Point(58, 7);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(100, 20);
-            this.label1.TabIndex = 1;
-            this.label1.Text = "Assinar PDF";
+            this.lblTitulo.AutoSize = true;
+            this.lblTitulo.Font = new System.Drawing.Font("Microsoft Sans Serif", 12F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblTitulo.Location = new System.Drawing.Point(58, 7);
+            this.lblTitulo.Name = "lblTitulo";
+            this.lblTitulo.Size = new System.Drawing.Size(100, 20);
+            this.lblTitulo.TabIndex = 1;
+            this.lblTitulo.Text = "Assinar PDF";
             // 
             // lblArquivoPdf
             // 
@@ -155,7 +155,7 @@ namespace progSuporteTorvaDex.Views
             this.Controls.Add(this.btnProcurarPdf);
             this.Controls.Add(this.txtArquivoPdf);
             this.Controls.Add(this.lblArquivoPdf);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.lblTitulo);
             this.Controls.Add(this.pictureBox1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.MaximizeBox = false;
@@ -170,7 +170,7 @@ namespace progSuporteTorvaDex.Views
         #endregion
 
         private System.Windows.Forms.PictureBox pictureBox1;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblTitulo;
         private System.Windows.Forms.Label lblArquivoPdf;
         private System.Windows.Forms.TextBox txtArquivoPdf;
         private System.Windows.Forms.Button btnProcurarPdf;

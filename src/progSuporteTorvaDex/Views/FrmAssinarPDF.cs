@@ -25,7 +25,7 @@ namespace progSuporteTorvaDex.Views
             InitializeComponent();
             cOrgao = _cOrgao;
             id_TorvaDexWEB = _id_TorvaDexWEB;
-            label1.Text = "Assinar PDF - id: " + id_TorvaDexWEB;
+            lblTitulo.Text = "Assinar PDF - id: " + id_TorvaDexWEB;
             tx_visor.Text = DateTime.Now.ToString() + " - Escolha o PDF, o certificado e a senha. \r\n";
         }
 
