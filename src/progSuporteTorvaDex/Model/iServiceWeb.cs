@@ -3064,7 +3064,7 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public System.Collections.Generic.List<RegistroA09_OS> PreencheA09(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA09_OS> e = new List<RegistroA09_OS>();
+            System.Collections.Generic.List<RegistroA09_OS> lista = new List<RegistroA09_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3079,7 +3079,7 @@ namespace progSuporteTorvaDex.Model
                             RegistroA09_OS tmpFiltro = new RegistroA09_OS();
                             tmpFiltro.codigoEquipe = Convert.ToInt32(reader["cod_equipe"].ToString());
                             tmpFiltro.codigoAgente = Convert.ToInt32(reader["cod_membro_exec"].ToString());
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3089,7 +3089,7 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Crew names and leaders, for the same crews as PreencheA09: situacao 'Z' with an active
@@ -3097,7 +3097,7 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public System.Collections.Generic.List<RegistroA08_OS> PreencheA08(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA08_OS> e = new List<RegistroA08_OS>();
+            System.Collections.Generic.List<RegistroA08_OS> lista = new List<RegistroA08_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3113,7 +3113,7 @@ namespace progSuporteTorvaDex.Model
                             tmpFiltro.codigo = Convert.ToInt32(reader["cod_equipe"].ToString());
                             tmpFiltro.nomeEquipe = reader["Descricao"].ToString();
                             tmpFiltro.codigoResponsavel = Convert.ToInt32(reader["cod_membro"].ToString());
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3123,14 +3123,14 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Active crew members who are not OS supervisors.
         /// </summary>
         public System.Collections.Generic.List<RegistroA07_OS> PreencheA07(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA07_OS> e = new List<RegistroA07_OS>();
+            System.Collections.Generic.List<RegistroA07_OS> lista = new List<RegistroA07_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3144,7 +3144,7 @@ namespace progSuporteTorvaDex.Model
                             RegistroA07_OS tmpFiltro = new RegistroA07_OS();
                             tmpFiltro.codigo = Convert.ToInt32(reader["cod_membro"].ToString());
                             tmpFiltro.nome = reader["Nome"].ToString();
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3154,14 +3154,14 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Impediment reasons of types 0 and 2. The type is sent as the service type.
         /// </summary>
         public System.Collections.Generic.List<RegistroA06_OS> PreencheA06(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA06_OS> e = new List<RegistroA06_OS>();
+            System.Collections.Generic.List<RegistroA06_OS> lista = new List<RegistroA06_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3176,7 +3176,7 @@ namespace progSuporteTorvaDex.Model
                             tmpFiltro.codigo = Convert.ToInt32(reader["codimpedimento"].ToString());
                             tmpFiltro.descricao = reader["Descricao"].ToString();
                             tmpFiltro.tipoServico = Convert.ToInt32(reader["tipo"].ToString());
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3186,7 +3186,7 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Request types that issue orders. vTipoReqCorteIntegrado marks the type sent as the cut
@@ -3194,7 +3194,7 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public System.Collections.Generic.List<RegistroA05_OS> PreencheA05(Orgao cOrgao, int vTipoReqCorteIntegrado)
         {
-            System.Collections.Generic.List<RegistroA05_OS> e = new List<RegistroA05_OS>();
+            System.Collections.Generic.List<RegistroA05_OS> lista = new List<RegistroA05_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3343,7 +3343,7 @@ namespace progSuporteTorvaDex.Model
                             }
 
 
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3353,7 +3353,7 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + Ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
     }
 }
