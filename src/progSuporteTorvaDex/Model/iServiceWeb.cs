@@ -3214,7 +3214,7 @@ namespace progSuporteTorvaDex.Model
                         while (reader.Read())
                         {
                             RegistroA05_OS tmpFiltro = new RegistroA05_OS();
-                            string vSuperVisaoServico = "N";
+                            string vRealizaExamePredial = "N";
                             string vTipoAfericaoHidrometro = "0";
                             string vUtilizaQuestionario = "N";
                             if (reader["tipo_os"].ToString().Trim().Length > 0)
@@ -3235,7 +3235,7 @@ namespace progSuporteTorvaDex.Model
                                             vTipoAfericaoHidrometro = "2";
                                             break;
                                         case 4: //SOLICITADA VISTORIA PREDIAL
-                                            vSuperVisaoServico = "S";
+                                            vRealizaExamePredial = "S";
                                             break;
                                         case 12: //SOLICITADA PESQUISA
                                             vUtilizaQuestionario = "S";
@@ -3268,7 +3268,7 @@ namespace progSuporteTorvaDex.Model
                             {
                                 tmpFiltro.coletarDadosTecnicos = "N";
                             }
-                            tmpFiltro.realizaExamePredial = vSuperVisaoServico;
+                            tmpFiltro.realizaExamePredial = vRealizaExamePredial;
                             tmpFiltro.utilizaQuestionarioVistoria = vUtilizaQuestionario;
                             // validacampos_coletor holds S/N flags by position: 0 new meter, 1 new
                             // meter reading, 2 old meter reading, 3 vehicle. It must be at least
