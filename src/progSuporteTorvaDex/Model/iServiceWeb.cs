@@ -2863,10 +2863,8 @@ namespace progSuporteTorvaDex.Model
                                         string xmlText = xml.InnerXml;
                                         // Takes the first <lat> and <lng> in the response text, so
                                         // the first result wins.
-                                        string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                        vLatitude = lat;
-                                        string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                        vLongitude = lng;
+                                        vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                        vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                     }
                                 }
                                 catch (Exception)
@@ -2906,10 +2904,8 @@ namespace progSuporteTorvaDex.Model
                                             xml.XmlResolver = null;
                                             xml.Load(response.Content.ReadAsStreamAsync().Result);
                                             string xmlText = xml.InnerXml;
-                                            string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                            vLatitude = lat;
-                                            string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                            vLongitude = lng;
+                                            vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                            vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                         }
                                     }
                                     catch (Exception)
@@ -2950,10 +2946,8 @@ namespace progSuporteTorvaDex.Model
                                             xml.XmlResolver = null;
                                             xml.Load(response.Content.ReadAsStreamAsync().Result);
                                             string xmlText = xml.InnerXml;
-                                            string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                            vLatitude = lat;
-                                            string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                            vLongitude = lng;
+                                            vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                            vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                         }
                                     }
                                     catch (Exception)
@@ -2978,10 +2972,8 @@ namespace progSuporteTorvaDex.Model
                                             xml.XmlResolver = null;
                                             xml.Load(response.Content.ReadAsStreamAsync().Result);
                                             string xmlText = xml.InnerXml;
-                                            string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                            vLatitude = lat;
-                                            string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                            vLongitude = lng;
+                                            vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                            vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                         }
                                     }
                                     catch (Exception)
