@@ -816,12 +816,10 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public string retiraCaracteresEspeciais(string retirar)
         {
-            string vReturn = "";
             string vPattern = @"(?i)[^0-9a-záéíóúàèìòùâêîôûãõç\s]";
             string vReplacement = "";
             System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex(vPattern);
-            vReturn = rgx.Replace(retirar, vReplacement);
-            return vReturn;
+            return rgx.Replace(retirar, vReplacement);
         }
         /// <summary>
         /// Materials registered for the order's request type.
