@@ -2423,7 +2423,7 @@ namespace progSuporteTorvaDex.Model
         //Principais Dados da OS
         public List<RegistroA10_OS> PreencheA10(Orgao cOrgao, string num_os, string ano_os, string vTipo_Rota_Leit, string vReqCorte, string vReqReligacao)
         {
-            string vSituacao, vNumPontos, vCodPadrao, vqt_reserv_baixo, vqt_tratamento_agua, vobservacao, vhidrometro, vnome, vnum_imo, vcompl_imo, vtelefone;
+            string vSituacao, veconomia_com, veconomia_dom, veconomia_ind, veconomia_pub, veconomia_out, vhidrometro, vnome, vnum_imo, vcompl_imo, vtelefone;
             int vleitura;
             string vdt_leitura, vpromotor, vnumhd, vdt_emissao;
             string vquadrante_zona = "";
@@ -2477,11 +2477,11 @@ namespace progSuporteTorvaDex.Model
                                 modelLogradouro = Logradouro_OS.BuscaLogradouro(cOrgao, reader["end_servico"].ToString());
 
                                 vSituacao = " ";
-                                vNumPontos = "00";
-                                vCodPadrao = "00";
-                                vqt_reserv_baixo = "00";
-                                vqt_tratamento_agua = "00";
-                                vobservacao = "00";
+                                veconomia_com = "00";
+                                veconomia_dom = "00";
+                                veconomia_ind = "00";
+                                veconomia_pub = "00";
+                                veconomia_out = "00";
                                 vhidrometro = " ";
                                 vnome = reader["nome_requerente"].ToString();
                                 vnum_imo = reader["end_num_servico"].ToString();
@@ -2600,43 +2600,43 @@ namespace progSuporteTorvaDex.Model
                                 // on blank or non-numeric values.
                                 if (Convert.ToInt32(modelUsuario.economia_dom) >= 1)
                                 {
-                                    vCodPadrao = modelUsuario.economia_dom;
+                                    veconomia_dom = modelUsuario.economia_dom;
                                 }
                                 else
                                 {
-                                    vCodPadrao = "00";
+                                    veconomia_dom = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_com) >= 1)
                                 {
-                                    vNumPontos = modelUsuario.economia_com;
+                                    veconomia_com = modelUsuario.economia_com;
                                 }
                                 else
                                 {
-                                    vNumPontos = "00";
+                                    veconomia_com = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_ind) >= 1)
                                 {
-                                    vqt_reserv_baixo = modelUsuario.economia_ind;
+                                    veconomia_ind = modelUsuario.economia_ind;
                                 }
                                 else
                                 {
-                                    vqt_reserv_baixo = "00";
+                                    veconomia_ind = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_pub) >= 1)
                                 {
-                                    vqt_tratamento_agua = modelUsuario.economia_pub;
+                                    veconomia_pub = modelUsuario.economia_pub;
                                 }
                                 else
                                 {
-                                    vqt_tratamento_agua = "00";
+                                    veconomia_pub = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_out) >= 1)
                                 {
-                                    vobservacao = modelUsuario.economia_out;
+                                    veconomia_out = modelUsuario.economia_out;
                                 }
                                 else
                                 {
-                                    vobservacao = "00";
+                                    veconomia_out = "00";
                                 }
                             }
                             if (reader["Natureza"].ToString().Length > 30)
@@ -2664,7 +2664,7 @@ namespace progSuporteTorvaDex.Model
                             // Any economy count over two characters (100 or more) switches all
                             // five counts to the high-economy fields, and the regular fields are
                             // sent as 0. For example, residential "120" triggers this.
-                            if (vCodPadrao.Length > 2 || vNumPontos.Length > 2 || vqt_reserv_baixo.Length > 2 || vqt_tratamento_agua.Length > 2 || vobservacao.Length > 2)
+                            if (veconomia_dom.Length > 2 || veconomia_com.Length > 2 || veconomia_ind.Length > 2 || veconomia_pub.Length > 2 || veconomia_out.Length > 2)
                             {
                                 vObedecerRegraEcon = "S";
                             }
@@ -2767,11 +2767,11 @@ namespace progSuporteTorvaDex.Model
                             }
                             if (vObedecerRegraEcon == "N")
                             {
-                                tmpFiltro.quantidadeEconomiasResidencial = Convert.ToInt32(vCodPadrao);
-                                tmpFiltro.quantidadeEconomiasComercial = Convert.ToInt32(vNumPontos);
-                                tmpFiltro.quantidadeEconomiasIndustrial = Convert.ToInt32(vqt_reserv_baixo);
-                                tmpFiltro.quantidadeEconomiasPublica = Convert.ToInt32(vqt_tratamento_agua);
-                                tmpFiltro.quantidadeEconomiasOutras = Convert.ToInt32(vobservacao);
+                                tmpFiltro.quantidadeEconomiasResidencial = Convert.ToInt32(veconomia_dom);
+                                tmpFiltro.quantidadeEconomiasComercial = Convert.ToInt32(veconomia_com);
+                                tmpFiltro.quantidadeEconomiasIndustrial = Convert.ToInt32(veconomia_ind);
+                                tmpFiltro.quantidadeEconomiasPublica = Convert.ToInt32(veconomia_pub);
+                                tmpFiltro.quantidadeEconomiasOutras = Convert.ToInt32(veconomia_out);
                             }
                             else
                             {
@@ -3013,11 +3013,11 @@ namespace progSuporteTorvaDex.Model
                             else
                             {
                                 tmpFiltro.utilizaEnvioNumeroElevadoEconomias = "S";
-                                tmpFiltro.numeroElevadoEconomiasResidencial = Convert.ToInt32(vCodPadrao);
-                                tmpFiltro.numeroElevadoEconomiasComercial = Convert.ToInt32(vNumPontos);
-                                tmpFiltro.numeroElevadoEconomiasIndustrial = Convert.ToInt32(vqt_reserv_baixo);
-                                tmpFiltro.numeroElevadoEconomiasPublica = Convert.ToInt32(vqt_tratamento_agua);
-                                tmpFiltro.numeroElevadoEconomiasOutras = Convert.ToInt32(vobservacao);
+                                tmpFiltro.numeroElevadoEconomiasResidencial = Convert.ToInt32(veconomia_dom);
+                                tmpFiltro.numeroElevadoEconomiasComercial = Convert.ToInt32(veconomia_com);
+                                tmpFiltro.numeroElevadoEconomiasIndustrial = Convert.ToInt32(veconomia_ind);
+                                tmpFiltro.numeroElevadoEconomiasPublica = Convert.ToInt32(veconomia_pub);
+                                tmpFiltro.numeroElevadoEconomiasOutras = Convert.ToInt32(veconomia_out);
                             }
                             tmpFiltro.observacaoTipoServico = vservicosexecutar;
                             lista.Add(tmpFiltro);
