@@ -2425,7 +2425,7 @@ namespace progSuporteTorvaDex.Model
         {
             string vSituacao, veconomia_com, veconomia_dom, veconomia_ind, veconomia_pub, veconomia_out, vhidrometro, vnome, vnum_imo, vcompl_imo, vtelefone;
             int vleitura;
-            string vdt_leitura, vpromotor, vnumhd, vdt_emissao;
+            string vdt_leitura, vServico, vInfoAdicionais, vLeituraCorte;
             string vquadrante_zona = "";
             string vsub_quadrante_rota = "";
             string vcdlocalidade = "";
@@ -2489,8 +2489,8 @@ namespace progSuporteTorvaDex.Model
                                 vtelefone = reader["telefone"].ToString();
                                 vleitura = 0;
                                 vdt_leitura = "00/00/0000";
-                                vnumhd = "";
-                                vdt_emissao = "";
+                                vInfoAdicionais = "";
+                                vLeituraCorte = "";
                             }
                             else
                             {
@@ -2543,29 +2543,29 @@ namespace progSuporteTorvaDex.Model
                                     vsublt = modelUsuario.sub_lote;
                                 }
                                 vnm_letro = modelUsuario.sequencia;
-                                vpromotor = "";
+                                vServico = "";
                                 switch (Convert.ToInt32(modelUsuario.servico))
                                 {
                                     case 1:
-                                        vpromotor = "Água";
+                                        vServico = "Água";
                                         break;
                                     case 2:
-                                        vpromotor = "Água/Esgoto";
+                                        vServico = "Água/Esgoto";
                                         break;
                                     case 3:
-                                        vpromotor = "Esgoto";
+                                        vServico = "Esgoto";
                                         break;
                                     default:
                                         break;
                                 }
                                 // Free text sent as additional info and cut to 90 characters
                                 // below.
-                                vnumhd = "Dtlig:" + modelUsuario.dt_ligacao_h + "-AreaConst:" + modelUsuario.area_construida + "M2-Grade:" + modelUsuario.grade + "-Serv:" + vpromotor + "-Leit.Atual:" + modelUsuario.leitura_atual + " DtLeit:" + (modelUsuario.dt_leitura ?? "-");
+                                vInfoAdicionais = "Dtlig:" + modelUsuario.dt_ligacao_h + "-AreaConst:" + modelUsuario.area_construida + "M2-Grade:" + modelUsuario.grade + "-Serv:" + vServico + "-Leit.Atual:" + modelUsuario.leitura_atual + " DtLeit:" + (modelUsuario.dt_leitura ?? "-");
                                 modelVLeitura = OS_Corte.BuscaOSCorte(cOrgao, reader["cod_ligacao"].ToString());
-                                vdt_emissao = "";
+                                vLeituraCorte = "";
                                 if (modelVLeitura.leitura_hidrometro != null && modelVLeitura.leitura_hidrometro != "")
                                 {
-                                    vdt_emissao = ("<b>Lt. Corte: " + modelVLeitura.leitura_hidrometro + "</b>");
+                                    vLeituraCorte = ("<b>Lt. Corte: " + modelVLeitura.leitura_hidrometro + "</b>");
                                 }
 
                                 vSituacao = "";
@@ -2737,7 +2737,7 @@ namespace progSuporteTorvaDex.Model
                             }
                             tmpFiltro.telefone = vtelefone;
                             tmpFiltro.leituraAnterior = vleitura;
-                            tmpFiltro.ocorrenciaAnterior = vdt_emissao;
+                            tmpFiltro.ocorrenciaAnterior = vLeituraCorte;
 
                             // A cut or reconnection request code passed in overrides the order's
                             // own request type, with cut first.
@@ -2757,13 +2757,13 @@ namespace progSuporteTorvaDex.Model
                                 }
                             }
                             tmpFiltro.observacaoLaudo = "";
-                            if (vnumhd.Length > 90)
+                            if (vInfoAdicionais.Length > 90)
                             {
-                                tmpFiltro.informacoesAdicionaisServico = vnumhd.Substring(0, 90);
+                                tmpFiltro.informacoesAdicionaisServico = vInfoAdicionais.Substring(0, 90);
                             }
                             else
                             {
-                                tmpFiltro.informacoesAdicionaisServico = vnumhd;
+                                tmpFiltro.informacoesAdicionaisServico = vInfoAdicionais;
                             }
                             if (vObedecerRegraEcon == "N")
                             {
