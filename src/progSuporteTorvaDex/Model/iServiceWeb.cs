@@ -2428,12 +2428,12 @@ namespace progSuporteTorvaDex.Model
             string vdt_leitura, vServico, vInfoAdicionais, vLeituraCorte;
             string vquadrante_zona = "";
             string vsub_quadrante_rota = "";
-            string vcdlocalidade = "";
-            string vbairro = "";
-            string vqdr = "";
-            string vlt = "";
-            string vsublt = "";
-            string vnm_letro = "";
+            string vsetor = "";
+            string vquadra = "";
+            string vsub_quadra = "";
+            string vlote = "";
+            string vsub_lote = "";
+            string vsequencia = "";
             string vObedecerRegraEcon, vLatitude, vLongitude;
             string vservicosexecutar = "";
             List<RegistroA10_OS> lista = new List<RegistroA10_OS>();
@@ -2514,35 +2514,35 @@ namespace progSuporteTorvaDex.Model
                                 // sub-lot it keeps only their last two characters.
                                 if (vTipo_Rota_Leit == "1")
                                 {
-                                    vcdlocalidade = modelUsuario.CadSetor;
-                                    vbairro = modelUsuario.CadQuadra;
+                                    vsetor = modelUsuario.CadSetor;
+                                    vquadra = modelUsuario.CadQuadra;
                                     if (modelUsuario.CadSubQuadra.Length > 0)
                                     {
-                                        vqdr = modelUsuario.CadSubQuadra.Substring(modelUsuario.CadSubQuadra.Length - 2, 2);
+                                        vsub_quadra = modelUsuario.CadSubQuadra.Substring(modelUsuario.CadSubQuadra.Length - 2, 2);
                                     }
                                     else
                                     {
-                                        vqdr = modelUsuario.CadSubQuadra;
+                                        vsub_quadra = modelUsuario.CadSubQuadra;
                                     }
-                                    vlt = modelUsuario.CadLote;
+                                    vlote = modelUsuario.CadLote;
                                     if (modelUsuario.CadSubLote.Length > 0)
                                     {
-                                        vsublt = modelUsuario.CadSubLote.Substring(modelUsuario.CadSubLote.Length - 2, 2);
+                                        vsub_lote = modelUsuario.CadSubLote.Substring(modelUsuario.CadSubLote.Length - 2, 2);
                                     }
                                     else
                                     {
-                                        vsublt = modelUsuario.CadSubLote;
+                                        vsub_lote = modelUsuario.CadSubLote;
                                     }
                                 }
                                 else
                                 {
-                                    vcdlocalidade = modelUsuario.setor;
-                                    vbairro = modelUsuario.quadra;
-                                    vqdr = modelUsuario.sub_quadra;
-                                    vlt = modelUsuario.lote;
-                                    vsublt = modelUsuario.sub_lote;
+                                    vsetor = modelUsuario.setor;
+                                    vquadra = modelUsuario.quadra;
+                                    vsub_quadra = modelUsuario.sub_quadra;
+                                    vlote = modelUsuario.lote;
+                                    vsub_lote = modelUsuario.sub_lote;
                                 }
-                                vnm_letro = modelUsuario.sequencia;
+                                vsequencia = modelUsuario.sequencia;
                                 vServico = "";
                                 switch (Convert.ToInt32(modelUsuario.servico))
                                 {
@@ -2802,18 +2802,18 @@ namespace progSuporteTorvaDex.Model
                             tmpFiltro.tipoConfiguracaoMapaCadastral = Convert.ToInt32(vTipo_Rota_Leit);
                             tmpFiltro.quadrante = vquadrante_zona;
                             tmpFiltro.subQuadrante = vsub_quadrante_rota;
-                            tmpFiltro.setor = vcdlocalidade;
-                            tmpFiltro.quadra = vbairro;
-                            tmpFiltro.subQuadra = vqdr;
-                            tmpFiltro.lote = vlt;
-                            tmpFiltro.subLote = vsublt;
-                            if (vnm_letro.Trim() == "")
+                            tmpFiltro.setor = vsetor;
+                            tmpFiltro.quadra = vquadra;
+                            tmpFiltro.subQuadra = vsub_quadra;
+                            tmpFiltro.lote = vlote;
+                            tmpFiltro.subLote = vsub_lote;
+                            if (vsequencia.Trim() == "")
                             {
                                 // A blank unit sequence is sent as 0 so the conversion does not
                                 // throw.
-                                vnm_letro = "0";
+                                vsequencia = "0";
                             }
-                            tmpFiltro.numeroUnidade = Convert.ToInt32(vnm_letro);
+                            tmpFiltro.numeroUnidade = Convert.ToInt32(vsequencia);
                             string vLink = "";
                             // Geocoding is tried up to four times, each with a 5-second timeout:
                             // full address, then type plus street, then locality, then postal
