@@ -1584,9 +1584,9 @@ namespace progSuporteTorvaDex.Model
             {
                 try
                 {
-                    long id;
+                    long vBaseVirada;
                     //Captura Valores de leitura do usuário
-                    id = 0;
+                    vBaseVirada = 0;
                     sql = "";
                     sql = "";
                     sql = sql + System.Environment.NewLine + "SELECT usu.leitura8,usu.leitura9,usu.leitura10,usu.leitura11,usu.leitura12,usu.leitura13,usu.leitura14,usu.hidrometro";
@@ -1604,9 +1604,9 @@ namespace progSuporteTorvaDex.Model
                         while (reader.Read())
                         {
                             RegistroA15_OS tmpFiltro = new RegistroA15_OS();
-                            id = 0;
+                            vBaseVirada = 0;
                             // Sets vUtilizaCadHd as a side effect. It is reset two lines below.
-                            id = HidrometrosA15(cOrgao, reader["hidrometro"].ToString());
+                            vBaseVirada = HidrometrosA15(cOrgao, reader["hidrometro"].ToString());
                             string vOcorreMudancaHidro;
                             vOcorreMudancaHidro = OcorrenciaA15(cOrgao, "select * from ocorrencias where ViradaHidr = 'S'");
                             // "-1" stands in when no occurrence is flagged, so the comparisons
@@ -1652,53 +1652,53 @@ namespace progSuporteTorvaDex.Model
                                         // anything else gives 1000000.
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura14"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura14"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -1750,53 +1750,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -1843,35 +1843,35 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
@@ -1879,19 +1879,19 @@ namespace progSuporteTorvaDex.Model
                                             // previous reading.
                                             if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -1938,53 +1938,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -2031,53 +2031,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -2124,53 +2124,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
