@@ -196,11 +196,11 @@ namespace progSuporteTorvaDex.Model
         public List<RegistroA60_OS> PreencheA60(Orgao cOrgao, string num_os, string ano_os)
         {
             List<RegistroA60_OS> lista = new List<RegistroA60_OS>();
-            string vPergunta;
+            string vItensOpcao;
             string vRespostaAux;
-            int id;
+            int vPosicao;
             // Answer slot of an option question; set to 0 at the start of each one.
-            int jj = 0;
+            int vNumResposta = 0;
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -374,25 +374,25 @@ namespace progSuporteTorvaDex.Model
                                                             // textoResposta slot.
                                                             if (reader2["tipoDados"].ToString() == "Caixa Opção")
                                                             {
-                                                                vPergunta = reader2["itenscaixaopcao"].ToString();
-                                                                if (vPergunta != " ")
+                                                                vItensOpcao = reader2["itenscaixaopcao"].ToString();
+                                                                if (vItensOpcao != " ")
                                                                 {
-                                                                    id = 1;
-                                                                    jj = 0;
+                                                                    vPosicao = 1;
+                                                                    vNumResposta = 0;
                                                                     vRespostaAux = "";
-                                                                    while (id <= vPergunta.Length)
+                                                                    while (vPosicao <= vItensOpcao.Length)
                                                                     {
-                                                                        if (jj < 10)
+                                                                        if (vNumResposta < 10)
                                                                         {
-                                                                            // id runs from 1 to Length: the character is at
-                                                                            // id - 1.
-                                                                            if (vPergunta.Substring(id - 1, 1) != ";")
+                                                                            // vPosicao runs from 1 to Length: the character is at
+                                                                            // vPosicao - 1.
+                                                                            if (vItensOpcao.Substring(vPosicao - 1, 1) != ";")
                                                                             {
-                                                                                vRespostaAux = vRespostaAux + retiraCaracteresEspeciais(vPergunta.Substring(id - 1, 1));
+                                                                                vRespostaAux = vRespostaAux + retiraCaracteresEspeciais(vItensOpcao.Substring(vPosicao - 1, 1));
                                                                             }
                                                                             else
                                                                             {
-                                                                                switch (jj)
+                                                                                switch (vNumResposta)
                                                                                 {
                                                                                     case 0:
                                                                                         tmpFiltro.textoResposta1 = vRespostaAux;
@@ -425,11 +425,11 @@ namespace progSuporteTorvaDex.Model
                                                                                         tmpFiltro.textoResposta10 = vRespostaAux;
                                                                                         break;
                                                                                 }
-                                                                                jj = jj + 1;
+                                                                                vNumResposta = vNumResposta + 1;
                                                                                 vRespostaAux = "";
                                                                             }
                                                                         }
-                                                                        id = id + 1;
+                                                                        vPosicao = vPosicao + 1;
                                                                     }
                                                                 }
                                                             }
