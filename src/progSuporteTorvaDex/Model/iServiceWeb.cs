@@ -3209,14 +3209,14 @@ namespace progSuporteTorvaDex.Model
                             string vUtilizaQuestionario = "N";
                             if (reader["tipo_os"].ToString().Trim().Length > 0)
                             {
-                                string vAux;
-                                vAux = reader["tipo_os"].ToString().Trim();
+                                string vTipoOs;
+                                vTipoOs = reader["tipo_os"].ToString().Trim();
                                 // The same two-digit pairing is used as in PreencheA60. Code 6
                                 // sets meter test 1 and code 10 sets 2. If both are present, the
                                 // later pair wins.
                                 for (int i = 1; i <= reader["tipo_os"].ToString().Trim().Length; i = i + 2)
                                 {
-                                    switch (Convert.ToInt32(vAux.Substring(i - 1, 2)))
+                                    switch (Convert.ToInt32(vTipoOs.Substring(i - 1, 2)))
                                     {
                                         case 6: //TESTE EM HIDROMETRO
                                             vTipoAfericaoHidrometro = "1";
