@@ -290,20 +290,20 @@ namespace progSuporteTorvaDex.Model
                                                     // display order, which places them after the
                                                     // registered questions. The question and answer
                                                     // texts come from BuscaPerguntaExamePredial.
-                                                    for (int tmpAux = 99981; tmpAux <= 99998; tmpAux++)
+                                                    for (int vCodPergunta = 99981; vCodPergunta <= 99998; vCodPergunta++)
                                                     {
                                                         RegistroA60_OS tmpFiltro = new RegistroA60_OS();
                                                         tmpFiltro.numeroOrdemServico = vvNumOS;
-                                                        tmpFiltro.codigoCadastroVistoria = tmpAux;
-                                                        tmpFiltro.ordemExibicao = tmpAux;
+                                                        tmpFiltro.codigoCadastroVistoria = vCodPergunta;
+                                                        tmpFiltro.ordemExibicao = vCodPergunta;
                                                         // The same cut applies here as to the registered
                                                         // answers: over 20 characters is cut to 19.
-                                                        tmpFiltro.textoPergunta = (BuscaPerguntaExamePredial(tmpAux.ToString(), 0).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 0).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 0));
-                                                        tmpFiltro.textoResposta1 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 1).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 1).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 1));
-                                                        tmpFiltro.textoResposta2 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 2).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 2).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 2));
-                                                        tmpFiltro.textoResposta3 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 3).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 3).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 3));
-                                                        tmpFiltro.textoResposta4 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 4).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 4).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 4));
-                                                        tmpFiltro.textoResposta5 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 5).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 5).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 5));
+                                                        tmpFiltro.textoPergunta = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 0).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 0).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 0));
+                                                        tmpFiltro.textoResposta1 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 1).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 1).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 1));
+                                                        tmpFiltro.textoResposta2 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 2).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 2).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 2));
+                                                        tmpFiltro.textoResposta3 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 3).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 3).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 3));
+                                                        tmpFiltro.textoResposta4 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 4).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 4).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 4));
+                                                        tmpFiltro.textoResposta5 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 5).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 5).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 5));
                                                         tmpFiltro.textoResposta6 = "";
                                                         tmpFiltro.textoResposta7 = "";
                                                         tmpFiltro.textoResposta8 = "";
