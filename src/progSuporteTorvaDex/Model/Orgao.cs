@@ -64,9 +64,9 @@ namespace progSuporteTorvaDex.Model
                 if (caminhoConfigMDI != "")
                 {
 
-                    string[] reader = File.ReadAllLines(caminhoConfigMDI);
+                    string[] linhas = File.ReadAllLines(caminhoConfigMDI);
 
-                    foreach (string linha in reader)
+                    foreach (string linha in linhas)
                     {
 
                         // Only lines longer than three characters after trimming are checked for
