@@ -60,13 +60,13 @@ namespace progSuporteTorvaDex.Model
                         double Versao = Convert.ToDouble(jsonObj.versao);
 
                         this.produto = jsonObj.produto;
-                        this.versao = Convert.ToString(jsonObj.versao);
-                        this.release = Convert.ToString(jsonObj.release);
+                        this.versao = jsonObj.versao;
+                        this.release = jsonObj.release;
                         this.compatibilidade = jsonObj.compatibilidade;
                         this.versaoBancoDados = jsonObj.versaoBancoDados;
                         this.codigoCliente = jsonObj.codigoCliente;
                         // versaoAPI takes the same value as versao.
-                        this.versaoAPI = Convert.ToString(jsonObj.versao);
+                        this.versaoAPI = jsonObj.versao;
 
                     }
                     catch (Exception ex)
