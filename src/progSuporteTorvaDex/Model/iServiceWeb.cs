@@ -196,11 +196,11 @@ namespace progSuporteTorvaDex.Model
         public List<RegistroA60_OS> PreencheA60(Orgao cOrgao, string num_os, string ano_os)
         {
             List<RegistroA60_OS> lista = new List<RegistroA60_OS>();
-            string vPergunta;
+            string vItensOpcao;
             string vRespostaAux;
-            int id;
+            int vPosicao;
             // Answer slot of an option question; set to 0 at the start of each one.
-            int jj = 0;
+            int vNumResposta = 0;
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -290,20 +290,20 @@ namespace progSuporteTorvaDex.Model
                                                     // display order, which places them after the
                                                     // registered questions. The question and answer
                                                     // texts come from BuscaPerguntaExamePredial.
-                                                    for (int tmpAux = 99981; tmpAux <= 99998; tmpAux++)
+                                                    for (int vCodPergunta = 99981; vCodPergunta <= 99998; vCodPergunta++)
                                                     {
                                                         RegistroA60_OS tmpFiltro = new RegistroA60_OS();
                                                         tmpFiltro.numeroOrdemServico = vvNumOS;
-                                                        tmpFiltro.codigoCadastroVistoria = tmpAux;
-                                                        tmpFiltro.ordemExibicao = tmpAux;
+                                                        tmpFiltro.codigoCadastroVistoria = vCodPergunta;
+                                                        tmpFiltro.ordemExibicao = vCodPergunta;
                                                         // The same cut applies here as to the registered
                                                         // answers: over 20 characters is cut to 19.
-                                                        tmpFiltro.textoPergunta = (BuscaPerguntaExamePredial(tmpAux.ToString(), 0).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 0).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 0));
-                                                        tmpFiltro.textoResposta1 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 1).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 1).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 1));
-                                                        tmpFiltro.textoResposta2 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 2).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 2).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 2));
-                                                        tmpFiltro.textoResposta3 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 3).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 3).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 3));
-                                                        tmpFiltro.textoResposta4 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 4).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 4).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 4));
-                                                        tmpFiltro.textoResposta5 = (BuscaPerguntaExamePredial(tmpAux.ToString(), 5).Length > 20 ? BuscaPerguntaExamePredial(tmpAux.ToString(), 5).Substring(0, 19) : BuscaPerguntaExamePredial(tmpAux.ToString(), 5));
+                                                        tmpFiltro.textoPergunta = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 0).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 0).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 0));
+                                                        tmpFiltro.textoResposta1 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 1).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 1).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 1));
+                                                        tmpFiltro.textoResposta2 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 2).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 2).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 2));
+                                                        tmpFiltro.textoResposta3 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 3).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 3).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 3));
+                                                        tmpFiltro.textoResposta4 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 4).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 4).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 4));
+                                                        tmpFiltro.textoResposta5 = (BuscaPerguntaExamePredial(vCodPergunta.ToString(), 5).Length > 20 ? BuscaPerguntaExamePredial(vCodPergunta.ToString(), 5).Substring(0, 19) : BuscaPerguntaExamePredial(vCodPergunta.ToString(), 5));
                                                         tmpFiltro.textoResposta6 = "";
                                                         tmpFiltro.textoResposta7 = "";
                                                         tmpFiltro.textoResposta8 = "";
@@ -374,25 +374,25 @@ namespace progSuporteTorvaDex.Model
                                                             // textoResposta slot.
                                                             if (reader2["tipoDados"].ToString() == "Caixa Opção")
                                                             {
-                                                                vPergunta = reader2["itenscaixaopcao"].ToString();
-                                                                if (vPergunta != " ")
+                                                                vItensOpcao = reader2["itenscaixaopcao"].ToString();
+                                                                if (vItensOpcao != " ")
                                                                 {
-                                                                    id = 1;
-                                                                    jj = 0;
+                                                                    vPosicao = 1;
+                                                                    vNumResposta = 0;
                                                                     vRespostaAux = "";
-                                                                    while (id <= vPergunta.Length)
+                                                                    while (vPosicao <= vItensOpcao.Length)
                                                                     {
-                                                                        if (jj < 10)
+                                                                        if (vNumResposta < 10)
                                                                         {
-                                                                            // id runs from 1 to Length: the character is at
-                                                                            // id - 1.
-                                                                            if (vPergunta.Substring(id - 1, 1) != ";")
+                                                                            // vPosicao runs from 1 to Length: the character is at
+                                                                            // vPosicao - 1.
+                                                                            if (vItensOpcao.Substring(vPosicao - 1, 1) != ";")
                                                                             {
-                                                                                vRespostaAux = vRespostaAux + retiraCaracteresEspeciais(vPergunta.Substring(id - 1, 1));
+                                                                                vRespostaAux = vRespostaAux + retiraCaracteresEspeciais(vItensOpcao.Substring(vPosicao - 1, 1));
                                                                             }
                                                                             else
                                                                             {
-                                                                                switch (jj)
+                                                                                switch (vNumResposta)
                                                                                 {
                                                                                     case 0:
                                                                                         tmpFiltro.textoResposta1 = vRespostaAux;
@@ -425,11 +425,11 @@ namespace progSuporteTorvaDex.Model
                                                                                         tmpFiltro.textoResposta10 = vRespostaAux;
                                                                                         break;
                                                                                 }
-                                                                                jj = jj + 1;
+                                                                                vNumResposta = vNumResposta + 1;
                                                                                 vRespostaAux = "";
                                                                             }
                                                                         }
-                                                                        id = id + 1;
+                                                                        vPosicao = vPosicao + 1;
                                                                     }
                                                                 }
                                                             }
@@ -816,12 +816,10 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public string retiraCaracteresEspeciais(string retirar)
         {
-            string vReturn = "";
             string vPattern = @"(?i)[^0-9a-záéíóúàèìòùâêîôûãõç\s]";
             string vReplacement = "";
             System.Text.RegularExpressions.Regex rgx = new System.Text.RegularExpressions.Regex(vPattern);
-            vReturn = rgx.Replace(retirar, vReplacement);
-            return vReturn;
+            return rgx.Replace(retirar, vReplacement);
         }
         /// <summary>
         /// Materials registered for the order's request type.
@@ -1586,9 +1584,9 @@ namespace progSuporteTorvaDex.Model
             {
                 try
                 {
-                    long id;
+                    long vBaseVirada;
                     //Captura Valores de leitura do usuário
-                    id = 0;
+                    vBaseVirada = 0;
                     sql = "";
                     sql = "";
                     sql = sql + System.Environment.NewLine + "SELECT usu.leitura8,usu.leitura9,usu.leitura10,usu.leitura11,usu.leitura12,usu.leitura13,usu.leitura14,usu.hidrometro";
@@ -1606,9 +1604,9 @@ namespace progSuporteTorvaDex.Model
                         while (reader.Read())
                         {
                             RegistroA15_OS tmpFiltro = new RegistroA15_OS();
-                            id = 0;
+                            vBaseVirada = 0;
                             // Sets vUtilizaCadHd as a side effect. It is reset two lines below.
-                            id = HidrometrosA15(cOrgao, reader["hidrometro"].ToString());
+                            vBaseVirada = HidrometrosA15(cOrgao, reader["hidrometro"].ToString());
                             string vOcorreMudancaHidro;
                             vOcorreMudancaHidro = OcorrenciaA15(cOrgao, "select * from ocorrencias where ViradaHidr = 'S'");
                             // "-1" stands in when no occurrence is flagged, so the comparisons
@@ -1654,53 +1652,53 @@ namespace progSuporteTorvaDex.Model
                                         // anything else gives 1000000.
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura14"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura14"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -1752,53 +1750,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura13"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -1845,35 +1843,35 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
@@ -1881,19 +1879,19 @@ namespace progSuporteTorvaDex.Model
                                             // previous reading.
                                             if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura12"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -1940,53 +1938,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura11"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -2033,53 +2031,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura10"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -2126,53 +2124,53 @@ namespace progSuporteTorvaDex.Model
                                     {
                                         if (reader["hidrometro"].ToString().Substring(0, 1) == "F")
                                         {
-                                            id = 100000;
+                                            vBaseVirada = 100000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "X")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "Y")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "A")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "B")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "C")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "D")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else if (reader["hidrometro"].ToString().Substring(0, 1) == "E")
                                         {
-                                            id = 10000;
+                                            vBaseVirada = 10000;
                                         }
                                         else
                                         {
                                             if (Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9)) < 10000)
                                             {
-                                                id = 10000;
+                                                vBaseVirada = 10000;
                                             }
                                             else if (Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9)) < 100000)
                                             {
-                                                id = 100000;
+                                                vBaseVirada = 100000;
                                             }
                                             else
                                             {
-                                                id = 1000000;
+                                                vBaseVirada = 1000000;
                                             }
                                         }
                                     }
-                                    vConsumo = Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) + id - Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9));
+                                    vConsumo = Convert.ToInt32(reader["leitura9"].ToString().Substring(0, 9)) + vBaseVirada - Convert.ToInt32(reader["leitura8"].ToString().Substring(0, 9));
                                 }
                                 else
                                 {
@@ -2425,17 +2423,17 @@ namespace progSuporteTorvaDex.Model
         //Principais Dados da OS
         public List<RegistroA10_OS> PreencheA10(Orgao cOrgao, string num_os, string ano_os, string vTipo_Rota_Leit, string vReqCorte, string vReqReligacao)
         {
-            string vSituacao, vNumPontos, vCodPadrao, vqt_reserv_baixo, vqt_tratamento_agua, vobservacao, vhidrometro, vnome, vnum_imo, vcompl_imo, vtelefone;
+            string vSituacao, veconomia_com, veconomia_dom, veconomia_ind, veconomia_pub, veconomia_out, vhidrometro, vnome, vnum_imo, vcompl_imo, vtelefone;
             int vleitura;
-            string vdt_leitura, vpromotor, vnumhd, vdt_emissao;
+            string vdt_leitura, vServico, vInfoAdicionais, vLeituraCorte;
             string vquadrante_zona = "";
             string vsub_quadrante_rota = "";
-            string vcdlocalidade = "";
-            string vbairro = "";
-            string vqdr = "";
-            string vlt = "";
-            string vsublt = "";
-            string vnm_letro = "";
+            string vsetor = "";
+            string vquadra = "";
+            string vsub_quadra = "";
+            string vlote = "";
+            string vsub_lote = "";
+            string vsequencia = "";
             string vObedecerRegraEcon, vLatitude, vLongitude;
             string vservicosexecutar = "";
             List<RegistroA10_OS> lista = new List<RegistroA10_OS>();
@@ -2479,11 +2477,11 @@ namespace progSuporteTorvaDex.Model
                                 modelLogradouro = Logradouro_OS.BuscaLogradouro(cOrgao, reader["end_servico"].ToString());
 
                                 vSituacao = " ";
-                                vNumPontos = "00";
-                                vCodPadrao = "00";
-                                vqt_reserv_baixo = "00";
-                                vqt_tratamento_agua = "00";
-                                vobservacao = "00";
+                                veconomia_com = "00";
+                                veconomia_dom = "00";
+                                veconomia_ind = "00";
+                                veconomia_pub = "00";
+                                veconomia_out = "00";
                                 vhidrometro = " ";
                                 vnome = reader["nome_requerente"].ToString();
                                 vnum_imo = reader["end_num_servico"].ToString();
@@ -2491,8 +2489,8 @@ namespace progSuporteTorvaDex.Model
                                 vtelefone = reader["telefone"].ToString();
                                 vleitura = 0;
                                 vdt_leitura = "00/00/0000";
-                                vnumhd = "";
-                                vdt_emissao = "";
+                                vInfoAdicionais = "";
+                                vLeituraCorte = "";
                             }
                             else
                             {
@@ -2516,58 +2514,58 @@ namespace progSuporteTorvaDex.Model
                                 // sub-lot it keeps only their last two characters.
                                 if (vTipo_Rota_Leit == "1")
                                 {
-                                    vcdlocalidade = modelUsuario.CadSetor;
-                                    vbairro = modelUsuario.CadQuadra;
+                                    vsetor = modelUsuario.CadSetor;
+                                    vquadra = modelUsuario.CadQuadra;
                                     if (modelUsuario.CadSubQuadra.Length > 0)
                                     {
-                                        vqdr = modelUsuario.CadSubQuadra.Substring(modelUsuario.CadSubQuadra.Length - 2, 2);
+                                        vsub_quadra = modelUsuario.CadSubQuadra.Substring(modelUsuario.CadSubQuadra.Length - 2, 2);
                                     }
                                     else
                                     {
-                                        vqdr = modelUsuario.CadSubQuadra;
+                                        vsub_quadra = modelUsuario.CadSubQuadra;
                                     }
-                                    vlt = modelUsuario.CadLote;
+                                    vlote = modelUsuario.CadLote;
                                     if (modelUsuario.CadSubLote.Length > 0)
                                     {
-                                        vsublt = modelUsuario.CadSubLote.Substring(modelUsuario.CadSubLote.Length - 2, 2);
+                                        vsub_lote = modelUsuario.CadSubLote.Substring(modelUsuario.CadSubLote.Length - 2, 2);
                                     }
                                     else
                                     {
-                                        vsublt = modelUsuario.CadSubLote;
+                                        vsub_lote = modelUsuario.CadSubLote;
                                     }
                                 }
                                 else
                                 {
-                                    vcdlocalidade = modelUsuario.setor;
-                                    vbairro = modelUsuario.quadra;
-                                    vqdr = modelUsuario.sub_quadra;
-                                    vlt = modelUsuario.lote;
-                                    vsublt = modelUsuario.sub_lote;
+                                    vsetor = modelUsuario.setor;
+                                    vquadra = modelUsuario.quadra;
+                                    vsub_quadra = modelUsuario.sub_quadra;
+                                    vlote = modelUsuario.lote;
+                                    vsub_lote = modelUsuario.sub_lote;
                                 }
-                                vnm_letro = modelUsuario.sequencia;
-                                vpromotor = "";
+                                vsequencia = modelUsuario.sequencia;
+                                vServico = "";
                                 switch (Convert.ToInt32(modelUsuario.servico))
                                 {
                                     case 1:
-                                        vpromotor = "Água";
+                                        vServico = "Água";
                                         break;
                                     case 2:
-                                        vpromotor = "Água/Esgoto";
+                                        vServico = "Água/Esgoto";
                                         break;
                                     case 3:
-                                        vpromotor = "Esgoto";
+                                        vServico = "Esgoto";
                                         break;
                                     default:
                                         break;
                                 }
                                 // Free text sent as additional info and cut to 90 characters
                                 // below.
-                                vnumhd = "Dtlig:" + modelUsuario.dt_ligacao_h + "-AreaConst:" + modelUsuario.area_construida + "M2-Grade:" + modelUsuario.grade + "-Serv:" + vpromotor + "-Leit.Atual:" + modelUsuario.leitura_atual + " DtLeit:" + (modelUsuario.dt_leitura ?? "-");
+                                vInfoAdicionais = "Dtlig:" + modelUsuario.dt_ligacao_h + "-AreaConst:" + modelUsuario.area_construida + "M2-Grade:" + modelUsuario.grade + "-Serv:" + vServico + "-Leit.Atual:" + modelUsuario.leitura_atual + " DtLeit:" + (modelUsuario.dt_leitura ?? "-");
                                 modelVLeitura = OS_Corte.BuscaOSCorte(cOrgao, reader["cod_ligacao"].ToString());
-                                vdt_emissao = "";
+                                vLeituraCorte = "";
                                 if (modelVLeitura.leitura_hidrometro != null && modelVLeitura.leitura_hidrometro != "")
                                 {
-                                    vdt_emissao = ("<b>Lt. Corte: " + modelVLeitura.leitura_hidrometro + "</b>");
+                                    vLeituraCorte = ("<b>Lt. Corte: " + modelVLeitura.leitura_hidrometro + "</b>");
                                 }
 
                                 vSituacao = "";
@@ -2602,43 +2600,43 @@ namespace progSuporteTorvaDex.Model
                                 // on blank or non-numeric values.
                                 if (Convert.ToInt32(modelUsuario.economia_dom) >= 1)
                                 {
-                                    vCodPadrao = modelUsuario.economia_dom;
+                                    veconomia_dom = modelUsuario.economia_dom;
                                 }
                                 else
                                 {
-                                    vCodPadrao = "00";
+                                    veconomia_dom = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_com) >= 1)
                                 {
-                                    vNumPontos = modelUsuario.economia_com;
+                                    veconomia_com = modelUsuario.economia_com;
                                 }
                                 else
                                 {
-                                    vNumPontos = "00";
+                                    veconomia_com = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_ind) >= 1)
                                 {
-                                    vqt_reserv_baixo = modelUsuario.economia_ind;
+                                    veconomia_ind = modelUsuario.economia_ind;
                                 }
                                 else
                                 {
-                                    vqt_reserv_baixo = "00";
+                                    veconomia_ind = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_pub) >= 1)
                                 {
-                                    vqt_tratamento_agua = modelUsuario.economia_pub;
+                                    veconomia_pub = modelUsuario.economia_pub;
                                 }
                                 else
                                 {
-                                    vqt_tratamento_agua = "00";
+                                    veconomia_pub = "00";
                                 }
                                 if (Convert.ToInt32(modelUsuario.economia_out) >= 1)
                                 {
-                                    vobservacao = modelUsuario.economia_out;
+                                    veconomia_out = modelUsuario.economia_out;
                                 }
                                 else
                                 {
-                                    vobservacao = "00";
+                                    veconomia_out = "00";
                                 }
                             }
                             if (reader["Natureza"].ToString().Length > 30)
@@ -2666,7 +2664,7 @@ namespace progSuporteTorvaDex.Model
                             // Any economy count over two characters (100 or more) switches all
                             // five counts to the high-economy fields, and the regular fields are
                             // sent as 0. For example, residential "120" triggers this.
-                            if (vCodPadrao.Length > 2 || vNumPontos.Length > 2 || vqt_reserv_baixo.Length > 2 || vqt_tratamento_agua.Length > 2 || vobservacao.Length > 2)
+                            if (veconomia_dom.Length > 2 || veconomia_com.Length > 2 || veconomia_ind.Length > 2 || veconomia_pub.Length > 2 || veconomia_out.Length > 2)
                             {
                                 vObedecerRegraEcon = "S";
                             }
@@ -2739,7 +2737,7 @@ namespace progSuporteTorvaDex.Model
                             }
                             tmpFiltro.telefone = vtelefone;
                             tmpFiltro.leituraAnterior = vleitura;
-                            tmpFiltro.ocorrenciaAnterior = vdt_emissao;
+                            tmpFiltro.ocorrenciaAnterior = vLeituraCorte;
 
                             // A cut or reconnection request code passed in overrides the order's
                             // own request type, with cut first.
@@ -2759,21 +2757,21 @@ namespace progSuporteTorvaDex.Model
                                 }
                             }
                             tmpFiltro.observacaoLaudo = "";
-                            if (vnumhd.Length > 90)
+                            if (vInfoAdicionais.Length > 90)
                             {
-                                tmpFiltro.informacoesAdicionaisServico = vnumhd.Substring(0, 90);
+                                tmpFiltro.informacoesAdicionaisServico = vInfoAdicionais.Substring(0, 90);
                             }
                             else
                             {
-                                tmpFiltro.informacoesAdicionaisServico = vnumhd;
+                                tmpFiltro.informacoesAdicionaisServico = vInfoAdicionais;
                             }
                             if (vObedecerRegraEcon == "N")
                             {
-                                tmpFiltro.quantidadeEconomiasResidencial = Convert.ToInt32(vCodPadrao);
-                                tmpFiltro.quantidadeEconomiasComercial = Convert.ToInt32(vNumPontos);
-                                tmpFiltro.quantidadeEconomiasIndustrial = Convert.ToInt32(vqt_reserv_baixo);
-                                tmpFiltro.quantidadeEconomiasPublica = Convert.ToInt32(vqt_tratamento_agua);
-                                tmpFiltro.quantidadeEconomiasOutras = Convert.ToInt32(vobservacao);
+                                tmpFiltro.quantidadeEconomiasResidencial = Convert.ToInt32(veconomia_dom);
+                                tmpFiltro.quantidadeEconomiasComercial = Convert.ToInt32(veconomia_com);
+                                tmpFiltro.quantidadeEconomiasIndustrial = Convert.ToInt32(veconomia_ind);
+                                tmpFiltro.quantidadeEconomiasPublica = Convert.ToInt32(veconomia_pub);
+                                tmpFiltro.quantidadeEconomiasOutras = Convert.ToInt32(veconomia_out);
                             }
                             else
                             {
@@ -2804,18 +2802,18 @@ namespace progSuporteTorvaDex.Model
                             tmpFiltro.tipoConfiguracaoMapaCadastral = Convert.ToInt32(vTipo_Rota_Leit);
                             tmpFiltro.quadrante = vquadrante_zona;
                             tmpFiltro.subQuadrante = vsub_quadrante_rota;
-                            tmpFiltro.setor = vcdlocalidade;
-                            tmpFiltro.quadra = vbairro;
-                            tmpFiltro.subQuadra = vqdr;
-                            tmpFiltro.lote = vlt;
-                            tmpFiltro.subLote = vsublt;
-                            if (vnm_letro.Trim() == "")
+                            tmpFiltro.setor = vsetor;
+                            tmpFiltro.quadra = vquadra;
+                            tmpFiltro.subQuadra = vsub_quadra;
+                            tmpFiltro.lote = vlote;
+                            tmpFiltro.subLote = vsub_lote;
+                            if (vsequencia.Trim() == "")
                             {
                                 // A blank unit sequence is sent as 0 so the conversion does not
                                 // throw.
-                                vnm_letro = "0";
+                                vsequencia = "0";
                             }
-                            tmpFiltro.numeroUnidade = Convert.ToInt32(vnm_letro);
+                            tmpFiltro.numeroUnidade = Convert.ToInt32(vsequencia);
                             string vLink = "";
                             // Geocoding is tried up to four times, each with a 5-second timeout:
                             // full address, then type plus street, then locality, then postal
@@ -2863,10 +2861,8 @@ namespace progSuporteTorvaDex.Model
                                         string xmlText = xml.InnerXml;
                                         // Takes the first <lat> and <lng> in the response text, so
                                         // the first result wins.
-                                        string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                        vLatitude = lat;
-                                        string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                        vLongitude = lng;
+                                        vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                        vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                     }
                                 }
                                 catch (Exception)
@@ -2906,10 +2902,8 @@ namespace progSuporteTorvaDex.Model
                                             xml.XmlResolver = null;
                                             xml.Load(response.Content.ReadAsStreamAsync().Result);
                                             string xmlText = xml.InnerXml;
-                                            string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                            vLatitude = lat;
-                                            string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                            vLongitude = lng;
+                                            vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                            vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                         }
                                     }
                                     catch (Exception)
@@ -2950,10 +2944,8 @@ namespace progSuporteTorvaDex.Model
                                             xml.XmlResolver = null;
                                             xml.Load(response.Content.ReadAsStreamAsync().Result);
                                             string xmlText = xml.InnerXml;
-                                            string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                            vLatitude = lat;
-                                            string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                            vLongitude = lng;
+                                            vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                            vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                         }
                                     }
                                     catch (Exception)
@@ -2978,10 +2970,8 @@ namespace progSuporteTorvaDex.Model
                                             xml.XmlResolver = null;
                                             xml.Load(response.Content.ReadAsStreamAsync().Result);
                                             string xmlText = xml.InnerXml;
-                                            string lat = getBetween(xmlText.ToString(), "<lat>", "</lat>");
-                                            vLatitude = lat;
-                                            string lng = getBetween(xmlText.ToString(), "<lng>", "</lng>");
-                                            vLongitude = lng;
+                                            vLatitude = getBetween(xmlText, "<lat>", "</lat>");
+                                            vLongitude = getBetween(xmlText, "<lng>", "</lng>");
                                         }
                                     }
                                     catch (Exception)
@@ -3023,11 +3013,11 @@ namespace progSuporteTorvaDex.Model
                             else
                             {
                                 tmpFiltro.utilizaEnvioNumeroElevadoEconomias = "S";
-                                tmpFiltro.numeroElevadoEconomiasResidencial = Convert.ToInt32(vCodPadrao);
-                                tmpFiltro.numeroElevadoEconomiasComercial = Convert.ToInt32(vNumPontos);
-                                tmpFiltro.numeroElevadoEconomiasIndustrial = Convert.ToInt32(vqt_reserv_baixo);
-                                tmpFiltro.numeroElevadoEconomiasPublica = Convert.ToInt32(vqt_tratamento_agua);
-                                tmpFiltro.numeroElevadoEconomiasOutras = Convert.ToInt32(vobservacao);
+                                tmpFiltro.numeroElevadoEconomiasResidencial = Convert.ToInt32(veconomia_dom);
+                                tmpFiltro.numeroElevadoEconomiasComercial = Convert.ToInt32(veconomia_com);
+                                tmpFiltro.numeroElevadoEconomiasIndustrial = Convert.ToInt32(veconomia_ind);
+                                tmpFiltro.numeroElevadoEconomiasPublica = Convert.ToInt32(veconomia_pub);
+                                tmpFiltro.numeroElevadoEconomiasOutras = Convert.ToInt32(veconomia_out);
                             }
                             tmpFiltro.observacaoTipoServico = vservicosexecutar;
                             lista.Add(tmpFiltro);
@@ -3064,7 +3054,7 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public System.Collections.Generic.List<RegistroA09_OS> PreencheA09(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA09_OS> e = new List<RegistroA09_OS>();
+            System.Collections.Generic.List<RegistroA09_OS> lista = new List<RegistroA09_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3079,7 +3069,7 @@ namespace progSuporteTorvaDex.Model
                             RegistroA09_OS tmpFiltro = new RegistroA09_OS();
                             tmpFiltro.codigoEquipe = Convert.ToInt32(reader["cod_equipe"].ToString());
                             tmpFiltro.codigoAgente = Convert.ToInt32(reader["cod_membro_exec"].ToString());
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3089,7 +3079,7 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Crew names and leaders, for the same crews as PreencheA09: situacao 'Z' with an active
@@ -3097,7 +3087,7 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public System.Collections.Generic.List<RegistroA08_OS> PreencheA08(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA08_OS> e = new List<RegistroA08_OS>();
+            System.Collections.Generic.List<RegistroA08_OS> lista = new List<RegistroA08_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3113,7 +3103,7 @@ namespace progSuporteTorvaDex.Model
                             tmpFiltro.codigo = Convert.ToInt32(reader["cod_equipe"].ToString());
                             tmpFiltro.nomeEquipe = reader["Descricao"].ToString();
                             tmpFiltro.codigoResponsavel = Convert.ToInt32(reader["cod_membro"].ToString());
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3123,14 +3113,14 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Active crew members who are not OS supervisors.
         /// </summary>
         public System.Collections.Generic.List<RegistroA07_OS> PreencheA07(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA07_OS> e = new List<RegistroA07_OS>();
+            System.Collections.Generic.List<RegistroA07_OS> lista = new List<RegistroA07_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3144,7 +3134,7 @@ namespace progSuporteTorvaDex.Model
                             RegistroA07_OS tmpFiltro = new RegistroA07_OS();
                             tmpFiltro.codigo = Convert.ToInt32(reader["cod_membro"].ToString());
                             tmpFiltro.nome = reader["Nome"].ToString();
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3154,14 +3144,14 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Impediment reasons of types 0 and 2. The type is sent as the service type.
         /// </summary>
         public System.Collections.Generic.List<RegistroA06_OS> PreencheA06(Orgao cOrgao)
         {
-            System.Collections.Generic.List<RegistroA06_OS> e = new List<RegistroA06_OS>();
+            System.Collections.Generic.List<RegistroA06_OS> lista = new List<RegistroA06_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3176,7 +3166,7 @@ namespace progSuporteTorvaDex.Model
                             tmpFiltro.codigo = Convert.ToInt32(reader["codimpedimento"].ToString());
                             tmpFiltro.descricao = reader["Descricao"].ToString();
                             tmpFiltro.tipoServico = Convert.ToInt32(reader["tipo"].ToString());
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3186,7 +3176,7 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
         /// <summary>
         /// Request types that issue orders. vTipoReqCorteIntegrado marks the type sent as the cut
@@ -3194,7 +3184,7 @@ namespace progSuporteTorvaDex.Model
         /// </summary>
         public System.Collections.Generic.List<RegistroA05_OS> PreencheA05(Orgao cOrgao, int vTipoReqCorteIntegrado)
         {
-            System.Collections.Generic.List<RegistroA05_OS> e = new List<RegistroA05_OS>();
+            System.Collections.Generic.List<RegistroA05_OS> lista = new List<RegistroA05_OS>();
             if (conexao.conectarRequerim(cOrgao))
             {
                 try
@@ -3214,19 +3204,19 @@ namespace progSuporteTorvaDex.Model
                         while (reader.Read())
                         {
                             RegistroA05_OS tmpFiltro = new RegistroA05_OS();
-                            string vSuperVisaoServico = "N";
+                            string vRealizaExamePredial = "N";
                             string vTipoAfericaoHidrometro = "0";
                             string vUtilizaQuestionario = "N";
                             if (reader["tipo_os"].ToString().Trim().Length > 0)
                             {
-                                string vAux;
-                                vAux = reader["tipo_os"].ToString().Trim();
+                                string vTipoOs;
+                                vTipoOs = reader["tipo_os"].ToString().Trim();
                                 // The same two-digit pairing is used as in PreencheA60. Code 6
                                 // sets meter test 1 and code 10 sets 2. If both are present, the
                                 // later pair wins.
                                 for (int i = 1; i <= reader["tipo_os"].ToString().Trim().Length; i = i + 2)
                                 {
-                                    switch (Convert.ToInt32(vAux.Substring(i - 1, 2)))
+                                    switch (Convert.ToInt32(vTipoOs.Substring(i - 1, 2)))
                                     {
                                         case 6: //TESTE EM HIDROMETRO
                                             vTipoAfericaoHidrometro = "1";
@@ -3235,7 +3225,7 @@ namespace progSuporteTorvaDex.Model
                                             vTipoAfericaoHidrometro = "2";
                                             break;
                                         case 4: //SOLICITADA VISTORIA PREDIAL
-                                            vSuperVisaoServico = "S";
+                                            vRealizaExamePredial = "S";
                                             break;
                                         case 12: //SOLICITADA PESQUISA
                                             vUtilizaQuestionario = "S";
@@ -3268,7 +3258,7 @@ namespace progSuporteTorvaDex.Model
                             {
                                 tmpFiltro.coletarDadosTecnicos = "N";
                             }
-                            tmpFiltro.realizaExamePredial = vSuperVisaoServico;
+                            tmpFiltro.realizaExamePredial = vRealizaExamePredial;
                             tmpFiltro.utilizaQuestionarioVistoria = vUtilizaQuestionario;
                             // validacampos_coletor holds S/N flags by position: 0 new meter, 1 new
                             // meter reading, 2 old meter reading, 3 vehicle. It must be at least
@@ -3343,7 +3333,7 @@ namespace progSuporteTorvaDex.Model
                             }
 
 
-                            e.Add(tmpFiltro);
+                            lista.Add(tmpFiltro);
                         }
                     }
                 }
@@ -3353,7 +3343,7 @@ namespace progSuporteTorvaDex.Model
                     System.Windows.Forms.MessageBox.Show("Erro ao executar progSuporteTorvaDex - iServiceWeb-" + Ex.ToString(), "Controle de Dados", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
-            return e;
+            return lista;
         }
     }
 }
