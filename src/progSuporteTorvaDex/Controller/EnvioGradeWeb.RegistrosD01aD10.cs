@@ -44,7 +44,7 @@ namespace progSuporteTorvaDex.Controller
                                                                     //que o Reader do registro anterior não foi fechado e o novo registro ainda não teve sua preparação para abertura do Reader
             bool blnExiste_TA = false;
             int i = 0;
-            string cAux2 = "", cAux1 = "";                              //Variaveis que armazenam o registro e sequencia que esta sendo gravado, a função de gravação salva todos os registros de retorno numa unica transação,caso tenha algum problema em um registro os demais registros são validados por essas variaveis ajuda muito na identificação 
+            string etapa = "", tipoRegistro = "";                              //Variaveis que armazenam o registro e sequencia que esta sendo gravado, a função de gravação salva todos os registros de retorno numa unica transação,caso tenha algum problema em um registro os demais registros são validados por essas variaveis ajuda muito na identificação 
                                                                     //do problema para avisar ao usuario
             cGradeLeit = gradeLeit;                                     //convertendo objeto gradeleit para modulo Gradeleit
             // Stored on the instance before the first gravarLog call, so every log call made
@@ -64,19 +64,19 @@ namespace progSuporteTorvaDex.Controller
                     gravarLog(1, "Gravando dados de recebimento de Grade de leitura", 2);
 
                     //Registro D01
-                    cAux1 = "D01";
+                    tipoRegistro = "D01";
                     // From here on, an error reported as "D01 | 01" means the list itself could
                     // not be read.
-                    cAux2 = "01";
+                    etapa = "01";
                     // An empty list is logged and skipped, and the method moves on to the next
                     // record type. A null list throws here and aborts the grid.
                     if (gradeRetorno.d01.Count > 0)
                     {
-                        cAux2 = "02";
+                        etapa = "02";
                         List<RegistroD01> listaD01 = gradeRetorno.d01;
                         i = 0;
                         gravarLog(1, "Gravando dados de recebimento de Grade de leitura - D01", 2);
-                        cAux2 = "03";
+                        etapa = "03";
                         foreach (RegistroD01 registroRecebido in listaD01)
                         {
                             // The validated copy is the one used for both the existence check and
@@ -84,7 +84,7 @@ namespace progSuporteTorvaDex.Controller
                             RegistroD01 registro = validarRegistroD01(registroRecebido);
                             // The index marks which record of this type is in progress. The
                             // suffixes a to e then mark the step reached within that record.
-                            cAux2 = "03-" + i.ToString();
+                            etapa = "03-" + i.ToString();
                             blnExiste_TA = false;
                             // A D01 row is keyed by the grid (Grade, Data_ref, Cod_gradeMista,
                             // Indice) plus the record code. The count decides between insert and
@@ -115,7 +115,7 @@ namespace progSuporteTorvaDex.Controller
                             rdBD.Dispose();
                             rdBD.Close();
                             blnReaderAberto = false;
-                            cAux2 = "03-" + i.ToString() + "-a";
+                            etapa = "03-" + i.ToString() + "-a";
 
                             // This choice is made per record. If a list holds the same key twice,
                             // the first occurrence inserts the row and the second one updates it,
@@ -125,9 +125,9 @@ namespace progSuporteTorvaDex.Controller
                             else
                                 cSQL = "UPDATE GradeLeit_D01 SET efetuouVisita                     = @efetuouVisita, leituraAtual                      = @leituraAtual, dataColeta                        = @dataColeta, horaColeta                        = @horaColeta, codigoOcorrencia01                = @codigoOcorrencia01, codigoOcorrencia02                = @codigoOcorrencia02, codigoOcorrencia03                = @codigoOcorrencia03, impressaoConta                    = @impressaoConta, valorTBOAgua                      = @valorTBOAgua, valorAgua                         = @valorAgua, valorTBOEsgoto                    = @valorTBOEsgoto, valorEsgoto                       = @valorEsgoto, valorICMS                         = @valorICMS, valorFISAN                        = @valorFISAN, valorTotal                        = @valorTotal, consumoReal                       = @consumoReal, consumoFaturado                   = @consumoFaturado, leituraCalculada                  = @leituraCalculada, existeFotoHidrometro              = @existeFotoHidrometro, existeFotoFachada                 = @existeFotoFachada, existeFotoAdulteracaoHidrometro   = @existeFotoAdulteracaoHidrometro, existeFotoOutros                  = @existeFotoOutros, mesAnoReferenciaFatura            = @mesAnoReferenciaFatura, numeroFatura                      = @numeroFatura, campoLivre                        = @campoLivre, clienteRecadastrado               = @clienteRecadastrado, dataVencimento                    = @dataVencimento, consumoRealElevado                = @consumoRealElevado, consumoFaturadoElevado            = @consumoFaturadoElevado, numeroContasImpressas             = @numeroContasImpressas, codigoBarrasCalculado             = @codigoBarrasCalculado, calculouConta                     = @calculouConta, leiCodigo                         = @leiCodigo, nomeFotoImpressa                  = @nomeFotoImpressa, calculouConsumoProporcionalNumeroDias = @calculouConsumoProporcionalNumeroDias, grupo                             = @grupo, campoParaUsoFuturo                = @campoParaUsoFuturo, setor                             = @setor, face                              = @face, subQuadranteRota                  = @subQuadranteRota, sequencia                         = @sequencia, tipoAgente                        = @tipoAgente, codigoAgente                      = @codigoAgente, isentouFaturaGrupoCalculo         = @isentouFaturaGrupoCalculo, imprimiuComunicadoDebito          = @imprimiuComunicadoDebito, imprimiuComunicadoConsumoAlterado = @imprimiuComunicadoConsumoAlterado, imprimiuComunicadoQuitacaoAnual   = @imprimiuComunicadoQuitacaoAnual, imprimiuComunicadoPorOcorrencia   = @imprimiuComunicadoPorOcorrencia, tipoRepasse                       = @tipoRepasse, codigoFonteAlternativa            = @codigoFonteAlternativa, longitudeGPS                      = @longitudeGPS, latitudeGPS                       = @latitudeGPS, codigoTipoEntregaFatura           = @codigoTipoEntregaFatura, creditoRemanescente               = @creditoRemanescente, linhaDigitavelCalculada           = @linhaDigitavelCalculada WHERE Grade          = @Grade          AND Data_ref       = @Data_ref       AND Cod_gradeMista = @Cod_gradeMista AND Indice         = @Indice         AND Codigo         = @codigo";
 
-                            cAux2 = "03-" + i.ToString() + "-b";
+                            etapa = "03-" + i.ToString() + "-b";
                             cBD = new SqlCommand(cSQL, cConexao.conexaoSQL);
-                            cAux2 = "03-" + i.ToString() + "-c";
+                            etapa = "03-" + i.ToString() + "-c";
                             cBD.Parameters.Add(new SqlParameter("@Grade", gradeLeit.Grade));
                             cBD.Parameters.Add(new SqlParameter("@Data_ref", gradeLeit.Data_ref));
                             cBD.Parameters.Add(new SqlParameter("@Cod_gradeMista", gradeLeit.Cod_gradeMista));
@@ -195,35 +195,35 @@ namespace progSuporteTorvaDex.Controller
                             cBD.Parameters.Add(new SqlParameter("@codigoTipoEntregaFatura", registro.codigoTipoEntregaFatura));
                             cBD.Parameters.Add(new SqlParameter("@creditoRemanescente", registro.creditoRemanescente));
                             cBD.Parameters.Add(new SqlParameter("@linhaDigitavelCalculada", registro.linhaDigitavelCalculada));
-                            cAux2 = "03-" + i.ToString() + "-d";
+                            etapa = "03-" + i.ToString() + "-d";
                             cBD.ExecuteNonQuery();
                             cBD.Dispose();
-                            cAux2 = "03-" + i.ToString() + "-e";
+                            etapa = "03-" + i.ToString() + "-e";
                             i++;
                         }
-                        cAux2 = "04";
+                        etapa = "04";
                         // At this point i equals the number of D01 records written.
                         gravarLog(1, "Registro D01 importado com sucesso! [" + i.ToString() + " qte reg.]", 2);
                     }
                     else
                     {
-                        cAux2 = "05";
+                        etapa = "05";
                         gravarLog(1, "Nenhum registro D01 para gravar!", 2);
                     }
 
                     //Registro D02
-                    cAux1 = "D02";
-                    cAux2 = "01";
+                    tipoRegistro = "D02";
+                    etapa = "01";
                     if (gradeRetorno.d02.Count > 0)
                     {
                         List<RegistroD02> listaD02 = gradeRetorno.d02;
                         i = 0;
-                        cAux2 = "02";
+                        etapa = "02";
                         gravarLog(1, "Gravando dados de recebimento de Grade de leitura - D02", 2);
                         foreach (RegistroD02 registroRecebido in listaD02)
                         {
                             RegistroD02 registro = validarRegistroD02(registroRecebido);
-                            cAux2 = "03-" + i.ToString();
+                            etapa = "03-" + i.ToString();
                             blnExiste_TA = false;
                             // A D02 row is keyed by the grid plus client and service code, so one
                             // client can have several service rows.
@@ -244,7 +244,7 @@ namespace progSuporteTorvaDex.Controller
                                     if (int.Parse(rdBD["vConta"].ToString().Trim()) > 0) blnExiste_TA = true;
                                 }
                             }
-                            cAux2 = "03-" + i.ToString() + "-a";
+                            etapa = "03-" + i.ToString() + "-a";
                             cBD.Dispose();
                             rdBD.Dispose();
                             rdBD.Close();
@@ -257,7 +257,7 @@ namespace progSuporteTorvaDex.Controller
                             else
                                 cSQL = "UPDATE GradeLeit_D02 SET tipo                         = @tipo,                        valorCalculado               = @valorCalculado,              descricaoServico             = @descricaoServico,            stringEspecial               = @stringEspecial,              valorRemanescenteDesconto    = @valorRemanescenteDesconto    WHERE Grade = @Grade AND Data_ref = @Data_ref AND Cod_gradeMista = @Cod_gradeMista AND Indice = @Indice AND cliCodigo = @cliCodigo AND codigo = @codigo";
 
-                            cAux2 = "03-" + i.ToString() + "-b";
+                            etapa = "03-" + i.ToString() + "-b";
                             cBD = new SqlCommand(cSQL, cConexao.conexaoSQL);
                             cBD.Parameters.Add(new SqlParameter("@Grade", gradeLeit.Grade));
                             cBD.Parameters.Add(new SqlParameter("@Data_ref", gradeLeit.Data_ref));
@@ -270,35 +270,35 @@ namespace progSuporteTorvaDex.Controller
                             cBD.Parameters.Add(new SqlParameter("@descricaoServico", registro.descricaoServico));
                             cBD.Parameters.Add(new SqlParameter("@stringEspecial", registro.stringEspecial));
                             cBD.Parameters.Add(new SqlParameter("@valorRemanescenteDesconto", registro.valorRemanescenteDesconto));
-                            cAux2 = "03-" + i.ToString() + "-c";
+                            etapa = "03-" + i.ToString() + "-c";
                             cBD.ExecuteNonQuery();
-                            cAux2 = "03-" + i.ToString() + "-d";
+                            etapa = "03-" + i.ToString() + "-d";
                             cBD.Dispose();
-                            cAux2 = "03-" + i.ToString() + "-e";
+                            etapa = "03-" + i.ToString() + "-e";
                             i++;
                         }
-                        cAux2 = "04";
+                        etapa = "04";
                         gravarLog(1, "Registro D02 importado com sucesso! [" + i.ToString() + " qte reg.]", 2);
                     }
                     else
                     {
-                        cAux2 = "05";
+                        etapa = "05";
                         gravarLog(1, "Nenhum registro D02 para gravar!", 2);
                     }
 
                     //Registro D03
-                    cAux1 = "D03";
-                    cAux2 = "01";
+                    tipoRegistro = "D03";
+                    etapa = "01";
                     if (gradeRetorno.d03.Count > 0)
                     {
                         List<RegistroD03> listaD03 = gradeRetorno.d03;
-                        cAux2 = "02";
+                        etapa = "02";
                         i = 0;
                         gravarLog(1, "Gravando dados de recebimento de Grade de leitura - D03", 2);
                         foreach (RegistroD03 registroRecebido in listaD03)
                         {
                             RegistroD03 registro = validarRegistroD03(registroRecebido);
-                            cAux2 = "03-" + i.ToString();
+                            etapa = "03-" + i.ToString();
                             blnExiste_TA = false;
                             // A D03 row is keyed by the grid plus client only, which gives one
                             // customer record update per client per grid.
@@ -318,7 +318,7 @@ namespace progSuporteTorvaDex.Controller
                                     if (int.Parse(rdBD["vConta"].ToString().Trim()) > 0) blnExiste_TA = true;
                                 }
                             }
-                            cAux2 = "03-" + i.ToString() + "-a";
+                            etapa = "03-" + i.ToString() + "-a";
                             cBD.Dispose();
                             rdBD.Dispose();
                             rdBD.Close();
@@ -331,7 +331,7 @@ namespace progSuporteTorvaDex.Controller
                             else
                                 cSQL = "UPDATE GradeLeit_D03 SET numeroMoradores       = @numeroMoradores, rua                   = @rua, numero                = @numero, complemento           = @complemento, bairro                = @bairro, nome                  = @nome, numeroSerieHidrometro = @numeroSerieHidrometro, economiaCategoria01   = @economiaCategoria01, economiaCategoria02   = @economiaCategoria02, economiaCategoria03   = @economiaCategoria03, economiaCategoria04   = @economiaCategoria04, economiaCategoria05   = @economiaCategoria05, observacao            = @observacao, telefone01            = @telefone01, telefone02            = @telefone02, tipoCategoria01       = @tipoCategoria01, subCategoria01        = @subCategoria01, tipoCategoria02       = @tipoCategoria02, subCategoria02        = @subCategoria02, tipoCategoria03       = @tipoCategoria03, subCategoria03        = @subCategoria03, tipoCategoria04       = @tipoCategoria04, subCategoria04        = @subCategoria04, tipoCategoria05       = @tipoCategoria05, subCategoria05        = @subCategoria05, ruaCodigo             = @ruaCodigo, baiCodigo             = @baiCodigo, documento             = @documento, subQuadranteRota      = @subQuadranteRota, unidadeSequencia      = @unidadeSequencia, rg                    = @rg, cpf                   = @cpf, cnpj                  = @cnpj, localizacaoHidrometro = @localizacaoHidrometro WHERE Grade          = @Grade          AND Data_ref       = @Data_ref       AND Cod_gradeMista = @Cod_gradeMista AND Indice         = @Indice         AND cliCodigo      = @cliCodigo ";
 
-                            cAux2 = "03-" + i.ToString() + "-b";
+                            etapa = "03-" + i.ToString() + "-b";
                             cBD = new SqlCommand(cSQL, cConexao.conexaoSQL);
                             cBD.Parameters.Add(new SqlParameter("@Grade", gradeLeit.Grade));
                             cBD.Parameters.Add(new SqlParameter("@Data_ref", gradeLeit.Data_ref));
@@ -372,37 +372,37 @@ namespace progSuporteTorvaDex.Controller
                             cBD.Parameters.Add(new SqlParameter("@cpf", registro.cpf));
                             cBD.Parameters.Add(new SqlParameter("@cnpj", registro.cnpj));
                             cBD.Parameters.Add(new SqlParameter("@localizacaoHidrometro", registro.localizacaoHidrometro));
-                            cAux2 = "03-" + i.ToString() + "-c";
+                            etapa = "03-" + i.ToString() + "-c";
                             cBD.ExecuteNonQuery();
-                            cAux2 = "03-" + i.ToString() + "-d";
+                            etapa = "03-" + i.ToString() + "-d";
                             cBD.Dispose();
-                            cAux2 = "03-" + i.ToString() + "-e";
+                            etapa = "03-" + i.ToString() + "-e";
                             i++;
                         }
-                        cAux2 = "04";
+                        etapa = "04";
                         gravarLog(1, "Registro D03 importado com sucesso! [" + i.ToString() + " qte reg.]", 2);
                     }
                     else
                     {
-                        cAux2 = "05";
+                        etapa = "05";
                         gravarLog(1, "Nenhum registro D03 para gravar!", 2);
                     }
 
                     //Registro D08 (dados Pix)
-                    cAux1 = "D08";
-                    cAux2 = "01";
+                    tipoRegistro = "D08";
+                    etapa = "01";
                     // The same empty-list handling as D01 applies: an empty list is logged and the
                     // method continues.
                     if (gradeRetorno.d08.Count > 0)
                     {
                         List<RegistroD08> listaD08 = gradeRetorno.d08;
-                        cAux2 = "02";
+                        etapa = "02";
                         i = 0;
                         gravarLog(1, "Gravando dados Pix - D08", 2);
                         foreach (RegistroD08 registroRecebido in listaD08)
                         {
                             RegistroD08 registro = validarRegistroD08(registroRecebido);
-                            cAux2 = "03-" + i.ToString();
+                            etapa = "03-" + i.ToString();
                             blnExiste_TA = false;
                             // D08 rows are keyed only by grade, data_ref and client, without
                             // Cod_gradeMista or Indice. Two grids sharing grade and reference
@@ -416,7 +416,7 @@ namespace progSuporteTorvaDex.Controller
                             // returned value means a row exists.
                             blnExiste_TA = cBD.ExecuteScalar() != null;
                             cBD.Dispose();
-                            cAux2 = "03-" + i.ToString() + "-a";
+                            etapa = "03-" + i.ToString() + "-a";
                             // No reader is opened for D08, so the flag is only reset here.
                             blnReaderAberto = false;
 
@@ -425,7 +425,7 @@ namespace progSuporteTorvaDex.Controller
                             else
                                 cSQL = "update GradeLeit_D08 set Grade      =@grade, Data_ref   =@data_ref, cliCodigo  =@clicodigo, txid       =@txid, tipopix    =@tipopix, qrcode     =@qrcode where Grade     =@grade      and Data_ref   =@data_ref   and cliCodigo  =@clicodigo  ";
 
-                            cAux2 = "03-" + i.ToString() + "-b";
+                            etapa = "03-" + i.ToString() + "-b";
                             cBD = new SqlCommand(cSQL, cConexao.conexaoSQL);
                             cBD.Parameters.Add(new SqlParameter("@grade", gradeLeit.Grade));
                             cBD.Parameters.Add(new SqlParameter("@data_ref", gradeLeit.Data_ref));
@@ -435,36 +435,36 @@ namespace progSuporteTorvaDex.Controller
                             // The parameter is added last, but SqlClient binds by name, so the
                             // order of Add calls does not matter.
                             cBD.Parameters.Add(new SqlParameter("@clicodigo", registro.codigoCliente));
-                            cAux2 = "03-" + i.ToString() + "-d";
+                            etapa = "03-" + i.ToString() + "-d";
                             cBD.ExecuteNonQuery();
                             cBD.Dispose();
-                            cAux2 = "03-" + i.ToString() + "-e";
+                            etapa = "03-" + i.ToString() + "-e";
                             i++;
                         }
-                        cAux2 = "04";
+                        etapa = "04";
                         gravarLog(1, "Registro D08 importado com sucesso! [" + i.ToString() + " qte reg.]", 2);
                     }
                     else
                     {
-                        cAux2 = "05";
+                        etapa = "05";
                         gravarLog(1, "Nenhum registro D08 para gravar!", 2);
                     }
 
                     //Registro D10
-                    cAux1 = "D10";
-                    cAux2 = "01";
+                    tipoRegistro = "D10";
+                    etapa = "01";
                     // The same empty-list handling applies here; D10 is the last record type
                     // written before the success log.
                     if (gradeRetorno.d10.Count > 0)
                     {
                         List<RegistroD10> listaD10 = gradeRetorno.d10;
-                        cAux2 = "02";
+                        etapa = "02";
                         i = 0;
                         gravarLog(1, "Gravando dados de recebimento de Grade de leitura - D10", 2);
                         foreach (RegistroD10 registroRecebido in listaD10)
                         {
                             RegistroD10 registro = validarRegistroD10(registroRecebido);
-                            cAux2 = "03-" + i.ToString();
+                            etapa = "03-" + i.ToString();
                             blnExiste_TA = false;
                             // A D10 row is keyed by the grid plus client, reading code, operation
                             // type and line. The update below never changes these key columns.
@@ -493,7 +493,7 @@ namespace progSuporteTorvaDex.Controller
                                     if (int.Parse(rdBD["vConta"].ToString().Trim()) > 0) blnExiste_TA = true;
                                 }
                             }
-                            cAux2 = "03-" + i.ToString() + "-a";
+                            etapa = "03-" + i.ToString() + "-a";
                             cBD.Dispose();
                             rdBD.Dispose();
                             rdBD.Close();
@@ -504,7 +504,7 @@ namespace progSuporteTorvaDex.Controller
                             else
                                 cSQL = "UPDATE GradeLeit_D10 SET dataHoraOperacao            = @dataHoraOperacao, leitura                     = @leitura, ocorrencia                  = @ocorrencia, valorTotal                  = @valorTotal, consumoReal                 = @consumoReal, consumoFaturado             = @consumoFaturado, consumoAlterado             = @consumoAlterado, tempoProcessamentoImpressao = @tempoProcessamentoImpressao, versaoDesktop               = @versaoDesktop, versaoColetor               = @versaoColetor, prefixo                     = @prefixo WHERE Grade          = @Grade          AND Data_ref       = @Data_ref       AND Cod_gradeMista = @Cod_gradeMista AND Indice         = @Indice         AND cliCodigo      = @cliCodigo      AND leiCodigo      = @leiCodigo      AND tipoOperacao   = @tipoOperacao   AND linha          = @linha ";
 
-                            cAux2 = "03-" + i.ToString() + "-b";
+                            etapa = "03-" + i.ToString() + "-b";
                             cBD = new SqlCommand(cSQL, cConexao.conexaoSQL);
                             cBD.Parameters.Add(new SqlParameter("@Grade", gradeLeit.Grade));
                             cBD.Parameters.Add(new SqlParameter("@Data_ref", gradeLeit.Data_ref));
@@ -566,22 +566,22 @@ namespace progSuporteTorvaDex.Controller
                             cBD.Parameters.Add(new SqlParameter("@versaoColetor", registro.versaoColetor));
                             cBD.Parameters.Add(new SqlParameter("@prefixo", registro.prefixo));
                             cBD.Parameters.Add(new SqlParameter("@linha", registro.linha));
-                            cAux2 = "03-" + i.ToString() + "-c";
+                            etapa = "03-" + i.ToString() + "-c";
                             cBD.ExecuteNonQuery();
                             // The suffix here repeats "e" instead of "d", so "e" on a D10 error
                             // can mean either the step just before the Dispose call or the one
                             // just after it.
-                            cAux2 = "03-" + i.ToString() + "-e";
+                            etapa = "03-" + i.ToString() + "-e";
                             cBD.Dispose();
-                            cAux2 = "03-" + i.ToString() + "-e";
+                            etapa = "03-" + i.ToString() + "-e";
                             i++;
                         }
-                        cAux2 = "04";
+                        etapa = "04";
                         gravarLog(1, "Registro D10 importado com sucesso! [" + i.ToString() + " qte reg.]", 2);
                     }
                     else
                     {
-                        cAux2 = "05";
+                        etapa = "05";
                         gravarLog(1, "Nenhum registro D10 para gravar!", 2);
                     }
 
@@ -598,7 +598,7 @@ namespace progSuporteTorvaDex.Controller
             }
             catch (Exception error)
             {
-                // cAux1 holds the record type and cAux2 holds the step inside it, so the message
+                // tipoRegistro holds the record type and etapa holds the step inside it, so the message
                 // pinpoints where the failure happened. For example, "D02 | 03-4-b" means the
                 // fifth D02 record failed after its existence check and before its write was
                 // executed. "01" means the failure came before the list was examined.
@@ -607,10 +607,10 @@ namespace progSuporteTorvaDex.Controller
                     // This branch only runs when the exception was thrown while a reader was
                     // marked open, which means between ExecuteReader and the reset of the flag.
                     if (blnReaderAberto) { cBD.Dispose(); blnReaderAberto = false; }
-                    gravarLog(0, "Erro ao gravar registro de Grade de leitura de recebimento[" + cAux1 + " | " + cAux2 + "]: " + error.Message, 2);
+                    gravarLog(0, "Erro ao gravar registro de Grade de leitura de recebimento[" + tipoRegistro + " | " + etapa + "]: " + error.Message, 2);
                 }
                 else
-                    MessageBox.Show("Erro ao gravar registro de Grade de leitura de recebimento [" + cAux1 + " | " + cAux2 + "]:\n" + error.Message, "Controle de Dados", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("Erro ao gravar registro de Grade de leitura de recebimento [" + tipoRegistro + " | " + etapa + "]:\n" + error.Message, "Controle de Dados", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                 return false;
             }
