@@ -45,7 +45,7 @@ namespace progSuporteTorvaDex.Controller {
             String token = "";
             Int32 instituicao = 0;
             String vStrSQL = "";
-            String SQLCmd2 = "GerarArqBDA";
+            String vTela = "GerarArqBDA";
             String vSistema = this.cParametros.Sistema;
             Boolean vOkControleTelas = false;
             List<DadosEnvio_XMLPrescomp> ordersArrecadacao = null;
@@ -59,7 +59,7 @@ namespace progSuporteTorvaDex.Controller {
 
                 try {
                     controleTelasService cTela = new controleTelasService();
-                    List<ControleTelas> vControleTela = cTela.listaControleTelas(vSistema, SQLCmd2, vBanco);
+                    List<ControleTelas> vControleTela = cTela.listaControleTelas(vSistema, vTela, vBanco);
                     if (vControleTela != null) {
                         vOkControleTelas = true;
 
