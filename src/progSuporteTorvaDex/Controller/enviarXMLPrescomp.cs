@@ -50,7 +50,7 @@ namespace progSuporteTorvaDex.Controller {
             Boolean vOkControleTelas = false;
             List<DadosEnvio_XMLPrescomp> ordersArrecadacao = null;
             Int32 qteRegistros = 0;
-            String vXmlWriter;
+            String vXml;
 
             ConexaoBD vBanco = new ConexaoBD();
 
@@ -110,29 +110,29 @@ namespace progSuporteTorvaDex.Controller {
                                 ordersArrecadacao = new List<DadosEnvio_XMLPrescomp>();
 
                                 while (vRS_Prescomp.Read()) {
-                                    vXmlWriter = "<arrecadacao>";
-                                    vXmlWriter = vXmlWriter + "\r\n<token>" + System.Security.SecurityElement.Escape(token) + "</token>";
-                                    vXmlWriter = vXmlWriter + "\r\n<instituicao>" + instituicao.ToString() + "</instituicao>";
-                                    vXmlWriter = vXmlWriter + "\r\n<idExerins>" + System.Security.SecurityElement.Escape(vRS_Prescomp["idExerins"].ToString()) + "</idExerins>";
-                                    vXmlWriter = vXmlWriter + "\r\n<codRubrica>" + System.Security.SecurityElement.Escape(vRS_Prescomp["codRubrica"].ToString()) + "</codRubrica>";
+                                    vXml = "<arrecadacao>";
+                                    vXml = vXml + "\r\n<token>" + System.Security.SecurityElement.Escape(token) + "</token>";
+                                    vXml = vXml + "\r\n<instituicao>" + instituicao.ToString() + "</instituicao>";
+                                    vXml = vXml + "\r\n<idExerins>" + System.Security.SecurityElement.Escape(vRS_Prescomp["idExerins"].ToString()) + "</idExerins>";
+                                    vXml = vXml + "\r\n<codRubrica>" + System.Security.SecurityElement.Escape(vRS_Prescomp["codRubrica"].ToString()) + "</codRubrica>";
                                     // The amount is parsed with the current culture, then written
                                     // with minhaCultura. For example, 10 becomes "10.00".
-                                    vXmlWriter = vXmlWriter + "\r\n<vlrLancto>" + string.Format(this.minhaCultura, "{0:N}", double.Parse(vRS_Prescomp["vlrLancto"].ToString())) + "</vlrLancto>";
+                                    vXml = vXml + "\r\n<vlrLancto>" + string.Format(this.minhaCultura, "{0:N}", double.Parse(vRS_Prescomp["vlrLancto"].ToString())) + "</vlrLancto>";
                                     // The date is parsed with the current culture and always
                                     // written as dd/MM/yyyy.
-                                    vXmlWriter = vXmlWriter + "\r\n<dtaLancto>" + Convert.ToDateTime(vRS_Prescomp["dtaLancto"].ToString()).ToString("dd/MM/yyyy") + "</dtaLancto>";
-                                    vXmlWriter = vXmlWriter + "\r\n<codConta>" + System.Security.SecurityElement.Escape(vRS_Prescomp["codConta"].ToString()) + "</codConta>";
-                                    vXmlWriter = vXmlWriter + "\r\n<tipo>" + System.Security.SecurityElement.Escape(vRS_Prescomp["tipo"].ToString()) + "</tipo>";
+                                    vXml = vXml + "\r\n<dtaLancto>" + Convert.ToDateTime(vRS_Prescomp["dtaLancto"].ToString()).ToString("dd/MM/yyyy") + "</dtaLancto>";
+                                    vXml = vXml + "\r\n<codConta>" + System.Security.SecurityElement.Escape(vRS_Prescomp["codConta"].ToString()) + "</codConta>";
+                                    vXml = vXml + "\r\n<tipo>" + System.Security.SecurityElement.Escape(vRS_Prescomp["tipo"].ToString()) + "</tipo>";
                                     // The historico column is selected, but a fixed text is always
                                     // sent.
-                                    vXmlWriter += "\r\n<historico>VALOR ARRECADADO NESTA DATA</historico>";
-                                    vXmlWriter += "</arrecadacao>";
+                                    vXml += "\r\n<historico>VALOR ARRECADADO NESTA DATA</historico>";
+                                    vXml += "</arrecadacao>";
 
                                     DadosEnvio_XMLPrescomp ordStatus = new DadosEnvio_XMLPrescomp();
                                     // The key is kept with the XML so the reply can be stored
                                     // against the same histArrecadacao row.
                                     ordStatus.indice = Int32.Parse(vRS_Prescomp["indice"].ToString());
-                                    ordStatus.xml = vXmlWriter;
+                                    ordStatus.xml = vXml;
                                     ordersArrecadacao.Add(ordStatus);
                                 }
                             }
@@ -174,12 +174,12 @@ namespace progSuporteTorvaDex.Controller {
         /// <summary>
         /// Returns true only when the server answers 200 and the parsed reply has been recorded.
         /// </summary>
-        private Boolean enviar(String urlWebService, String xmlWriter, int indiceArrecadacao, arrecadacaoService arrecadacaoServices) {
+        private Boolean enviar(String urlWebService, String xmlEnvio, int indiceArrecadacao, arrecadacaoService arrecadacaoServices) {
             try {
                 HttpWebRequest requestWebService = (HttpWebRequest)HttpWebRequest.Create(urlWebService);
                 // ContentLength must equal the byte count written. Characters outside ASCII are
                 // encoded as '?'.
-                byte[] data = System.Text.Encoding.ASCII.GetBytes(xmlWriter);
+                byte[] data = System.Text.Encoding.ASCII.GetBytes(xmlEnvio);
 
                 requestWebService.ContentType = @"application/xml; encoding='utf-8'";
                 requestWebService.ContentLength = data.Length;
@@ -204,7 +204,7 @@ namespace progSuporteTorvaDex.Controller {
                         return false;
 
                     // The sent XML is stored alongside the reply for this entry.
-                    response_XMLPrescomp.xmlEnvio = xmlWriter;
+                    response_XMLPrescomp.xmlEnvio = xmlEnvio;
                     if (arrecadacaoServices.gravaMensagemArrecadacao(response_XMLPrescomp, indiceArrecadacao)) {
                         return true;
                     } else {
@@ -224,14 +224,14 @@ namespace progSuporteTorvaDex.Controller {
         }
 
         /// <summary>
-        /// The reply is parsed as XML, despite the parameter name. Parse errors are logged as "(d)"
+        /// The reply is parsed as XML. Parse errors are logged as "(d)"
         /// and null is returned.
         /// </summary>
-        public Response_XMLPrescomp DeserializeObject(string json, arrecadacaoService arrecadacaoServices) {
+        public Response_XMLPrescomp DeserializeObject(string xml, arrecadacaoService arrecadacaoServices) {
             try {
                 Response_XMLPrescomp response = new Response_XMLPrescomp();
 
-                StringReader stringReader = new StringReader(json);
+                StringReader stringReader = new StringReader(xml);
 
                 XmlDocument vXMLDoc = new XmlDocument();
                 // With no resolver, external DTDs and entities in the reply are never fetched.
