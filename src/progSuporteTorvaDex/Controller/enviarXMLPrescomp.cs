@@ -128,12 +128,12 @@ namespace progSuporteTorvaDex.Controller {
                                     vXml += "\r\n<historico>VALOR ARRECADADO NESTA DATA</historico>";
                                     vXml += "</arrecadacao>";
 
-                                    DadosEnvio_XMLPrescomp ordStatus = new DadosEnvio_XMLPrescomp();
+                                    DadosEnvio_XMLPrescomp dadosEnvio = new DadosEnvio_XMLPrescomp();
                                     // The key is kept with the XML so the reply can be stored
                                     // against the same histArrecadacao row.
-                                    ordStatus.indice = Int32.Parse(vRS_Prescomp["indice"].ToString());
-                                    ordStatus.xml = vXml;
-                                    ordersArrecadacao.Add(ordStatus);
+                                    dadosEnvio.indice = Int32.Parse(vRS_Prescomp["indice"].ToString());
+                                    dadosEnvio.xml = vXml;
+                                    ordersArrecadacao.Add(dadosEnvio);
                                 }
                             }
                             vRS_Prescomp.Dispose();
