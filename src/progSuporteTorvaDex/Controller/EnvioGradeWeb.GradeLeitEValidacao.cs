@@ -272,7 +272,7 @@ namespace progSuporteTorvaDex.Controller
                         scBusca = new SqlCommand(strSQL, cConexao.conexaoSQL);
                         // A null Data_ref is sent as an empty string. This keeps the parameter
                         // from being left without a value.
-                        scBusca.Parameters.Add(new SqlParameter("@Data_ref", (object)gradeLeit.Data_ref ?? ""));
+                        scBusca.Parameters.Add(new SqlParameter("@Data_ref", gradeLeit.Data_ref ?? ""));
                         drBusca = scBusca.ExecuteReader();
 
                         if (drBusca.HasRows)

@@ -647,7 +647,7 @@ namespace progSuporteTorvaDex.Controller
                     // throws, and that error is caught and turned into an empty result.
                     cmdLeituraSQL.Parameters.Add(new SqlParameter("@sistema", formOrigem.sistema.Trim()));
                     cmdLeituraSQL.Parameters.Add(new SqlParameter("@tela", tela.Trim()));
-                    cmdLeituraSQL.Parameters.Add(new SqlParameter("@indice", (object)indice));
+                    cmdLeituraSQL.Parameters.Add(new SqlParameter("@indice", indice));
                     cmdSQLReader = cmdLeituraSQL.ExecuteReader();
 
                     if (cmdSQLReader.HasRows)

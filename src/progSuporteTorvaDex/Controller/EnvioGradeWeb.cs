@@ -53,7 +53,7 @@ namespace progSuporteTorvaDex.Controller
             cmd.Parameters.AddWithValue("@Grade", gradeLeit.Grade);
             // A null Data_ref is sent as an empty string rather than DBNull, so the WHERE clause
             // compares against '' instead of matching no row through NULL.
-            cmd.Parameters.AddWithValue("@Data_ref", (object)gradeLeit.Data_ref ?? "");
+            cmd.Parameters.AddWithValue("@Data_ref", gradeLeit.Data_ref ?? "");
             cmd.Parameters.AddWithValue("@Cod_gradeMista", gradeLeit.Cod_gradeMista);
             cmd.Parameters.AddWithValue("@Indice", gradeLeit.Indice);
         }
@@ -102,7 +102,7 @@ namespace progSuporteTorvaDex.Controller
                 adicionarParametrosGrade(cmd, cGradeLeit);
                 cmd.Parameters.AddWithValue("@TipoEvento", tipoEvento);
                 cmd.Parameters.AddWithValue("@Mensagem", mensagem.Trim());
-                cmd.Parameters.AddWithValue("@Operador", (object)cOrgao.OperadorSys ?? "");
+                cmd.Parameters.AddWithValue("@Operador", cOrgao.OperadorSys ?? "");
                 cmd.Parameters.AddWithValue("@Operacao", operacao);
                 // The insert runs on the same connection as the search. Every caller therefore
                 // closes its data reader before calling this method, because that connection can
