@@ -19,7 +19,6 @@ namespace progSuporteTorvaDex.Controller
         {
             bool result = false;
             bool conectado = false;
-            bool okInsert = false;
             string strInsert = "";
             try
             {

@@ -95,7 +95,6 @@ namespace progSuporteTorvaDex.Controller
                     reader.Close();
                     cmd.Dispose();
                     sqlReaderOpen = false;
-                    sqlReaderOpen = false;
 
                     gravarLog(1, "Concluido busca de dados A13 [" + qteReg.ToString() + " qte reg.]", 1);
 

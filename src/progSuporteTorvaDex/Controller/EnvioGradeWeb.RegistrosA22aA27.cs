@@ -581,7 +581,6 @@ namespace progSuporteTorvaDex.Controller
         public void gravarLogExterno(int tipo, string texto, int operacao)
         {
             bool conexaoBancoDadosOrgaoTorvaDexABERTA = false;
-            string querySQL = "";
 
 
             try

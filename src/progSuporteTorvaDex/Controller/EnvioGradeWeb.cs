@@ -347,7 +347,6 @@ namespace progSuporteTorvaDex.Controller
             cConexao = new ConexaoBD();
             RegistroA03ViewModel a03ViewModel;
             SqlCommand cmdBuscaBD = null;
-            SqlDataReader drBuscaBD = null;
             string sqlBuscaBD = "";
             bool conectou = false;
             bool drOpen = false;
