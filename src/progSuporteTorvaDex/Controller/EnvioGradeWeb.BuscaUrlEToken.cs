@@ -108,8 +108,7 @@ namespace progSuporteTorvaDex.Controller
         /// </summary>
         public string buscaTokenAPICadastrado(int operacao)
         {
-            string strRetorno = "";
-            return strRetorno;
+            return "";
         } // Fim buscaTokenAPICadastrado
     } // fim classe
 }
