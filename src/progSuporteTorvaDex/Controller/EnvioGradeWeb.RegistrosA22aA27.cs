@@ -826,16 +826,16 @@ namespace progSuporteTorvaDex.Controller
                     if (registrosInvalidos.Count > 0)
                     {
                         pontoTeste = "08";
-                        foreach (RegistrosValidar aux in registrosInvalidos)
+                        foreach (RegistrosValidar registroInvalido in registrosInvalidos)
                         {
-                            pontoTeste = "08 - " + aux.tab;
+                            pontoTeste = "08 - " + registroInvalido.tab;
                             // The table name is concatenated into the DELETE because identifiers
-                            // cannot be SQL parameters; aux.tab only comes from the literal labels
+                            // cannot be SQL parameters; registroInvalido.tab only comes from the literal labels
                             // of the count query above. The delete reuses the same orphan rule as
                             // the count, with the same explicit collation on Data_ref.
-                            querySQL = "DELETE FROM GradeLeit_" + aux.tab.ToString() + @" WHERE CliCodigo NOT IN (SELECT a11.Codigo FROM GradeLeit_A11 a11 
-                                WHERE a11.Grade=GradeLeit_" + aux.tab.ToString() + @".Grade AND a11.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI=GradeLeit_" + aux.tab.ToString() + @".Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI AND a11.Cod_gradeMista=GradeLeit_" + aux.tab.ToString() + @".Cod_gradeMista AND a11.Indice=GradeLeit_" + aux.tab.ToString() + @".Indice)
-                                AND GradeLeit_" + aux.tab.ToString() + @".Grade=@Grade AND GradeLeit_" + aux.tab.ToString() + @".Data_ref=@Data_ref AND GradeLeit_" + aux.tab.ToString() + @".Cod_gradeMista=@Cod_gradeMista AND GradeLeit_" + aux.tab.ToString() + @".Indice=@Indice";
+                            querySQL = "DELETE FROM GradeLeit_" + registroInvalido.tab.ToString() + @" WHERE CliCodigo NOT IN (SELECT a11.Codigo FROM GradeLeit_A11 a11 
+                                WHERE a11.Grade=GradeLeit_" + registroInvalido.tab.ToString() + @".Grade AND a11.Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI=GradeLeit_" + registroInvalido.tab.ToString() + @".Data_ref COLLATE SQL_Latin1_General_CP1_CI_AI AND a11.Cod_gradeMista=GradeLeit_" + registroInvalido.tab.ToString() + @".Cod_gradeMista AND a11.Indice=GradeLeit_" + registroInvalido.tab.ToString() + @".Indice)
+                                AND GradeLeit_" + registroInvalido.tab.ToString() + @".Grade=@Grade AND GradeLeit_" + registroInvalido.tab.ToString() + @".Data_ref=@Data_ref AND GradeLeit_" + registroInvalido.tab.ToString() + @".Cod_gradeMista=@Cod_gradeMista AND GradeLeit_" + registroInvalido.tab.ToString() + @".Indice=@Indice";
 
                             cmd = new SqlCommand(querySQL, cConexao.conexaoSQL);
 
@@ -847,7 +847,7 @@ namespace progSuporteTorvaDex.Controller
                             cmd.ExecuteNonQuery();
                             cmd.Dispose();
 
-                            gravarLog(1, "Excluindo registro(s) em " + aux.tab + " pois não possui(em) registro no A11.", operacao);
+                            gravarLog(1, "Excluindo registro(s) em " + registroInvalido.tab + " pois não possui(em) registro no A11.", operacao);
                         }
                         pontoTeste = "09";
                     }
