@@ -255,7 +255,7 @@ namespace progSuporteTorvaDex.Views
                             comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                             comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                             comando.Parameters.AddWithValue("@grupo", this.vDataRef.Trim());
-                            int xNovo = comando.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
 
 
 
@@ -295,7 +295,7 @@ namespace progSuporteTorvaDex.Views
                             comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                             comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                             comando.Parameters.AddWithValue("@grupo", this.vDataRef);
-                            int xtent = comando.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
                         }
                     }
                     catch (Exception e)
@@ -338,7 +338,7 @@ namespace progSuporteTorvaDex.Views
                             comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                             comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                             comando.Parameters.AddWithValue("@grupo", this.vDataRef.Trim());
-                            int xNovo = comando.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
 
 
 
@@ -377,7 +377,7 @@ namespace progSuporteTorvaDex.Views
                             comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                             comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                             comando.Parameters.AddWithValue("@grupo", this.vDataRef);
-                            int xtent = comando.ExecuteNonQuery();
+                            comando.ExecuteNonQuery();
 
                         }
 
@@ -423,7 +423,7 @@ namespace progSuporteTorvaDex.Views
                     comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                     comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                     comando.Parameters.AddWithValue("@grupo", this.vDataRef);
-                    int xtent = comando.ExecuteNonQuery();
+                    comando.ExecuteNonQuery();
                 }
             }
 
@@ -515,7 +515,7 @@ namespace progSuporteTorvaDex.Views
                                 comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                                 comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                                 comando.Parameters.AddWithValue("@grupo", this.vDataRef);
-                                int xNovo = comando.ExecuteNonQuery();
+                                comando.ExecuteNonQuery();
 
 
 
@@ -553,7 +553,7 @@ namespace progSuporteTorvaDex.Views
                                 comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                                 comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                                 comando.Parameters.AddWithValue("@grupo", this.vDataRef);
-                                int xtent = comando.ExecuteNonQuery();
+                                comando.ExecuteNonQuery();
                             }
                         }
                         catch (Exception e)
@@ -593,7 +593,7 @@ namespace progSuporteTorvaDex.Views
                         comando.Parameters.AddWithValue("@num_os", this.num_os.Substring(0, 6));
                         comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                         comando.Parameters.AddWithValue("@grupo", this.vDataRef);
-                        int xtent = comando.ExecuteNonQuery();
+                        comando.ExecuteNonQuery();
 
                     }
                 }
@@ -737,7 +737,7 @@ namespace progSuporteTorvaDex.Views
                 comando.Parameters.AddWithValue("@ano_os", ano_os);
                 comando.Parameters.AddWithValue("@json_gerado", bodyApi.Replace("'", ""));
                 comando.Parameters.AddWithValue("@grupo", vDataRef);
-                int xNovo = comando.ExecuteNonQuery();
+                comando.ExecuteNonQuery();
                 comando.Dispose();
                 Program.log_ProgSuporteTorvaDex.subGravaLOG("Add na tabela de  controle - Incluído na tbOs_iServiceWeb", "EnviaOS()");
             }
@@ -809,7 +809,7 @@ namespace progSuporteTorvaDex.Views
                                 comando.Parameters.AddWithValue("@num_os", this.num_os);
                                 comando.Parameters.AddWithValue("@ano_os", this.ano_os);
                                 comando.Parameters.AddWithValue("@grupo", this.vDataRef);
-                                int xNovo = comando.ExecuteNonQuery();
+                                comando.ExecuteNonQuery();
 
 
 
