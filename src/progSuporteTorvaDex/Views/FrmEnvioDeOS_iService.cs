@@ -201,7 +201,7 @@ namespace progSuporteTorvaDex.Views
                 // from the query. A shorter num_os throws here.
                 Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os.Substring(0, 6), this.ano_os, this.vDataRef, bodyApi, ee.ToString(), 110);
 
-                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message.ToString(), "CancelarOS()", 1, response);
+                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message, "CancelarOS()", 1, response);
                 // No reply to compare; the failure is logged above with status 110.
                 return;
             }
@@ -473,7 +473,7 @@ namespace progSuporteTorvaDex.Views
             {
                 erroExecute = ee.Message;
                 Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os.Substring(0, 6), this.ano_os, this.vDataRef, bodyApi, ee.ToString(), 120);
-                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message.ToString(), "BaixaOS()", 1, response);
+                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message, "BaixaOS()", 1, response);
             }
 
             // response stays null only when Execute threw, which was already logged with status
@@ -772,7 +772,7 @@ namespace progSuporteTorvaDex.Views
                 Program.log_ProgSuporteTorvaDex.subGrava_Os_LOG_iServiceWeb(this.num_os, this.ano_os,
                 this.vDataRef, bodyApi, ee.ToString(), 100);
 
-                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message.ToString(), "EnviaOS()", 1, response);
+                Program.log_ProgSuporteTorvaDex.subGravaLOG("client.Execute, Erro: " + ee.Message, "EnviaOS()", 1, response);
             }
 
             if (response != null)
@@ -912,7 +912,7 @@ namespace progSuporteTorvaDex.Views
                         {
                             if (reader.Read())
                             {
-                                nDV = Convert.ToString(reader["DV_OS"].ToString());
+                                nDV = reader["DV_OS"].ToString();
                             }
                         }
 
@@ -1100,8 +1100,8 @@ namespace progSuporteTorvaDex.Views
         public void salvaLogTxt(String retorno , String num_os , String ano_os)
         {
             StreamWriter sw;
-            String vPath = System.AppDomain.CurrentDomain.BaseDirectory.ToString();
-            vPath = @vPath + @"\Logs\EnviaOS" + string.Format("{0:yyyyMMdd_hhmmss}", DateTime.Now) + ".txt";
+            String vPath = System.AppDomain.CurrentDomain.BaseDirectory;
+            vPath = vPath + @"\Logs\EnviaOS" + string.Format("{0:yyyyMMdd_hhmmss}", DateTime.Now) + ".txt";
 
             sw = File.CreateText(vPath);
             sw.WriteLine("Num_OS: " + num_os + " | Ano_OS:" + ano_os + "| Mensagem retorno inovação: " + retorno);
