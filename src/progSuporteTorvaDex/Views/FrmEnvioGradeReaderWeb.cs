@@ -58,7 +58,7 @@ namespace progSuporteTorvaDex.Views
             this.endArquivo = endArquivo;
             this.versaoapi = (Model.VersaoAPIInovacao)versaoapi;
             this.Visible = true;
-            lblversaoapi.Text = "Versao API Inovação: " + ((Model.VersaoAPIInovacao)versaoapi).versaoAPI + "  " + ((Model.VersaoAPIInovacao)versaoapi).release;
+            lblversaoapi.Text = "Versao API Inovação: " + this.versaoapi.versaoAPI + "  " + this.versaoapi.release;
             progressBar1.Visible = true;
             // Lets the form paint its label and progress bar before the timer tick starts blocking
             // work.
@@ -145,7 +145,6 @@ namespace progSuporteTorvaDex.Views
                     responseMessage = await client.PostAsync(urlEnvio, contentString);
                     passo = 506;
                     statusCode = (int)responseMessage.StatusCode;
-                    var resultTransm =  responseMessage.ToString();
                 }
                 catch (Exception ex)
                 {
@@ -173,7 +172,7 @@ namespace progSuporteTorvaDex.Views
             string token = "";
             string tokenResp = "";
             // BaseDirectory ends with a separator, so "Logs" joins straight onto it.
-            string pathPadrao = AppDomain.CurrentDomain.BaseDirectory.ToString();
+            string pathPadrao = AppDomain.CurrentDomain.BaseDirectory;
             string pathLog = pathPadrao + "Logs";
             string nomeArquivoJson = "";
             int status = 0;
@@ -193,7 +192,6 @@ namespace progSuporteTorvaDex.Views
             timer1.Enabled = false;
             EnvioGradeWeb serviceGradeWeb = new EnvioGradeWeb(orgao, this);
             GradeLeit grade = null;
-            timer1.Enabled = false;
             switch (Operacao)
             {
                 case 1:
@@ -264,9 +262,8 @@ namespace progSuporteTorvaDex.Views
 
                             serviceGradeWeb.gravarLogExterno(1, "Preparando dados para transmissão (07).", 1);
                             string jsonGrade = JsonConvert.SerializeObject(Grade);
-                            string jsonArquivo = JsonConvert.SerializeObject(Grade);
 
-                            gradeLeit.Arquivo = jsonGrade.ToString();
+                            gradeLeit.Arquivo = jsonGrade;
                             serviceGradeWeb.gravarLogExterno(1, "Preparando dados para transmissão (07b).", 1);
                             if (!Directory.Exists(pathLog)) { Directory.CreateDirectory(pathLog); }
                             serviceGradeWeb.gravarLogExterno(1, "Preparando dados para transmissão (07c).", 1);
@@ -277,7 +274,7 @@ namespace progSuporteTorvaDex.Views
                             // dropped, so "ABC123" becomes "Grade_ENV_ABC1_<yyyyMMddHHmmss>.json".
                             // A name shorter than two characters makes Substring throw.
                             nomeArquivoJson = pathLog + "\\Grade_ENV_" + Grade.GetType().GetProperty("NomeArquivo").GetValue(Grade).ToString().Substring(0, Grade.GetType().GetProperty("NomeArquivo").GetValue(Grade).ToString().Length - 2) + "_" + DateTime.Now.ToString("yyyyMMddHHmmss", minhaCultura) + ".json";
-                            File.WriteAllText(nomeArquivoJson, jsonArquivo);
+                            File.WriteAllText(nomeArquivoJson, jsonGrade);
                             serviceGradeWeb.gravarLogExterno(1, "Preparando dados para transmissão (07d).", 1);
                             // It is then widened to date and time for the stored record, after the
                             // payload and the JSON copy have already been built.
@@ -445,7 +442,7 @@ namespace progSuporteTorvaDex.Views
 
                                 passo = 212;
                                 carrega_progressbar();
-                                resultadoTransm = resultContent.ToString();
+                                resultadoTransm = resultContent;
                                 passo = 22;
                                 carrega_progressbar();
                                 status = (int)resposta.StatusCode;
@@ -490,7 +487,7 @@ namespace progSuporteTorvaDex.Views
                                     serviceGradeWeb.gravarLogExterno(1, "Recebendo dados.", 2);
                                     client.Timeout = 600000;
                                     DateTime dtIniTrans = DateTime.Now;
-                                    serviceGradeWeb.gravarLogExterno(1, "Consultando Grade na API: " + urlBase.ToString(), 1);
+                                    serviceGradeWeb.gravarLogExterno(1, "Consultando Grade na API: " + urlBase, 1);
                                     IRestResponse result = client.Execute(request);
                                     DateTime dtFimTrans = DateTime.Now;
                                     int nuTempoDecorrido = (int)(dtFimTrans - dtIniTrans).TotalSeconds;
@@ -502,7 +499,7 @@ namespace progSuporteTorvaDex.Views
                                     carrega_progressbar();
                                     // The query's own status replaces the 0. A 200 here counts as
                                     // a successful send below.
-                                    resultadoTransm = "Resposta para consulta do Arquivo " + grade.NomeArquivo.Trim() + ": Status_code=" + ((int)result.StatusCode).ToString() + " - " + resultContent.ToString();
+                                    resultadoTransm = "Resposta para consulta do Arquivo " + grade.NomeArquivo.Trim() + ": Status_code=" + ((int)result.StatusCode).ToString() + " - " + resultContent;
                                     status = (int)result.StatusCode;
                                     carrega_progressbar();
                                 }
@@ -702,9 +699,8 @@ namespace progSuporteTorvaDex.Views
                                                      "_" + DateTime.Now.ToString("yyyyMMddHHmmss", minhaCultura) + ".json";
                                     File.WriteAllText(nomeArquivoJson, result.Content);
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
-                                    var error = ex;
                                     serviceGradeWeb.gravarLogExterno(0, "Problema ao gravar JSON.", 2);
                                 }
 
@@ -997,7 +993,7 @@ namespace progSuporteTorvaDex.Views
                                     passo = 123;
                                     string resultContent = result.Content.ReadAsStringAsync().Result;
                                     passo = 124;
-                                    resultadoTransm = resultContent.ToString();
+                                    resultadoTransm = resultContent;
                                     status = (int)result.StatusCode;
                                     passo = 125;
                                 }
