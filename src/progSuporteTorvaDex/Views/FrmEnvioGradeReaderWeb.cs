@@ -1108,11 +1108,11 @@ namespace progSuporteTorvaDex.Views
                     }
                     // The reading is looked up by the connection code, which is sent as
                     // codigoCliente. The month and year are placed in the query unchanged.
-                    var client2 = new RestClient(url_leit + "/api/integracao/consultarLeituraIndividual?codigoCliente=" + cod_ligacao_leit.Trim() + "&mes=" + mes_leit + "&ano=" + ano_leit);
-                    var request2 = new RestRequest(Method.GET);
-                    request2.AddHeader("content-type", "application/json");
-                    request2.AddHeader("Authorization", "Bearer " + token);
-                    IRestResponse response = client2.Execute(request2);
+                    var clientLeitura = new RestClient(url_leit + "/api/integracao/consultarLeituraIndividual?codigoCliente=" + cod_ligacao_leit.Trim() + "&mes=" + mes_leit + "&ano=" + ano_leit);
+                    var requestLeitura = new RestRequest(Method.GET);
+                    requestLeitura.AddHeader("content-type", "application/json");
+                    requestLeitura.AddHeader("Authorization", "Bearer " + token);
+                    IRestResponse response = clientLeitura.Execute(requestLeitura);
 
                     Console.WriteLine(response.Content);
                     // Index 1 skips the opening quote of a JSON string body, so a reply whose
@@ -1122,12 +1122,11 @@ namespace progSuporteTorvaDex.Views
                     {
                         try
                         {
-                            dynamic json2 = JObject.Parse(client2.Execute(request2).Content);
-                            string retorno2 = JsonConvert.SerializeObject(json2, Newtonsoft.Json.Formatting.Indented);
-                            var post2 = JsonConvert.DeserializeObject<progSuporteTorvaDex.Model.Inovacao.ArquivoPadraoRecebimento>(json2.ToString());
+                            dynamic jsonLeitura = JObject.Parse(clientLeitura.Execute(requestLeitura).Content);
+                            var leituraRecebida = JsonConvert.DeserializeObject<progSuporteTorvaDex.Model.Inovacao.ArquivoPadraoRecebimento>(jsonLeitura.ToString());
                             // The period is the year followed by the month, so the month must
                             // already carry two digits for a six-character period.
-                            serviceGradeWeb.AtualizaLeitura_Web(7, cod_ligacao_leit.Trim(), cod_cliente_leit.Trim(), post2, ano_leit + mes_leit);
+                            serviceGradeWeb.AtualizaLeitura_Web(7, cod_ligacao_leit.Trim(), cod_cliente_leit.Trim(), leituraRecebida, ano_leit + mes_leit);
                         }
                         catch (Exception ex)
                         {
