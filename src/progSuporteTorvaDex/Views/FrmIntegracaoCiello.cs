@@ -445,7 +445,7 @@ namespace progSuporteTorvaDex.Views
                                         str = "update cielo set situacaoCielo=3, data=getdate(), situacao=0 where idPedidoCielo=@id";
                                         cmd = new SqlCommand(str, con.conexaoSQL);
                                         cmd.Parameters.AddWithValue("@id", id_ped);
-                                        int insererr = cmd.ExecuteNonQuery();
+                                        cmd.ExecuteNonQuery();
                                         cmd.Dispose();
                                     }
                                     MessageBox.Show("Pedido cancelado com sucesso!");
@@ -542,7 +542,7 @@ namespace progSuporteTorvaDex.Views
                                 str = "update cielo set situacaoCielo=4, situacao=1, data=getdate() where idPedidoCielo=@id";
                                 cmd = new SqlCommand(str, con.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@id", idpPed);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                                 MessageBox.Show("Pedido finalizado com sucesso!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             }
@@ -576,7 +576,7 @@ namespace progSuporteTorvaDex.Views
                                 cmd = new SqlCommand(str, con.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@guia", NumGuia ?? "");
                                 cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                         }
@@ -756,7 +756,7 @@ namespace progSuporteTorvaDex.Views
             Pedido_Cielo pedido;
             SqlCommand cmd;
             SqlDataReader dr;
-            string str,  strr;
+            string str;
 
             try
             {
@@ -1035,7 +1035,7 @@ namespace progSuporteTorvaDex.Views
                             cmd.Parameters.AddWithValue("@guia", NumGuia ?? "");
                             cmd.Parameters.AddWithValue("@id", resp_ped);
                             cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         else
@@ -1047,7 +1047,7 @@ namespace progSuporteTorvaDex.Views
                                 cmd = new SqlCommand(str, cona.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@novoId", resp_ped);
                                 cmd.Parameters.AddWithValue("@id", idpPed);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                             else
@@ -1070,7 +1070,7 @@ namespace progSuporteTorvaDex.Views
                             str = "update cielo set situacaoCielo=2, data=getdate() where idPedidoCielo=@id";
                             cmd = new SqlCommand(str, cona.conexaoSQL);
                             cmd.Parameters.AddWithValue("@id", resp_ped);
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         aProcessar = true;
@@ -1105,7 +1105,7 @@ namespace progSuporteTorvaDex.Views
             Pedido_Cielo pedido;
             SqlCommand cmd;
             SqlDataReader dr;
-            string str, strr;
+            string str;
     
             try 
             {
@@ -1427,7 +1427,7 @@ namespace progSuporteTorvaDex.Views
                             cmd.Parameters.AddWithValue("@guia", NumGuia ?? "");
                             cmd.Parameters.AddWithValue("@id", resp_ped);
                             cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         else
@@ -1438,7 +1438,7 @@ namespace progSuporteTorvaDex.Views
                                 cmd = new SqlCommand(str, cona.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@novoId", resp_ped);
                                 cmd.Parameters.AddWithValue("@id", idpPed);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                             else
@@ -1459,7 +1459,7 @@ namespace progSuporteTorvaDex.Views
                             str = "update cielo set situacaoCielo=2, data=getdate() where idPedidoCielo=@id"; 
                             cmd = new SqlCommand(str, cona.conexaoSQL);
                             cmd.Parameters.AddWithValue("@id", resp_ped);
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         retorno = true;
@@ -1639,7 +1639,7 @@ namespace progSuporteTorvaDex.Views
                                 str = "update cielo set situacaoCielo=2, data=getdate() where idPedidoCielo=@id";
                                 cmd = new SqlCommand(str, con.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@id", id_ped);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                         }
