@@ -110,8 +110,7 @@ namespace progSuporteTorvaDex.Views
                     PostCriarPedido();
                     break;
                 case 2:
-                    bool vdd = Put_finalizarPedido();
-                    if (vdd)
+                    if (Put_finalizarPedido())
                     {
                         // This is written only when finalizing succeeded. The form closes right
                         // after, so the text is visible only briefly.
@@ -304,9 +303,7 @@ namespace progSuporteTorvaDex.Views
                             dv = NumGuia.Substring(14);
 
                             //rotina de postar pedido cielo
-                            bool fg = PostCriarPedido_simpl();
-
-                            if (fg == false)
+                            if (PostCriarPedido_simpl() == false)
                             {
                                 MessageBox.Show("Erro ao enviar Debitos em bloco!");
                                 dr.Close();
