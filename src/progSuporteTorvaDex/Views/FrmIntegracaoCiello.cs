@@ -599,7 +599,7 @@ namespace progSuporteTorvaDex.Views
         {
             try
             {
-                int retorno_erro = 1;
+                int situacaoPagamento = 1;
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.DefaultRequestHeaders.Add("client-id", client_id);
@@ -617,7 +617,7 @@ namespace progSuporteTorvaDex.Views
                         // counts as paid.
                         if (p.status == "PAID")
                         {
-                            retorno_erro = 0;// maquina da cielo esta pago.
+                            situacaoPagamento = 0;// maquina da cielo esta pago.
                         }
                     }
                     else
@@ -630,7 +630,7 @@ namespace progSuporteTorvaDex.Views
                     }
                 }
 
-                return retorno_erro;
+                return situacaoPagamento;
             }
             catch
             {
@@ -649,7 +649,7 @@ namespace progSuporteTorvaDex.Views
             {
                 string id_ped = "";
                 string sit = "";
-                bool retorno_erro = false;
+                bool pago = false;
                 SqlCommand cmd;
                 SqlDataReader dr;
                 string str;
@@ -681,7 +681,7 @@ namespace progSuporteTorvaDex.Views
                     case "1":
                         //situacao 1 = NaoPodeSerPago pois esta situação faz parte do BD da Prefeitura;
                         MessageBox.Show("Favor liberar pedido para pagamento!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                        retorno_erro = false;
+                        pago = false;
                         break;
                     case "2":
                         using (var httpClient = new HttpClient())
@@ -699,39 +699,39 @@ namespace progSuporteTorvaDex.Views
                                 p = JsonConvert.DeserializeObject<Pedido_Cielo>(body);
                                 if (p.status == "PAID")
                                 {
-                                    retorno_erro = true;
+                                    pago = true;
                                 }
                                 else
                                 {
                                     //ainda não foi pago
                                     MessageBox.Show("Pedido ainda não foi pago na maquina da Cielo / ou ainda não foi atualizado!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                    retorno_erro = false;
+                                    pago = false;
                                 }
                             }
                             else
                             {
                                 //erro ao consultar pedido*
                                 MessageBox.Show("Erro ao consultar pedido na Cielo!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                retorno_erro = false;
+                                pago = false;
                             }
                         }
                         break;
                     case "3":
                         //cancelado, não se aplica
                         MessageBox.Show("Pedido encontra-se cancelado na Cielo!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                        retorno_erro = false;
+                        pago = false;
                         break;
                     case "4":
                         //finalizado, não se aplica
                         MessageBox.Show("Pedido finalizado!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                        retorno_erro = false;
+                        pago = false;
                         break;
                     // No open row (sit empty) or an unexpected state falls here and returns false
                     // without any message.
                     default:
                         break;
                 } 
-                return retorno_erro;
+                return pago;
             }
             catch (Exception _erro)
             {
@@ -1598,7 +1598,7 @@ namespace progSuporteTorvaDex.Views
             {
                 string id_ped = "";
                 string sit = "";
-                bool retorno_erro = false;
+                bool liberado = false;
                 SqlCommand cmd;
                 SqlDataReader dr;
                 string str;
@@ -1627,8 +1627,8 @@ namespace progSuporteTorvaDex.Views
                 {
                     case "1":
                         // pode ser liberado para pagamento
-                        retorno_erro = Put_situacaoPedido("PLACE", id_ped);
-                        if (retorno_erro)
+                        liberado = Put_situacaoPedido("PLACE", id_ped);
+                        if (liberado)
                         {
                             if (con.conectar(cOrgao))
                             {
@@ -1642,15 +1642,15 @@ namespace progSuporteTorvaDex.Views
                         }
                         break;
                     case "2":
-                        retorno_erro = true;// não pode liberar pedido para pagamento pois ja consta como pedido para pagamento no pinpad
+                        liberado = true;// não pode liberar pedido para pagamento pois ja consta como pedido para pagamento no pinpad
                         break;
                     case "3":
-                        retorno_erro = false;// não pode liberar pedido para pagamento pois esta cancelado
+                        liberado = false;// não pode liberar pedido para pagamento pois esta cancelado
                         MessageBox.Show("Não é possivel! Pedido se encontra Cancelado! Favor criar Outro.");
                         break;
                     case "4":
                         // não pode ser liberado para pagamento ja que foi pago e finalizado
-                        retorno_erro = false;
+                        liberado = false;
                         MessageBox.Show("Não é possivel! Pedido se encontra Finalizado!");
                         break;
                     // No open row or an unknown state returns false without a message.
@@ -1660,7 +1660,7 @@ namespace progSuporteTorvaDex.Views
                 }
 
 
-                return retorno_erro;
+                return liberado;
             }
             catch (Exception erro)
             {
