@@ -145,54 +145,54 @@ namespace progSuporteTorvaDex.Views
         {
             bool rfinalizarpedido = false;
             bool rgravaarquivo = false;
-            SqlCommand cmdd;
-            SqlDataReader drrr;
-            string strr;
+            SqlCommand cmd;
+            SqlDataReader dr;
+            string str;
             ConexaoBD conc = new ConexaoBD();
             ConexaoBD conu = new ConexaoBD();
             if (conc.conectar(cOrgao))
             {
                 // States 4 and 5 are the two final states written below, so orders already settled
                 // by an earlier run are skipped.
-                strr = "select * from cielo where situacaoCielo not in (4,5) and nomeMaqCartao=@maq";
-                cmdd = new SqlCommand(strr, conc.conexaoSQL);
-                cmdd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                drrr = cmdd.ExecuteReader();
-                if (drrr.HasRows)
+                str = "select * from cielo where situacaoCielo not in (4,5) and nomeMaqCartao=@maq";
+                cmd = new SqlCommand(str, conc.conexaoSQL);
+                cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
+                dr = cmd.ExecuteReader();
+                if (dr.HasRows)
                 {
-                    while (drrr.Read())
+                    while (dr.Read())
                     {
                         // The outer reader stays open on conc while this loop makes HTTP calls.
                         // The updates go through conu.conectar, which is called again for each
                         // row.
-                        switch (Get_VerificaPagamento_Simp(drrr["idPedidoCielo"].ToString()))
+                        switch (Get_VerificaPagamento_Simp(dr["idPedidoCielo"].ToString()))
                         {
                             case 0:
                                 // The order is closed on the service before anything is written
                                 // locally. If the close is refused, the row keeps its state and
                                 // will be picked up again on the next run.
-                                if (Put_situacaoPedido("CLOSE", drrr["idPedidoCielo"].ToString()))
+                                if (Put_situacaoPedido("CLOSE", dr["idPedidoCielo"].ToString()))
                                 {
 
                                     try
                                     {
                                         //gravar no sql
 
-                                        string idp = drrr["idPedidoCielo"].ToString();
+                                        string idp = dr["idPedidoCielo"].ToString();
                                         // The cieloBaixa row records a payment against the guia
                                         // of the order being settled, together with its id.
                                         if (conu.conectar(cOrgao))
                                         {
-                                            strr = "insert into cieloBaixa(guia, idPedidoCielo, data, situacao) values(@guia, @id, GETDATE(), 0)";
-                                            cmdd = new SqlCommand(strr, conu.conexaoSQL);
-                                            cmdd.Parameters.AddWithValue("@guia", drrr["guia"].ToString());
-                                            cmdd.Parameters.AddWithValue("@id", idp);
-                                            int iid = cmdd.ExecuteNonQuery();
+                                            str = "insert into cieloBaixa(guia, idPedidoCielo, data, situacao) values(@guia, @id, GETDATE(), 0)";
+                                            cmd = new SqlCommand(str, conu.conexaoSQL);
+                                            cmd.Parameters.AddWithValue("@guia", dr["guia"].ToString());
+                                            cmd.Parameters.AddWithValue("@id", idp);
+                                            int iid = cmd.ExecuteNonQuery();
                                             if (iid > 0)
                                             {
                                                 rgravaarquivo = true;
                                             }
-                                            cmdd.Dispose();
+                                            cmd.Dispose();
                                         }
                                         //finalizar o pedido em caso de baixa na bd da prefeitura
                                         if (rgravaarquivo)
@@ -202,14 +202,14 @@ namespace progSuporteTorvaDex.Views
                                             // reported at least one row.
                                             if (conu.conectar(cOrgao))
                                             {
-                                                strr = "update cielo set situacaoCielo=4, situacao=1, data=getdate() where idPedidoCielo=@id";
-                                                cmdd = new SqlCommand(strr, conu.conexaoSQL);
-                                                cmdd.Parameters.AddWithValue("@id", idp);
-                                                cmdd.ExecuteNonQuery();
-                                                cmdd.Dispose();
+                                                str = "update cielo set situacaoCielo=4, situacao=1, data=getdate() where idPedidoCielo=@id";
+                                                cmd = new SqlCommand(str, conu.conexaoSQL);
+                                                cmd.Parameters.AddWithValue("@id", idp);
+                                                cmd.ExecuteNonQuery();
+                                                cmd.Dispose();
                                                 // tx_visor is overwritten on each settled order, so
                                                 // after the loop it shows only the last one.
-                                                tx_visor.Text = drrr["guia"].ToString() + "\r\n";
+                                                tx_visor.Text = dr["guia"].ToString() + "\r\n";
                                             }
                                         }
                                     }
@@ -219,7 +219,7 @@ namespace progSuporteTorvaDex.Views
                                         // but the local write failed, so the two sides now
                                         // disagree. The message names the guia so it can be
                                         // corrected by hand.
-                                        tx_visor.Text = drrr["guia"].ToString() + " -Pago na cielo, erro ao finalizar(situacaoCielo=4) tabela sql. \r\n";
+                                        tx_visor.Text = dr["guia"].ToString() + " -Pago na cielo, erro ao finalizar(situacaoCielo=4) tabela sql. \r\n";
                                     }
                                 }
 
@@ -227,7 +227,7 @@ namespace progSuporteTorvaDex.Views
                             case 1:
                                 // Code 1 means the service answered but the status was not PAID.
                                 // The order is closed there so the terminal is freed.
-                                if (Put_situacaoPedido("CLOSE", drrr["idPedidoCielo"].ToString()))
+                                if (Put_situacaoPedido("CLOSE", dr["idPedidoCielo"].ToString()))
                                 {
                                     try
                                     {
@@ -238,16 +238,16 @@ namespace progSuporteTorvaDex.Views
                                             // The situacao value keeps the row out of the
                                             // "situacao < 4" lookups used by the per-guia
                                             // operations.
-                                            strr = "update cielo set situacaoCielo=5, situacao=4, data=getdate() where idPedidoCielo=@id";
-                                            cmdd = new SqlCommand(strr, conu.conexaoSQL);
-                                            cmdd.Parameters.AddWithValue("@id", drrr["idPedidoCielo"].ToString());
-                                            cmdd.ExecuteNonQuery();
-                                            cmdd.Dispose();
+                                            str = "update cielo set situacaoCielo=5, situacao=4, data=getdate() where idPedidoCielo=@id";
+                                            cmd = new SqlCommand(str, conu.conexaoSQL);
+                                            cmd.Parameters.AddWithValue("@id", dr["idPedidoCielo"].ToString());
+                                            cmd.ExecuteNonQuery();
+                                            cmd.Dispose();
                                         }
                                     }
                                     catch
                                     {
-                                        tx_visor.Text = drrr["guia"].ToString() + " -Não Pago na cielo, erro ao finalizar(situacaoCielo=5) tabela sql. \r\n";
+                                        tx_visor.Text = dr["guia"].ToString() + " -Não Pago na cielo, erro ao finalizar(situacaoCielo=5) tabela sql. \r\n";
                                     }
                                 }
 
@@ -259,7 +259,7 @@ namespace progSuporteTorvaDex.Views
                         }
                     }
                 }
-                drrr.Close();
+                dr.Close();
                 conu.Dispose();
                 conc.Dispose();
             }
