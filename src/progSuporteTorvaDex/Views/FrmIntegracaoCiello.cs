@@ -110,8 +110,7 @@ namespace progSuporteTorvaDex.Views
                     PostCriarPedido();
                     break;
                 case 2:
-                    bool vdd = Put_finalizarPedido();
-                    if (vdd)
+                    if (Put_finalizarPedido())
                     {
                         // This is written only when finalizing succeeded. The form closes right
                         // after, so the text is visible only briefly.
@@ -146,54 +145,54 @@ namespace progSuporteTorvaDex.Views
         {
             bool rfinalizarpedido = false;
             bool rgravaarquivo = false;
-            SqlCommand cmdd;
-            SqlDataReader drrr;
-            string strr;
+            SqlCommand cmd;
+            SqlDataReader dr;
+            string str;
             ConexaoBD conc = new ConexaoBD();
             ConexaoBD conu = new ConexaoBD();
             if (conc.conectar(cOrgao))
             {
                 // States 4 and 5 are the two final states written below, so orders already settled
                 // by an earlier run are skipped.
-                strr = "select * from cielo where situacaoCielo not in (4,5) and nomeMaqCartao=@maq";
-                cmdd = new SqlCommand(strr, conc.conexaoSQL);
-                cmdd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                drrr = cmdd.ExecuteReader();
-                if (drrr.HasRows)
+                str = "select * from cielo where situacaoCielo not in (4,5) and nomeMaqCartao=@maq";
+                cmd = new SqlCommand(str, conc.conexaoSQL);
+                cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
+                dr = cmd.ExecuteReader();
+                if (dr.HasRows)
                 {
-                    while (drrr.Read())
+                    while (dr.Read())
                     {
                         // The outer reader stays open on conc while this loop makes HTTP calls.
                         // The updates go through conu.conectar, which is called again for each
                         // row.
-                        switch (Get_VerificaPagamento_Simp(drrr["idPedidoCielo"].ToString()))
+                        switch (Get_VerificaPagamento_Simp(dr["idPedidoCielo"].ToString()))
                         {
                             case 0:
                                 // The order is closed on the service before anything is written
                                 // locally. If the close is refused, the row keeps its state and
                                 // will be picked up again on the next run.
-                                if (Put_situacaoPedido("CLOSE", drrr["idPedidoCielo"].ToString()))
+                                if (Put_situacaoPedido("CLOSE", dr["idPedidoCielo"].ToString()))
                                 {
 
                                     try
                                     {
                                         //gravar no sql
 
-                                        string idp = drrr["idPedidoCielo"].ToString();
+                                        string idp = dr["idPedidoCielo"].ToString();
                                         // The cieloBaixa row records a payment against the guia
                                         // of the order being settled, together with its id.
                                         if (conu.conectar(cOrgao))
                                         {
-                                            strr = "insert into cieloBaixa(guia, idPedidoCielo, data, situacao) values(@guia, @id, GETDATE(), 0)";
-                                            cmdd = new SqlCommand(strr, conu.conexaoSQL);
-                                            cmdd.Parameters.AddWithValue("@guia", drrr["guia"].ToString());
-                                            cmdd.Parameters.AddWithValue("@id", idp);
-                                            int iid = cmdd.ExecuteNonQuery();
+                                            str = "insert into cieloBaixa(guia, idPedidoCielo, data, situacao) values(@guia, @id, GETDATE(), 0)";
+                                            cmd = new SqlCommand(str, conu.conexaoSQL);
+                                            cmd.Parameters.AddWithValue("@guia", dr["guia"].ToString());
+                                            cmd.Parameters.AddWithValue("@id", idp);
+                                            int iid = cmd.ExecuteNonQuery();
                                             if (iid > 0)
                                             {
                                                 rgravaarquivo = true;
                                             }
-                                            cmdd.Dispose();
+                                            cmd.Dispose();
                                         }
                                         //finalizar o pedido em caso de baixa na bd da prefeitura
                                         if (rgravaarquivo)
@@ -203,14 +202,14 @@ namespace progSuporteTorvaDex.Views
                                             // reported at least one row.
                                             if (conu.conectar(cOrgao))
                                             {
-                                                strr = "update cielo set situacaoCielo=4, situacao=1, data=getdate() where idPedidoCielo=@id";
-                                                cmdd = new SqlCommand(strr, conu.conexaoSQL);
-                                                cmdd.Parameters.AddWithValue("@id", idp);
-                                                cmdd.ExecuteNonQuery();
-                                                cmdd.Dispose();
+                                                str = "update cielo set situacaoCielo=4, situacao=1, data=getdate() where idPedidoCielo=@id";
+                                                cmd = new SqlCommand(str, conu.conexaoSQL);
+                                                cmd.Parameters.AddWithValue("@id", idp);
+                                                cmd.ExecuteNonQuery();
+                                                cmd.Dispose();
                                                 // tx_visor is overwritten on each settled order, so
                                                 // after the loop it shows only the last one.
-                                                tx_visor.Text = drrr["guia"].ToString() + "\r\n";
+                                                tx_visor.Text = dr["guia"].ToString() + "\r\n";
                                             }
                                         }
                                     }
@@ -220,7 +219,7 @@ namespace progSuporteTorvaDex.Views
                                         // but the local write failed, so the two sides now
                                         // disagree. The message names the guia so it can be
                                         // corrected by hand.
-                                        tx_visor.Text = drrr["guia"].ToString() + " -Pago na cielo, erro ao finalizar(situacaoCielo=4) tabela sql. \r\n";
+                                        tx_visor.Text = dr["guia"].ToString() + " -Pago na cielo, erro ao finalizar(situacaoCielo=4) tabela sql. \r\n";
                                     }
                                 }
 
@@ -228,7 +227,7 @@ namespace progSuporteTorvaDex.Views
                             case 1:
                                 // Code 1 means the service answered but the status was not PAID.
                                 // The order is closed there so the terminal is freed.
-                                if (Put_situacaoPedido("CLOSE", drrr["idPedidoCielo"].ToString()))
+                                if (Put_situacaoPedido("CLOSE", dr["idPedidoCielo"].ToString()))
                                 {
                                     try
                                     {
@@ -239,16 +238,16 @@ namespace progSuporteTorvaDex.Views
                                             // The situacao value keeps the row out of the
                                             // "situacao < 4" lookups used by the per-guia
                                             // operations.
-                                            strr = "update cielo set situacaoCielo=5, situacao=4, data=getdate() where idPedidoCielo=@id";
-                                            cmdd = new SqlCommand(strr, conu.conexaoSQL);
-                                            cmdd.Parameters.AddWithValue("@id", drrr["idPedidoCielo"].ToString());
-                                            cmdd.ExecuteNonQuery();
-                                            cmdd.Dispose();
+                                            str = "update cielo set situacaoCielo=5, situacao=4, data=getdate() where idPedidoCielo=@id";
+                                            cmd = new SqlCommand(str, conu.conexaoSQL);
+                                            cmd.Parameters.AddWithValue("@id", dr["idPedidoCielo"].ToString());
+                                            cmd.ExecuteNonQuery();
+                                            cmd.Dispose();
                                         }
                                     }
                                     catch
                                     {
-                                        tx_visor.Text = drrr["guia"].ToString() + " -Não Pago na cielo, erro ao finalizar(situacaoCielo=5) tabela sql. \r\n";
+                                        tx_visor.Text = dr["guia"].ToString() + " -Não Pago na cielo, erro ao finalizar(situacaoCielo=5) tabela sql. \r\n";
                                     }
                                 }
 
@@ -260,7 +259,7 @@ namespace progSuporteTorvaDex.Views
                         }
                     }
                 }
-                drrr.Close();
+                dr.Close();
                 conu.Dispose();
                 conc.Dispose();
             }
@@ -304,9 +303,7 @@ namespace progSuporteTorvaDex.Views
                             dv = NumGuia.Substring(14);
 
                             //rotina de postar pedido cielo
-                            bool fg = PostCriarPedido_simpl();
-
-                            if (fg == false)
+                            if (PostCriarPedido_simpl() == false)
                             {
                                 MessageBox.Show("Erro ao enviar Debitos em bloco!");
                                 dr.Close();
@@ -445,7 +442,7 @@ namespace progSuporteTorvaDex.Views
                                         str = "update cielo set situacaoCielo=3, data=getdate(), situacao=0 where idPedidoCielo=@id";
                                         cmd = new SqlCommand(str, con.conexaoSQL);
                                         cmd.Parameters.AddWithValue("@id", id_ped);
-                                        int insererr = cmd.ExecuteNonQuery();
+                                        cmd.ExecuteNonQuery();
                                         cmd.Dispose();
                                     }
                                     MessageBox.Show("Pedido cancelado com sucesso!");
@@ -542,7 +539,7 @@ namespace progSuporteTorvaDex.Views
                                 str = "update cielo set situacaoCielo=4, situacao=1, data=getdate() where idPedidoCielo=@id";
                                 cmd = new SqlCommand(str, con.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@id", idpPed);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                                 MessageBox.Show("Pedido finalizado com sucesso!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             }
@@ -576,7 +573,7 @@ namespace progSuporteTorvaDex.Views
                                 cmd = new SqlCommand(str, con.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@guia", NumGuia ?? "");
                                 cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                         }
@@ -602,7 +599,7 @@ namespace progSuporteTorvaDex.Views
         {
             try
             {
-                int retorno_erro = 1;
+                int situacaoPagamento = 1;
                 using (var httpClient = new HttpClient())
                 {
                     httpClient.DefaultRequestHeaders.Add("client-id", client_id);
@@ -620,7 +617,7 @@ namespace progSuporteTorvaDex.Views
                         // counts as paid.
                         if (p.status == "PAID")
                         {
-                            retorno_erro = 0;// maquina da cielo esta pago.
+                            situacaoPagamento = 0;// maquina da cielo esta pago.
                         }
                     }
                     else
@@ -633,7 +630,7 @@ namespace progSuporteTorvaDex.Views
                     }
                 }
 
-                return retorno_erro;
+                return situacaoPagamento;
             }
             catch
             {
@@ -652,7 +649,7 @@ namespace progSuporteTorvaDex.Views
             {
                 string id_ped = "";
                 string sit = "";
-                bool retorno_erro = false;
+                bool pago = false;
                 SqlCommand cmd;
                 SqlDataReader dr;
                 string str;
@@ -684,7 +681,7 @@ namespace progSuporteTorvaDex.Views
                     case "1":
                         //situacao 1 = NaoPodeSerPago pois esta situação faz parte do BD da Prefeitura;
                         MessageBox.Show("Favor liberar pedido para pagamento!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                        retorno_erro = false;
+                        pago = false;
                         break;
                     case "2":
                         using (var httpClient = new HttpClient())
@@ -702,39 +699,39 @@ namespace progSuporteTorvaDex.Views
                                 p = JsonConvert.DeserializeObject<Pedido_Cielo>(body);
                                 if (p.status == "PAID")
                                 {
-                                    retorno_erro = true;
+                                    pago = true;
                                 }
                                 else
                                 {
                                     //ainda não foi pago
                                     MessageBox.Show("Pedido ainda não foi pago na maquina da Cielo / ou ainda não foi atualizado!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                    retorno_erro = false;
+                                    pago = false;
                                 }
                             }
                             else
                             {
                                 //erro ao consultar pedido*
                                 MessageBox.Show("Erro ao consultar pedido na Cielo!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                retorno_erro = false;
+                                pago = false;
                             }
                         }
                         break;
                     case "3":
                         //cancelado, não se aplica
                         MessageBox.Show("Pedido encontra-se cancelado na Cielo!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                        retorno_erro = false;
+                        pago = false;
                         break;
                     case "4":
                         //finalizado, não se aplica
                         MessageBox.Show("Pedido finalizado!", "Atenção", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                        retorno_erro = false;
+                        pago = false;
                         break;
                     // No open row (sit empty) or an unexpected state falls here and returns false
                     // without any message.
                     default:
                         break;
                 } 
-                return retorno_erro;
+                return pago;
             }
             catch (Exception _erro)
             {
@@ -756,7 +753,7 @@ namespace progSuporteTorvaDex.Views
             Pedido_Cielo pedido;
             SqlCommand cmd;
             SqlDataReader dr;
-            string str,  strr;
+            string str;
 
             try
             {
@@ -1035,7 +1032,7 @@ namespace progSuporteTorvaDex.Views
                             cmd.Parameters.AddWithValue("@guia", NumGuia ?? "");
                             cmd.Parameters.AddWithValue("@id", resp_ped);
                             cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         else
@@ -1047,7 +1044,7 @@ namespace progSuporteTorvaDex.Views
                                 cmd = new SqlCommand(str, cona.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@novoId", resp_ped);
                                 cmd.Parameters.AddWithValue("@id", idpPed);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                             else
@@ -1070,7 +1067,7 @@ namespace progSuporteTorvaDex.Views
                             str = "update cielo set situacaoCielo=2, data=getdate() where idPedidoCielo=@id";
                             cmd = new SqlCommand(str, cona.conexaoSQL);
                             cmd.Parameters.AddWithValue("@id", resp_ped);
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         aProcessar = true;
@@ -1105,7 +1102,7 @@ namespace progSuporteTorvaDex.Views
             Pedido_Cielo pedido;
             SqlCommand cmd;
             SqlDataReader dr;
-            string str, strr;
+            string str;
     
             try 
             {
@@ -1427,7 +1424,7 @@ namespace progSuporteTorvaDex.Views
                             cmd.Parameters.AddWithValue("@guia", NumGuia ?? "");
                             cmd.Parameters.AddWithValue("@id", resp_ped);
                             cmd.Parameters.AddWithValue("@maq", nomeMaqCartao ?? "");
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         else
@@ -1438,7 +1435,7 @@ namespace progSuporteTorvaDex.Views
                                 cmd = new SqlCommand(str, cona.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@novoId", resp_ped);
                                 cmd.Parameters.AddWithValue("@id", idpPed);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                             else
@@ -1459,7 +1456,7 @@ namespace progSuporteTorvaDex.Views
                             str = "update cielo set situacaoCielo=2, data=getdate() where idPedidoCielo=@id"; 
                             cmd = new SqlCommand(str, cona.conexaoSQL);
                             cmd.Parameters.AddWithValue("@id", resp_ped);
-                            int iid = cmd.ExecuteNonQuery();
+                            cmd.ExecuteNonQuery();
                             cmd.Dispose();
                         }
                         retorno = true;
@@ -1601,7 +1598,7 @@ namespace progSuporteTorvaDex.Views
             {
                 string id_ped = "";
                 string sit = "";
-                bool retorno_erro = false;
+                bool liberado = false;
                 SqlCommand cmd;
                 SqlDataReader dr;
                 string str;
@@ -1630,8 +1627,8 @@ namespace progSuporteTorvaDex.Views
                 {
                     case "1":
                         // pode ser liberado para pagamento
-                        retorno_erro = Put_situacaoPedido("PLACE", id_ped);
-                        if (retorno_erro)
+                        liberado = Put_situacaoPedido("PLACE", id_ped);
+                        if (liberado)
                         {
                             if (con.conectar(cOrgao))
                             {
@@ -1639,21 +1636,21 @@ namespace progSuporteTorvaDex.Views
                                 str = "update cielo set situacaoCielo=2, data=getdate() where idPedidoCielo=@id";
                                 cmd = new SqlCommand(str, con.conexaoSQL);
                                 cmd.Parameters.AddWithValue("@id", id_ped);
-                                int iid = cmd.ExecuteNonQuery();
+                                cmd.ExecuteNonQuery();
                                 cmd.Dispose();
                             }
                         }
                         break;
                     case "2":
-                        retorno_erro = true;// não pode liberar pedido para pagamento pois ja consta como pedido para pagamento no pinpad
+                        liberado = true;// não pode liberar pedido para pagamento pois ja consta como pedido para pagamento no pinpad
                         break;
                     case "3":
-                        retorno_erro = false;// não pode liberar pedido para pagamento pois esta cancelado
+                        liberado = false;// não pode liberar pedido para pagamento pois esta cancelado
                         MessageBox.Show("Não é possivel! Pedido se encontra Cancelado! Favor criar Outro.");
                         break;
                     case "4":
                         // não pode ser liberado para pagamento ja que foi pago e finalizado
-                        retorno_erro = false;
+                        liberado = false;
                         MessageBox.Show("Não é possivel! Pedido se encontra Finalizado!");
                         break;
                     // No open row or an unknown state returns false without a message.
@@ -1663,7 +1660,7 @@ namespace progSuporteTorvaDex.Views
                 }
 
 
-                return retorno_erro;
+                return liberado;
             }
             catch (Exception erro)
             {
