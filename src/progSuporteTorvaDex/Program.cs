@@ -70,23 +70,23 @@ namespace progSuporteTorvaDex
                                 // The third '_' field of args[10] is treated as the API base
                                 // address, so args[10] needs at least three '_' fields for actions
                                 // 10, 11 and 12.
-                                string baseDados = auxParametros[2];
+                                string urlBase = auxParametros[2];
                                 string host = "203.0.113.10";
                                 string hostMitero = "http://api-teste.example";
 
                                 // The address with a trailing slash is rewritten to the form
                                 // without it. Otherwise the inequality test below would treat the
                                 // same host as a different API.
-                                if (baseDados == "http://api-teste.example/")
+                                if (urlBase == "http://api-teste.example/")
                                 {
                                     // From here on, both spellings compare equal to hostMitero.
-                                    baseDados = hostMitero;
+                                    urlBase = hostMitero;
                                 }
 
 
 
                                 //valida se a origem html é da interface suporteni caso seja continua ja sera validado depois 
-                                if (!baseDados.Contains("http://suporte.example"))
+                                if (!urlBase.Contains("http://suporte.example"))
                                 {
                                     // The whole check is best effort. Any failure in the IP lookup
                                     // or the comparison is swallowed and the run continues as if
@@ -111,12 +111,12 @@ namespace progSuporteTorvaDex
                                         }
 
                                         //se o ip for o da empresa e esta usando api de outro cliente alerta sobre possivel problema
-                                        if ((baseDados != hostMitero) && ip == host)
+                                        if ((urlBase != hostMitero) && ip == host)
                                         {
                                             // The return leaves Main before the logger exists, so
                                             // this stop is never written to the log and "Fim da
                                             // execucao" is not recorded.
-                                            MessageBox.Show("Você esta usando endereço de API (" + baseDados + ") que não corresponde a API de teste. Caso prossiga, podera ocasionar problemas na rotina de trabalho da API que esta sendo utilizada!. Altere o endereço para api de teste: " + hostMitero + " ", "Atenção!"); return;
+                                            MessageBox.Show("Você esta usando endereço de API (" + urlBase + ") que não corresponde a API de teste. Caso prossiga, podera ocasionar problemas na rotina de trabalho da API que esta sendo utilizada!. Altere o endereço para api de teste: " + hostMitero + " ", "Atenção!"); return;
                                         }
 
                                     }
@@ -211,11 +211,11 @@ namespace progSuporteTorvaDex
                                             // Needs five '_' fields in args[10]. Only the base
                                             // address, the third field, is used below.
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string token = auxParametros[4];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            string idCliente = auxParametros[4];
 
                                             // Shows the CLR version the process is running on.
                                             MessageBox.Show("versao framework:  " + Environment.Version.ToString());
@@ -227,14 +227,14 @@ namespace progSuporteTorvaDex
                                                 WebClient w = new WebClient();
                                                 // Overwrites Logs\myfile.txt with the response from
                                                 // "<base>/api/versao". The Logs folder must exist.
-                                                w.DownloadFile(baseDados + "/api/versao", new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName + @"\Logs\myfile.txt");
+                                                w.DownloadFile(urlBase + "/api/versao", new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName + @"\Logs\myfile.txt");
                                             }
                                             catch (Exception v)
                                             {
                                                 MessageBox.Show(v.Message + "\n" + v.StackTrace.ToString());
                                             }
 
-                                            string url = baseDados;
+                                            string url = urlBase;
                                             string inovaUser = System.Configuration.ConfigurationManager.AppSettings["UsuarioIntegracao"] ?? "<USUARIO_INTEGRACAO>";
                                             string SENHINHA = System.Configuration.ConfigurationManager.AppSettings["SenhaIntegracao"] ?? "<SENHA_INTEGRACAO>";
 
@@ -315,17 +315,17 @@ namespace progSuporteTorvaDex
                                             // Needs five '_' fields. Because '_' is the separator,
                                             // none of the values can contain '_'.
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string token = auxParametros[4];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            string idCliente = auxParametros[4];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // The last three arguments are passed empty for this
                                             // action.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, idProcesso, token, "", "", ""));
+                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", "", ""));
                                         }
                                         catch (Exception e)
                                         {
@@ -379,8 +379,8 @@ namespace progSuporteTorvaDex
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            FrmEnvioDeEmail frmEnteGoverno = new FrmEnvioDeEmail(concentradorEmail, parametros);
-                                            Application.Run(frmEnteGoverno);
+                                            FrmEnvioDeEmail frmEnvioDeEmail = new FrmEnvioDeEmail(concentradorEmail, parametros);
+                                            Application.Run(frmEnvioDeEmail);
                                         }
                                         catch (Exception e)
                                         {
@@ -398,17 +398,17 @@ namespace progSuporteTorvaDex
                                             // This action splits on '+', not '_', and needs five
                                             // fields. A value here may contain '_' but not '+'.
                                             string[] auxParametros = args[10].Split('+');
-                                            string concentradorEmail = auxParametros[0];
-                                            string accessKeyID = auxParametros[1];
-                                            string secretAccessKeyID = auxParametros[2];
-                                            string serverName = auxParametros[3];
-                                            // retorno is the fifth field. Fewer than five fields
+                                            string idTorvaDex = auxParametros[0];
+                                            string linkBusca = auxParametros[1];
+                                            string linkPost = auxParametros[2];
+                                            string consultaStatus = auxParametros[3];
+                                            // tipoApp is the fifth field. Fewer than five fields
                                             // throws and reaches the catch below.
-                                            string retorno = auxParametros[4];
+                                            string tipoApp = auxParametros[4];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            FrmNotifApp frmNotificacaoApp = new FrmNotifApp(parametros, concentradorEmail, accessKeyID, secretAccessKeyID, serverName, retorno);
+                                            FrmNotifApp frmNotificacaoApp = new FrmNotifApp(parametros, idTorvaDex, linkBusca, linkPost, consultaStatus, tipoApp);
                                             Application.Run(frmNotificacaoApp);
                                         }
                                         catch (Exception e)
@@ -475,8 +475,8 @@ namespace progSuporteTorvaDex
                                             string mis = args[13];
                                             string indice = args[14];
                                             string logerror = args[15];
-                                            string prefixoTenantConfiguracao = args[16];
-                                            string tenantConfiguracao = args[17];
+                                            string idMaquina = args[16];
+                                            string sistema = args[17];
 
                                             //validacoes
                                             Boolean validacaoOK = true;
@@ -528,9 +528,9 @@ namespace progSuporteTorvaDex
                                                 validacaoOK = false;
                                             }
 
-                                            // An empty tenant is not an error. It falls back to
+                                            // An empty sistema is not an error. It falls back to
                                             // the fixed name so the form always gets one.
-                                            if (tenantConfiguracao.Trim().Length == 0 & validacaoOK == true) tenantConfiguracao = "SysWELTENEXContas";
+                                            if (sistema.Trim().Length == 0 & validacaoOK == true) sistema = "SysWELTENEXContas";
 
                                             if (validacaoOK == true)
                                             {
@@ -541,7 +541,7 @@ namespace progSuporteTorvaDex
                                                 Application.SetCompatibleTextRenderingDefault(false);
                                                 // logerror and env_recebe must also parse as
                                                 // integers. The last argument is passed empty.
-                                                Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), prefixoTenantConfiguracao, tenantConfiguracao, versaoApi, ""));
+                                                Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), idMaquina, sistema, versaoApi, ""));
                                             }
                                         }
                                         // The form's timer runs the job and disposes the form while
@@ -656,19 +656,19 @@ namespace progSuporteTorvaDex
                                                     // path.
                                                     string[] auxParametros = (row["Parametros"].ToString()).Split('_');
 
-                                                    string prefixoTenant = auxParametros[0];
-                                                    string tenant = auxParametros[1];
-                                                    string baseDados = auxParametros[2];
-                                                    string idProcesso = auxParametros[3];
+                                                    string usuario = auxParametros[0];
+                                                    string senha = auxParametros[1];
+                                                    string urlBase = auxParametros[2];
+                                                    string idCliente = auxParametros[3];
                                                     string numOS = auxParametros[4];
                                                     string anoOS = auxParametros[5];
-                                                    string flag = auxParametros[6];
-                                                    string matriculaAdvogado = auxParametros[7];
-                                                    string advogado = auxParametros[8];
-                                                    string id_TorvaDexWEB = auxParametros[9];
-                                                    string token = auxParametros[10];
-                                                    string api = auxParametros[11];
-                                                    string idEntidade = auxParametros[12];
+                                                    string tipoReqCorte = auxParametros[6];
+                                                    string tipoRotaLeit = auxParametros[7];
+                                                    string dataRef = auxParametros[8];
+                                                    string equipe = auxParametros[9];
+                                                    string mostrarMensagem = auxParametros[10];
+                                                    string reqCorte = auxParametros[11];
+                                                    string reqRelig = auxParametros[12];
 
                                                     // Throws if cdEnviaOS is not an integer. That
                                                     // exception is outside the inner try, so it stops
@@ -688,7 +688,7 @@ namespace progSuporteTorvaDex
                                                     {
                                                         // Mode "0" together with the row's cdEnviaOS, unlike
                                                         // the single-OS path, which passes 0.
-                                                        FrmEnvioDeOS_iService frmEnvioOSiService = new FrmEnvioDeOS_iService(parametros, numOS, anoOS, flag, matriculaAdvogado, prefixoTenant, tenant, baseDados, idProcesso, advogado, id_TorvaDexWEB, token, api, idEntidade, "0", cdEnviaOS);
+                                                        FrmEnvioDeOS_iService frmEnvioOSiService = new FrmEnvioDeOS_iService(parametros, numOS, anoOS, tipoReqCorte, tipoRotaLeit, usuario, senha, urlBase, idCliente, dataRef, equipe, mostrarMensagem, reqCorte, reqRelig, "0", cdEnviaOS);
                                                         // ShowDialog keeps the OSs in order: the next row
                                                         // starts only after this form closes.
                                                         frmEnvioOSiService.ShowDialog();
@@ -726,19 +726,19 @@ namespace progSuporteTorvaDex
                                                 // Single-OS path. args[10] needs 13 '_' fields.
                                                 string[] auxParametros = args[10].Split('_');
 
-                                                string prefixoTenant = auxParametros[0];
-                                                string tenant = auxParametros[1];
-                                                string baseDados = auxParametros[2];
-                                                string idProcesso = auxParametros[3];
+                                                string usuario = auxParametros[0];
+                                                string senha = auxParametros[1];
+                                                string urlBase = auxParametros[2];
+                                                string idCliente = auxParametros[3];
                                                 string numOS = auxParametros[4];
                                                 string anoOS = auxParametros[5];
-                                                string flag = auxParametros[6];
-                                                string matriculaAdvogado = auxParametros[7];
-                                                string advogado = auxParametros[8];
-                                                string id_TorvaDexWEB = auxParametros[9];
-                                                string token = auxParametros[10];
-                                                string api = auxParametros[11];
-                                                string idEntidade = auxParametros[12];
+                                                string tipoReqCorte = auxParametros[6];
+                                                string tipoRotaLeit = auxParametros[7];
+                                                string dataRef = auxParametros[8];
+                                                string equipe = auxParametros[9];
+                                                string mostrarMensagem = auxParametros[10];
+                                                string reqCorte = auxParametros[11];
+                                                string reqRelig = auxParametros[12];
 
                                                 Application.EnableVisualStyles();
                                                 Application.SetCompatibleTextRenderingDefault(false);
@@ -748,7 +748,7 @@ namespace progSuporteTorvaDex
 
                                                     // Mode "0" with cdEnviaOS 0, so log entries are not
                                                     // tied to any tbEnviaOS row.
-                                                    Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, flag, matriculaAdvogado, prefixoTenant, tenant, baseDados, idProcesso, advogado, id_TorvaDexWEB, token, api, idEntidade, "0", 0));
+                                                    Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, tipoReqCorte, tipoRotaLeit, usuario, senha, urlBase, idCliente, dataRef, equipe, mostrarMensagem, reqCorte, reqRelig, "0", 0));
                                                 }
                                                 catch (ObjectDisposedException)
                                                 {
@@ -774,17 +774,17 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("11 - FrmEnvioDeOS_iService", "Main()");
 
-                                            // Needs seven '_' fields. The fifth is the web id and
-                                            // the sixth the token.
+                                            // Needs seven '_' fields. The fifth is the OS number and
+                                            // the sixth its year.
                                             string[] auxParametros = args[10].Split('_');
 
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string id_torvadexweb = auxParametros[4];
-                                            string token = auxParametros[5];
-                                            string matricAdv = auxParametros[6];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string idCliente = auxParametros[3];
+                                            string numOS = auxParametros[4];
+                                            string anoOS = auxParametros[5];
+                                            string dataRef = auxParametros[6];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
@@ -792,7 +792,7 @@ namespace progSuporteTorvaDex
                                             {
                                                 // Mode "1". Any error from the form is swallowed
                                                 // without logging.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, id_torvadexweb, token, "", "", prefixoTenant, tenant, baseDados, idProcesso, matricAdv, "", "", "", "", "1", 0));
+                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "1", 0));
                                             }
                                             catch (Exception)
                                             {
@@ -815,13 +815,13 @@ namespace progSuporteTorvaDex
                                             // Same layout of args[10] as action 11.
                                             string[] auxParametros = args[10].Split('_');
 
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string id_torvadexweb = auxParametros[4];
-                                            string token = auxParametros[5];
-                                            string matricAdv = auxParametros[6];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string idCliente = auxParametros[3];
+                                            string numOS = auxParametros[4];
+                                            string anoOS = auxParametros[5];
+                                            string dataRef = auxParametros[6];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
@@ -831,7 +831,7 @@ namespace progSuporteTorvaDex
                                                 // are logged. The form closes itself in its
                                                 // constructor, so Application.Run finds it disposed,
                                                 // as in action 10.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, id_torvadexweb, token, "", "", prefixoTenant, tenant, baseDados, idProcesso, matricAdv, "", "", "", "", "2", 0));
+                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "2", 0));
                                             }
                                             catch (ObjectDisposedException)
                                             {
@@ -854,22 +854,22 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("13 - FrmBuscaDados_WebAPi_Inovacao", "Main()");
 
-                                            // Needs six '_' fields. The fifth is the product and
-                                            // the sixth the token.
+                                            // Needs six '_' fields. The fifth is the client id and
+                                            // the sixth the OS number.
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string inovaProduto = auxParametros[4];
-                                            string token = auxParametros[5];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            string idCliente = auxParametros[4];
+                                            string numOS = auxParametros[5];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // This call uses the eight-argument constructor with
                                             // "N", not the nine-argument form of actions 3, 16 and
                                             // 19.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, idProcesso, inovaProduto, token, "N"));
+                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, numOS, "N"));
                                         }
                                         catch (ObjectDisposedException)
                                         {
@@ -908,17 +908,17 @@ namespace progSuporteTorvaDex
                                             // Needs five '_' fields. Only these five go to the
                                             // form, with no grade or tenant.
                                             string[] auxParametros = args[10].Split('_');
-                                            string env_recebe = auxParametros[0];
-                                            string refer = auxParametros[1];
-                                            string mis = auxParametros[2];
-                                            string indice = auxParametros[3];
-                                            string logerror = auxParametros[4];
+                                            string url = auxParametros[0];
+                                            string mes = auxParametros[1];
+                                            string ano = auxParametros[2];
+                                            string codLigacao = auxParametros[3];
+                                            string codCliente = auxParametros[4];
 
                                             //Primeira opção é falsa
-                                            int primeiraOpcaoFalsa = 7;
+                                            int operacao = 7;
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, primeiraOpcaoFalsa, refer, mis, indice, env_recebe, logerror));
+                                            Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, operacao, mes, ano, codLigacao, url, codCliente));
                                         }
                                         // The form's timer runs the job and disposes the form while
                                         // its constructor pumps messages (Application.DoEvents), so
@@ -939,20 +939,20 @@ namespace progSuporteTorvaDex
                                             log_ProgSuporteTorvaDex.subGravaLOG("16 - FrmBuscaDados_WebAPi_Inovacao", "Main()");
 
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
                                             // Always empty. The fourth field of args[10] is
-                                            // skipped, but the token is still read from the fifth,
+                                            // skipped, but the client id is still read from the fifth,
                                             // so five fields are required.
-                                            string grupoShow = "";
-                                            string token = auxParametros[4];
+                                            string chave = "";
+                                            string idCliente = auxParametros[4];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // "S" here, unlike "N" in action 13, with the last two
                                             // arguments empty.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, grupoShow, token, "S", "", ""));
+                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "S", "", ""));
                                         }
                                         catch (ObjectDisposedException)
                                         {
@@ -1024,17 +1024,17 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("19 - FrmBuscaDados_WebAPi_Inovacao", "Main()");
 
-                                            // Needs five '+' fields. The token is the fourth field
-                                            // and the filter the fifth.
+                                            // Needs five '+' fields. The key is the fourth field
+                                            // and the table the fifth.
                                             string[] auxParametros = args[10].Split('+');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string token = auxParametros[3];
-                                            // Fixed at "-1". The process id does not come from the
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            // Fixed at "-1". The client id does not come from the
                                             // command line in this action.
-                                            string id_processo = "-1";
-                                            string filtroParam = auxParametros[4];
+                                            string idCliente = "-1";
+                                            string tabela = auxParametros[4];
 
                                             try
                                             {
@@ -1044,7 +1044,7 @@ namespace progSuporteTorvaDex
 
 
                                                 //tenants
-                                                Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, token, id_processo, "", filtroParam, "3"));
+                                                Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", tabela, "3"));
                                             }
                                             catch (Exception e)
                                             {
@@ -1065,18 +1065,16 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("20 - FrmEnvioDeOS_iService", "Main()");
 
-                                            // The field order differs from actions 11 and 12: the
-                                            // lawyer's registration number is fifth, the web id
-                                            // sixth and the token seventh.
+                                            // Same layout of args[10] as actions 11 and 12.
                                             string[] auxParametros = args[10].Split('_');
 
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string matricAdv = auxParametros[4];
-                                            string id_torvadexweb = auxParametros[5];
-                                            string token = auxParametros[6];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string idCliente = auxParametros[3];
+                                            string numOS = auxParametros[4];
+                                            string anoOS = auxParametros[5];
+                                            string dataRef = auxParametros[6];
 
 
                                             Application.EnableVisualStyles();
@@ -1085,7 +1083,7 @@ namespace progSuporteTorvaDex
                                             {
                                                 // Mode "3". The argument order matches the fields as
                                                 // read here. Errors from the form are swallowed.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, matricAdv, id_torvadexweb, "", "", prefixoTenant, tenant, baseDados, idProcesso, token, "", "", "", "", "3", 0));
+                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "3", 0));
                                             }
                                             catch (Exception)
                                             {
