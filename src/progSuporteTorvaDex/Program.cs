@@ -234,13 +234,12 @@ namespace progSuporteTorvaDex
                                                 MessageBox.Show(v.Message + "\n" + v.StackTrace.ToString());
                                             }
 
-                                            string url = urlBase;
                                             string inovaUser = System.Configuration.ConfigurationManager.AppSettings["UsuarioIntegracao"] ?? "<USUARIO_INTEGRACAO>";
                                             string SENHINHA = System.Configuration.ConfigurationManager.AppSettings["SenhaIntegracao"] ?? "<SENHA_INTEGRACAO>";
 
                                             // Both credentials are trimmed before the request.
                                             // "-1" is passed as the last argument.
-                                            string res = inovacaoIntegracao.postToken(url, inovaUser.Trim(), SENHINHA.Trim(), parametros, "-1");
+                                            string res = inovacaoIntegracao.postToken(urlBase, inovaUser.Trim(), SENHINHA.Trim(), parametros, "-1");
                                             // Throws if res is null. The catch below then shows
                                             // only the message.
                                             MessageBox.Show("Retorno Token: " + res.ToString() + " ");
@@ -465,8 +464,6 @@ namespace progSuporteTorvaDex
                                             // the log and console.
                                             versaoAPIInovacao.consultaAPI(args[18]);
 
-                                            object versaoApi = versaoAPIInovacao;
-
                                             // These positions follow the order of the numbered
                                             // messages [1] to [6] below.
                                             string env_recebe = args[10];
@@ -541,7 +538,7 @@ namespace progSuporteTorvaDex
                                                 Application.SetCompatibleTextRenderingDefault(false);
                                                 // logerror and env_recebe must also parse as
                                                 // integers. The last argument is passed empty.
-                                                Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), idMaquina, sistema, versaoApi, ""));
+                                                Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), idMaquina, sistema, versaoAPIInovacao, ""));
                                             }
                                         }
                                         // The form's timer runs the job and disposes the form while
