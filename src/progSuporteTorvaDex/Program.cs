@@ -324,7 +324,7 @@ namespace progSuporteTorvaDex
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // The last three arguments are passed empty for this
                                             // action.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", "", ""));
+                                            Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", "", ""));
                                         }
                                         catch (Exception e)
                                         {
@@ -434,7 +434,7 @@ namespace progSuporteTorvaDex
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmBuscaFotos_ReaderWeb_Inovacao(parametros, grade, mes, ano, prefixoTenantConfiguracao, tenantConfiguracao));
+                                            Application.Run(new FrmBuscaFotos_ReaderWeb_Inovacao(parametros, grade, mes, ano, prefixoTenantConfiguracao, tenantConfiguracao));
                                         }
                                         // The form does its work in its constructor and closes
                                         // itself, so Application.Run gets a disposed form.
@@ -538,7 +538,7 @@ namespace progSuporteTorvaDex
                                                 Application.SetCompatibleTextRenderingDefault(false);
                                                 // logerror and env_recebe must also parse as
                                                 // integers. The last argument is passed empty.
-                                                Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), idMaquina, sistema, versaoAPIInovacao, ""));
+                                                Application.Run(new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), idMaquina, sistema, versaoAPIInovacao, ""));
                                             }
                                         }
                                         // The form's timer runs the job and disposes the form while
@@ -571,7 +571,7 @@ namespace progSuporteTorvaDex
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmSalvaUploadLink(parametros, urlUpload, opcao));
+                                            Application.Run(new FrmSalvaUploadLink(parametros, urlUpload, opcao));
                                         }
                                         catch (Exception e)
                                         {
@@ -745,7 +745,7 @@ namespace progSuporteTorvaDex
 
                                                     // Mode "0" with cdEnviaOS 0, so log entries are not
                                                     // tied to any tbEnviaOS row.
-                                                    Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, tipoReqCorte, tipoRotaLeit, usuario, senha, urlBase, idCliente, dataRef, equipe, mostrarMensagem, reqCorte, reqRelig, "0", 0));
+                                                    Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, tipoReqCorte, tipoRotaLeit, usuario, senha, urlBase, idCliente, dataRef, equipe, mostrarMensagem, reqCorte, reqRelig, "0", 0));
                                                 }
                                                 catch (ObjectDisposedException)
                                                 {
@@ -789,7 +789,7 @@ namespace progSuporteTorvaDex
                                             {
                                                 // Mode "1". Any error from the form is swallowed
                                                 // without logging.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "1", 0));
+                                                Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "1", 0));
                                             }
                                             catch (Exception)
                                             {
@@ -828,7 +828,7 @@ namespace progSuporteTorvaDex
                                                 // are logged. The form closes itself in its
                                                 // constructor, so Application.Run finds it disposed,
                                                 // as in action 10.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "2", 0));
+                                                Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "2", 0));
                                             }
                                             catch (ObjectDisposedException)
                                             {
@@ -866,7 +866,7 @@ namespace progSuporteTorvaDex
                                             // This call uses the eight-argument constructor with
                                             // "N", not the nine-argument form of actions 3, 16 and
                                             // 19.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, numOS, "N"));
+                                            Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, numOS, "N"));
                                         }
                                         catch (ObjectDisposedException)
                                         {
@@ -888,7 +888,7 @@ namespace progSuporteTorvaDex
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmAssinarPDF(parametros, id_TorvaDexWEB));
+                                            Application.Run(new FrmAssinarPDF(parametros, id_TorvaDexWEB));
                                         }
                                         catch (Exception e)
                                         {
@@ -915,7 +915,7 @@ namespace progSuporteTorvaDex
                                             int operacao = 7;
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, operacao, mes, ano, codLigacao, url, codCliente));
+                                            Application.Run(new FrmEnvioGradeReaderWeb(parametros, operacao, mes, ano, codLigacao, url, codCliente));
                                         }
                                         // The form's timer runs the job and disposes the form while
                                         // its constructor pumps messages (Application.DoEvents), so
@@ -949,7 +949,7 @@ namespace progSuporteTorvaDex
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // "S" here, unlike "N" in action 13, with the last two
                                             // arguments empty.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "S", "", ""));
+                                            Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "S", "", ""));
                                         }
                                         catch (ObjectDisposedException)
                                         {
@@ -1041,7 +1041,7 @@ namespace progSuporteTorvaDex
 
 
                                                 //tenants
-                                                Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", tabela, "3"));
+                                                Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", tabela, "3"));
                                             }
                                             catch (Exception e)
                                             {
@@ -1080,7 +1080,7 @@ namespace progSuporteTorvaDex
                                             {
                                                 // Mode "3". The argument order matches the fields as
                                                 // read here. Errors from the form are swallowed.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "3", 0));
+                                                Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "3", 0));
                                             }
                                             catch (Exception)
                                             {
