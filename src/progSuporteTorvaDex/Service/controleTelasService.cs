@@ -26,8 +26,8 @@ namespace progSuporteTorvaDex.Service
                 dados = "SELECT * FROM ControleTelas WHERE Sistema = @Sistema AND Tela = @Tela";
 
                 consulta = new SqlCommand(dados, conexaoBD.conexaoSQL);
-                consulta.Parameters.AddWithValue("@Sistema", (object)sistema ?? "");
-                consulta.Parameters.AddWithValue("@Tela", (object)tela ?? "");
+                consulta.Parameters.AddWithValue("@Sistema", sistema ?? "");
+                consulta.Parameters.AddWithValue("@Tela", tela ?? "");
                 myReader = consulta.ExecuteReader();
                 if (myReader.HasRows)
                 {

@@ -272,7 +272,7 @@ namespace progSuporteTorvaDex.Service
                                             oSQLCommand.CommandTimeout = 0;
                                             oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
                                             // The image is stored as JPEG bytes.
-                                            oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                            oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                             oSQLCommand.Parameters.AddWithValue("@num_requerimento", w["num_requerimento"]);
                                             oSQLCommand.Parameters.AddWithValue("@data_ref_requerimento", w["data_ref_requerimento"]);
                                             oSQLCommand.Parameters.AddWithValue("@tipo", w["tipo"]);
@@ -449,7 +449,7 @@ namespace progSuporteTorvaDex.Service
                                         SqlCommand oSQLCommand = new SqlCommand(strComando, conexaoBD.conexaoSQL);
                                         oSQLCommand.CommandTimeout = 0;
                                         oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
-                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                         oSQLCommand.Parameters.AddWithValue("@cod_ligacao", w["cod_ligacao"]);
                                         oSQLCommand.Parameters.AddWithValue("@data_ref", w["data_ref"]);
                                         oSQLCommand.Parameters.AddWithValue("@tipo_conta", w["tipo_conta"]);
@@ -582,7 +582,7 @@ namespace progSuporteTorvaDex.Service
                                         SqlCommand oSQLCommand = new SqlCommand(strComando, conexaoBD.conexaoSQL);
                                         oSQLCommand.CommandTimeout = 0;
                                         oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
-                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                         oSQLCommand.Parameters.AddWithValue("@cod_ligacao", w["cod_ligacao"]);
                                         oSQLCommand.Parameters.AddWithValue("@data_proc", w["data_proc"]);
                                         oSQLCommand.Parameters.AddWithValue("@tipo", w["tipo"]);
@@ -713,7 +713,7 @@ namespace progSuporteTorvaDex.Service
                                         SqlCommand oSQLCommand = new SqlCommand(strComando, conexaoBD.conexaoSQL);
                                         oSQLCommand.CommandTimeout = 0;
                                         oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
-                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                         oSQLCommand.Parameters.AddWithValue("@cod_ligacao", w["cod_ligacao"]);
                                         oSQLCommand.Parameters.AddWithValue("@data_proc", w["data_proc"]);
                                         oSQLCommand.Parameters.AddWithValue("@tipoCTa", w["tipoCTa"]);
