@@ -139,12 +139,12 @@ namespace progSuporteTorvaDex.Service
         /// </summary>
         public void subGravaLOG(string dsLog, string dsProcesso, int nuTipoLog = 0, IRestResponse response = null)
         {
-            int responseIRestResponse = 0;
+            int statusCode = 0;
             try
             {
                 if (response != null)
                 {
-                    responseIRestResponse = (int)response.StatusCode;
+                    statusCode = (int)response.StatusCode;
                 }
             }
             catch (Exception) { }
@@ -182,7 +182,7 @@ namespace progSuporteTorvaDex.Service
                 cmm.Parameters.AddWithValue("@dsLog", dsLog.Trim());
                 cmm.Parameters.AddWithValue("@dsProcesso", dsProcesso.Trim());
                 cmm.Parameters.AddWithValue("@nuTipoLog", nuTipoLog);
-                cmm.Parameters.AddWithValue("@status_code", responseIRestResponse);
+                cmm.Parameters.AddWithValue("@status_code", statusCode);
                 cmm.Parameters.AddWithValue("@cdEnviaOS", cdEnviaOS);
                 cmm.ExecuteNonQuery();
                 cmm.Dispose();
