@@ -861,10 +861,10 @@ namespace progSuporteTorvaDex.Service
             // checksum covers "6304" too. Dropping this changes the four hex digits.
             payload = payload + ID_CRC16 + "04";
 
-            var obj = new Calculadora_CRC16();
+            var calculadora = new Calculadora_CRC16();
             // The result must be exactly four characters for the "04" length prefix to hold.
             // ToUpper makes the hex digits uppercase.
-            return ID_CRC16 + "04" + obj.Calcular(payload).ToString().ToUpper();
+            return ID_CRC16 + "04" + calculadora.Calcular(payload).ToString().ToUpper();
         }
 
         public string getPayload()
