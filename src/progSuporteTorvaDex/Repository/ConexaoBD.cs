@@ -328,7 +328,7 @@ namespace progSuporteTorvaDex.Repository
             {
                 SqlCommand cmd = new SqlCommand(strSQL, conexaoSQL);
                 cmd.CommandTimeout = 0; //indefinido
-                int linhas = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
                 cmd.Dispose();
             }
             catch (Exception e)
