@@ -343,17 +343,17 @@ namespace progSuporteTorvaDex
                                             string merchant_id = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantId"] ?? "<CIELO_MERCHANT_ID>";
                                             string merchant_key = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantKey"] ?? "<CIELO_MERCHANT_KEY>";
                                             string token_banco = System.Configuration.ConfigurationManager.AppSettings["CieloTokenBanco"] ?? "<TOKEN_BANCO>";
-                                            // Condition type "2" is converted to Int16 for the
+                                            // Operation "2" (finalize) is converted to Int16 for the
                                             // form's constructor.
-                                            string condition_type_credit_card = "2";
+                                            string tipoOP = "2";
                                             // Defaults to the sandbox endpoint of the card service.
                                             string servicoItegraCielo = System.Configuration.ConfigurationManager.AppSettings["CieloServico"] ?? "https://api.cielo.com.br/sandbox-lio/order-management/v1";
-                                            string lojasmapper_id = System.Configuration.ConfigurationManager.AppSettings["CieloLojaId"] ?? "<LOJA_ID>";
-                                            string requester_id = "MaquinaTeste";
+                                            string guia = System.Configuration.ConfigurationManager.AppSettings["CieloLojaId"] ?? "<LOJA_ID>";
+                                            string nomeMaqCartao = "MaquinaTeste";
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            FrmIntegracaoCiello frmIntegracaoCiello = new FrmIntegracaoCiello(servicoItegraCielo, Convert.ToInt16(condition_type_credit_card), parametros, merchant_id, merchant_key, token_banco, lojasmapper_id, requester_id);
+                                            FrmIntegracaoCiello frmIntegracaoCiello = new FrmIntegracaoCiello(servicoItegraCielo, Convert.ToInt16(tipoOP), parametros, merchant_id, merchant_key, token_banco, guia, nomeMaqCartao);
                                             Application.Run(frmIntegracaoCiello);
                                         }
                                         catch (Exception e)
