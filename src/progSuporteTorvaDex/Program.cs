@@ -372,13 +372,13 @@ namespace progSuporteTorvaDex
                                             log_ProgSuporteTorvaDex.subGravaLOG("5 - FrmEnvioDeEmail", "Main()");
 
                                             // Only the first '_' field is used. With no '_' at
-                                            // all, the whole args[10] becomes concentradorEmail.
+                                            // all, the whole args[10] becomes tabelaEmail.
                                             string[] auxParametros = args[10].Split('_');
-                                            string concentradorEmail = auxParametros[0];
+                                            string tabelaEmail = auxParametros[0];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            FrmEnvioDeEmail frmEnvioDeEmail = new FrmEnvioDeEmail(concentradorEmail, parametros);
+                                            FrmEnvioDeEmail frmEnvioDeEmail = new FrmEnvioDeEmail(tabelaEmail, parametros);
                                             Application.Run(frmEnvioDeEmail);
                                         }
                                         catch (Exception e)
