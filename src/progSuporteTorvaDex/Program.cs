@@ -70,23 +70,23 @@ namespace progSuporteTorvaDex
                                 // The third '_' field of args[10] is treated as the API base
                                 // address, so args[10] needs at least three '_' fields for actions
                                 // 10, 11 and 12.
-                                string baseDados = auxParametros[2];
+                                string urlBase = auxParametros[2];
                                 string host = "203.0.113.10";
                                 string hostMitero = "http://api-teste.example";
 
                                 // The address with a trailing slash is rewritten to the form
                                 // without it. Otherwise the inequality test below would treat the
                                 // same host as a different API.
-                                if (baseDados == "http://api-teste.example/")
+                                if (urlBase == "http://api-teste.example/")
                                 {
                                     // From here on, both spellings compare equal to hostMitero.
-                                    baseDados = hostMitero;
+                                    urlBase = hostMitero;
                                 }
 
 
 
                                 //valida se a origem html é da interface suporteni caso seja continua ja sera validado depois 
-                                if (!baseDados.Contains("http://suporte.example"))
+                                if (!urlBase.Contains("http://suporte.example"))
                                 {
                                     // The whole check is best effort. Any failure in the IP lookup
                                     // or the comparison is swallowed and the run continues as if
@@ -111,12 +111,12 @@ namespace progSuporteTorvaDex
                                         }
 
                                         //se o ip for o da empresa e esta usando api de outro cliente alerta sobre possivel problema
-                                        if ((baseDados != hostMitero) && ip == host)
+                                        if ((urlBase != hostMitero) && ip == host)
                                         {
                                             // The return leaves Main before the logger exists, so
                                             // this stop is never written to the log and "Fim da
                                             // execucao" is not recorded.
-                                            MessageBox.Show("Você esta usando endereço de API (" + baseDados + ") que não corresponde a API de teste. Caso prossiga, podera ocasionar problemas na rotina de trabalho da API que esta sendo utilizada!. Altere o endereço para api de teste: " + hostMitero + " ", "Atenção!"); return;
+                                            MessageBox.Show("Você esta usando endereço de API (" + urlBase + ") que não corresponde a API de teste. Caso prossiga, podera ocasionar problemas na rotina de trabalho da API que esta sendo utilizada!. Altere o endereço para api de teste: " + hostMitero + " ", "Atenção!"); return;
                                         }
 
                                     }
@@ -211,11 +211,11 @@ namespace progSuporteTorvaDex
                                             // Needs five '_' fields in args[10]. Only the base
                                             // address, the third field, is used below.
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string token = auxParametros[4];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            string idCliente = auxParametros[4];
 
                                             // Shows the CLR version the process is running on.
                                             MessageBox.Show("versao framework:  " + Environment.Version.ToString());
@@ -227,20 +227,19 @@ namespace progSuporteTorvaDex
                                                 WebClient w = new WebClient();
                                                 // Overwrites Logs\myfile.txt with the response from
                                                 // "<base>/api/versao". The Logs folder must exist.
-                                                w.DownloadFile(baseDados + "/api/versao", new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName + @"\Logs\myfile.txt");
+                                                w.DownloadFile(urlBase + "/api/versao", new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName + @"\Logs\myfile.txt");
                                             }
                                             catch (Exception v)
                                             {
                                                 MessageBox.Show(v.Message + "\n" + v.StackTrace.ToString());
                                             }
 
-                                            string url = baseDados;
                                             string inovaUser = System.Configuration.ConfigurationManager.AppSettings["UsuarioIntegracao"] ?? "<USUARIO_INTEGRACAO>";
                                             string SENHINHA = System.Configuration.ConfigurationManager.AppSettings["SenhaIntegracao"] ?? "<SENHA_INTEGRACAO>";
 
                                             // Both credentials are trimmed before the request.
                                             // "-1" is passed as the last argument.
-                                            string res = inovacaoIntegracao.postToken(url, inovaUser.Trim(), SENHINHA.Trim(), parametros, "-1");
+                                            string res = inovacaoIntegracao.postToken(urlBase, inovaUser.Trim(), SENHINHA.Trim(), parametros, "-1");
                                             // Throws if res is null. The catch below then shows
                                             // only the message.
                                             MessageBox.Show("Retorno Token: " + res.ToString() + " ");
@@ -315,17 +314,17 @@ namespace progSuporteTorvaDex
                                             // Needs five '_' fields. Because '_' is the separator,
                                             // none of the values can contain '_'.
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string token = auxParametros[4];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            string idCliente = auxParametros[4];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // The last three arguments are passed empty for this
                                             // action.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, idProcesso, token, "", "", ""));
+                                            Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", "", ""));
                                         }
                                         catch (Exception e)
                                         {
@@ -344,17 +343,17 @@ namespace progSuporteTorvaDex
                                             string merchant_id = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantId"] ?? "<CIELO_MERCHANT_ID>";
                                             string merchant_key = System.Configuration.ConfigurationManager.AppSettings["CieloMerchantKey"] ?? "<CIELO_MERCHANT_KEY>";
                                             string token_banco = System.Configuration.ConfigurationManager.AppSettings["CieloTokenBanco"] ?? "<TOKEN_BANCO>";
-                                            // Condition type "2" is converted to Int16 for the
+                                            // Operation "2" (finalize) is converted to Int16 for the
                                             // form's constructor.
-                                            string condition_type_credit_card = "2";
+                                            string tipoOP = "2";
                                             // Defaults to the sandbox endpoint of the card service.
                                             string servicoItegraCielo = System.Configuration.ConfigurationManager.AppSettings["CieloServico"] ?? "https://api.cielo.com.br/sandbox-lio/order-management/v1";
-                                            string lojasmapper_id = System.Configuration.ConfigurationManager.AppSettings["CieloLojaId"] ?? "<LOJA_ID>";
-                                            string requester_id = "MaquinaTeste";
+                                            string guia = System.Configuration.ConfigurationManager.AppSettings["CieloLojaId"] ?? "<LOJA_ID>";
+                                            string nomeMaqCartao = "MaquinaTeste";
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            FrmIntegracaoCiello frmIntegracaoCiello = new FrmIntegracaoCiello(servicoItegraCielo, Convert.ToInt16(condition_type_credit_card), parametros, merchant_id, merchant_key, token_banco, lojasmapper_id, requester_id);
+                                            FrmIntegracaoCiello frmIntegracaoCiello = new FrmIntegracaoCiello(servicoItegraCielo, Convert.ToInt16(tipoOP), parametros, merchant_id, merchant_key, token_banco, guia, nomeMaqCartao);
                                             Application.Run(frmIntegracaoCiello);
                                         }
                                         catch (Exception e)
@@ -373,14 +372,14 @@ namespace progSuporteTorvaDex
                                             log_ProgSuporteTorvaDex.subGravaLOG("5 - FrmEnvioDeEmail", "Main()");
 
                                             // Only the first '_' field is used. With no '_' at
-                                            // all, the whole args[10] becomes concentradorEmail.
+                                            // all, the whole args[10] becomes tabelaEmail.
                                             string[] auxParametros = args[10].Split('_');
-                                            string concentradorEmail = auxParametros[0];
+                                            string tabelaEmail = auxParametros[0];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            FrmEnvioDeEmail frmEnteGoverno = new FrmEnvioDeEmail(concentradorEmail, parametros);
-                                            Application.Run(frmEnteGoverno);
+                                            FrmEnvioDeEmail frmEnvioDeEmail = new FrmEnvioDeEmail(tabelaEmail, parametros);
+                                            Application.Run(frmEnvioDeEmail);
                                         }
                                         catch (Exception e)
                                         {
@@ -398,17 +397,17 @@ namespace progSuporteTorvaDex
                                             // This action splits on '+', not '_', and needs five
                                             // fields. A value here may contain '_' but not '+'.
                                             string[] auxParametros = args[10].Split('+');
-                                            string concentradorEmail = auxParametros[0];
-                                            string accessKeyID = auxParametros[1];
-                                            string secretAccessKeyID = auxParametros[2];
-                                            string serverName = auxParametros[3];
-                                            // retorno is the fifth field. Fewer than five fields
+                                            string idTorvaDex = auxParametros[0];
+                                            string linkBusca = auxParametros[1];
+                                            string linkPost = auxParametros[2];
+                                            string consultaStatus = auxParametros[3];
+                                            // tipoApp is the fifth field. Fewer than five fields
                                             // throws and reaches the catch below.
-                                            string retorno = auxParametros[4];
+                                            string tipoApp = auxParametros[4];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            FrmNotifApp frmNotificacaoApp = new FrmNotifApp(parametros, concentradorEmail, accessKeyID, secretAccessKeyID, serverName, retorno);
+                                            FrmNotifApp frmNotificacaoApp = new FrmNotifApp(parametros, idTorvaDex, linkBusca, linkPost, consultaStatus, tipoApp);
                                             Application.Run(frmNotificacaoApp);
                                         }
                                         catch (Exception e)
@@ -435,7 +434,7 @@ namespace progSuporteTorvaDex
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmBuscaFotos_ReaderWeb_Inovacao(parametros, grade, mes, ano, prefixoTenantConfiguracao, tenantConfiguracao));
+                                            Application.Run(new FrmBuscaFotos_ReaderWeb_Inovacao(parametros, grade, mes, ano, prefixoTenantConfiguracao, tenantConfiguracao));
                                         }
                                         // The form does its work in its constructor and closes
                                         // itself, so Application.Run gets a disposed form.
@@ -465,8 +464,6 @@ namespace progSuporteTorvaDex
                                             // the log and console.
                                             versaoAPIInovacao.consultaAPI(args[18]);
 
-                                            object versaoApi = versaoAPIInovacao;
-
                                             // These positions follow the order of the numbered
                                             // messages [1] to [6] below.
                                             string env_recebe = args[10];
@@ -475,8 +472,8 @@ namespace progSuporteTorvaDex
                                             string mis = args[13];
                                             string indice = args[14];
                                             string logerror = args[15];
-                                            string prefixoTenantConfiguracao = args[16];
-                                            string tenantConfiguracao = args[17];
+                                            string idMaquina = args[16];
+                                            string sistema = args[17];
 
                                             //validacoes
                                             Boolean validacaoOK = true;
@@ -528,9 +525,9 @@ namespace progSuporteTorvaDex
                                                 validacaoOK = false;
                                             }
 
-                                            // An empty tenant is not an error. It falls back to
+                                            // An empty sistema is not an error. It falls back to
                                             // the fixed name so the form always gets one.
-                                            if (tenantConfiguracao.Trim().Length == 0 & validacaoOK == true) tenantConfiguracao = "SysWELTENEXContas";
+                                            if (sistema.Trim().Length == 0 & validacaoOK == true) sistema = "SysWELTENEXContas";
 
                                             if (validacaoOK == true)
                                             {
@@ -541,7 +538,7 @@ namespace progSuporteTorvaDex
                                                 Application.SetCompatibleTextRenderingDefault(false);
                                                 // logerror and env_recebe must also parse as
                                                 // integers. The last argument is passed empty.
-                                                Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), prefixoTenantConfiguracao, tenantConfiguracao, versaoApi, ""));
+                                                Application.Run(new FrmEnvioGradeReaderWeb(parametros, gl, Convert.ToInt32(logerror), Convert.ToInt32(env_recebe), idMaquina, sistema, versaoAPIInovacao, ""));
                                             }
                                         }
                                         // The form's timer runs the job and disposes the form while
@@ -574,7 +571,7 @@ namespace progSuporteTorvaDex
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmSalvaUploadLink(parametros, urlUpload, opcao));
+                                            Application.Run(new FrmSalvaUploadLink(parametros, urlUpload, opcao));
                                         }
                                         catch (Exception e)
                                         {
@@ -656,19 +653,19 @@ namespace progSuporteTorvaDex
                                                     // path.
                                                     string[] auxParametros = (row["Parametros"].ToString()).Split('_');
 
-                                                    string prefixoTenant = auxParametros[0];
-                                                    string tenant = auxParametros[1];
-                                                    string baseDados = auxParametros[2];
-                                                    string idProcesso = auxParametros[3];
+                                                    string usuario = auxParametros[0];
+                                                    string senha = auxParametros[1];
+                                                    string urlBase = auxParametros[2];
+                                                    string idCliente = auxParametros[3];
                                                     string numOS = auxParametros[4];
                                                     string anoOS = auxParametros[5];
-                                                    string flag = auxParametros[6];
-                                                    string matriculaAdvogado = auxParametros[7];
-                                                    string advogado = auxParametros[8];
-                                                    string id_TorvaDexWEB = auxParametros[9];
-                                                    string token = auxParametros[10];
-                                                    string api = auxParametros[11];
-                                                    string idEntidade = auxParametros[12];
+                                                    string tipoReqCorte = auxParametros[6];
+                                                    string tipoRotaLeit = auxParametros[7];
+                                                    string dataRef = auxParametros[8];
+                                                    string equipe = auxParametros[9];
+                                                    string mostrarMensagem = auxParametros[10];
+                                                    string reqCorte = auxParametros[11];
+                                                    string reqRelig = auxParametros[12];
 
                                                     // Throws if cdEnviaOS is not an integer. That
                                                     // exception is outside the inner try, so it stops
@@ -688,7 +685,7 @@ namespace progSuporteTorvaDex
                                                     {
                                                         // Mode "0" together with the row's cdEnviaOS, unlike
                                                         // the single-OS path, which passes 0.
-                                                        FrmEnvioDeOS_iService frmEnvioOSiService = new FrmEnvioDeOS_iService(parametros, numOS, anoOS, flag, matriculaAdvogado, prefixoTenant, tenant, baseDados, idProcesso, advogado, id_TorvaDexWEB, token, api, idEntidade, "0", cdEnviaOS);
+                                                        FrmEnvioDeOS_iService frmEnvioOSiService = new FrmEnvioDeOS_iService(parametros, numOS, anoOS, tipoReqCorte, tipoRotaLeit, usuario, senha, urlBase, idCliente, dataRef, equipe, mostrarMensagem, reqCorte, reqRelig, "0", cdEnviaOS);
                                                         // ShowDialog keeps the OSs in order: the next row
                                                         // starts only after this form closes.
                                                         frmEnvioOSiService.ShowDialog();
@@ -726,19 +723,19 @@ namespace progSuporteTorvaDex
                                                 // Single-OS path. args[10] needs 13 '_' fields.
                                                 string[] auxParametros = args[10].Split('_');
 
-                                                string prefixoTenant = auxParametros[0];
-                                                string tenant = auxParametros[1];
-                                                string baseDados = auxParametros[2];
-                                                string idProcesso = auxParametros[3];
+                                                string usuario = auxParametros[0];
+                                                string senha = auxParametros[1];
+                                                string urlBase = auxParametros[2];
+                                                string idCliente = auxParametros[3];
                                                 string numOS = auxParametros[4];
                                                 string anoOS = auxParametros[5];
-                                                string flag = auxParametros[6];
-                                                string matriculaAdvogado = auxParametros[7];
-                                                string advogado = auxParametros[8];
-                                                string id_TorvaDexWEB = auxParametros[9];
-                                                string token = auxParametros[10];
-                                                string api = auxParametros[11];
-                                                string idEntidade = auxParametros[12];
+                                                string tipoReqCorte = auxParametros[6];
+                                                string tipoRotaLeit = auxParametros[7];
+                                                string dataRef = auxParametros[8];
+                                                string equipe = auxParametros[9];
+                                                string mostrarMensagem = auxParametros[10];
+                                                string reqCorte = auxParametros[11];
+                                                string reqRelig = auxParametros[12];
 
                                                 Application.EnableVisualStyles();
                                                 Application.SetCompatibleTextRenderingDefault(false);
@@ -748,7 +745,7 @@ namespace progSuporteTorvaDex
 
                                                     // Mode "0" with cdEnviaOS 0, so log entries are not
                                                     // tied to any tbEnviaOS row.
-                                                    Application.Run((Form)new FrmEnvioDeOS_iService(parametros, numOS, anoOS, flag, matriculaAdvogado, prefixoTenant, tenant, baseDados, idProcesso, advogado, id_TorvaDexWEB, token, api, idEntidade, "0", 0));
+                                                    Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, tipoReqCorte, tipoRotaLeit, usuario, senha, urlBase, idCliente, dataRef, equipe, mostrarMensagem, reqCorte, reqRelig, "0", 0));
                                                 }
                                                 catch (ObjectDisposedException)
                                                 {
@@ -774,17 +771,17 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("11 - FrmEnvioDeOS_iService", "Main()");
 
-                                            // Needs seven '_' fields. The fifth is the web id and
-                                            // the sixth the token.
+                                            // Needs seven '_' fields. The fifth is the OS number and
+                                            // the sixth its year.
                                             string[] auxParametros = args[10].Split('_');
 
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string id_torvadexweb = auxParametros[4];
-                                            string token = auxParametros[5];
-                                            string matricAdv = auxParametros[6];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string idCliente = auxParametros[3];
+                                            string numOS = auxParametros[4];
+                                            string anoOS = auxParametros[5];
+                                            string dataRef = auxParametros[6];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
@@ -792,7 +789,7 @@ namespace progSuporteTorvaDex
                                             {
                                                 // Mode "1". Any error from the form is swallowed
                                                 // without logging.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, id_torvadexweb, token, "", "", prefixoTenant, tenant, baseDados, idProcesso, matricAdv, "", "", "", "", "1", 0));
+                                                Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "1", 0));
                                             }
                                             catch (Exception)
                                             {
@@ -815,13 +812,13 @@ namespace progSuporteTorvaDex
                                             // Same layout of args[10] as action 11.
                                             string[] auxParametros = args[10].Split('_');
 
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string id_torvadexweb = auxParametros[4];
-                                            string token = auxParametros[5];
-                                            string matricAdv = auxParametros[6];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string idCliente = auxParametros[3];
+                                            string numOS = auxParametros[4];
+                                            string anoOS = auxParametros[5];
+                                            string dataRef = auxParametros[6];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
@@ -831,7 +828,7 @@ namespace progSuporteTorvaDex
                                                 // are logged. The form closes itself in its
                                                 // constructor, so Application.Run finds it disposed,
                                                 // as in action 10.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, id_torvadexweb, token, "", "", prefixoTenant, tenant, baseDados, idProcesso, matricAdv, "", "", "", "", "2", 0));
+                                                Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "2", 0));
                                             }
                                             catch (ObjectDisposedException)
                                             {
@@ -854,22 +851,22 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("13 - FrmBuscaDados_WebAPi_Inovacao", "Main()");
 
-                                            // Needs six '_' fields. The fifth is the product and
-                                            // the sixth the token.
+                                            // Needs six '_' fields. The fifth is the client id and
+                                            // the sixth the OS number.
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string inovaProduto = auxParametros[4];
-                                            string token = auxParametros[5];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            string idCliente = auxParametros[4];
+                                            string numOS = auxParametros[5];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // This call uses the eight-argument constructor with
                                             // "N", not the nine-argument form of actions 3, 16 and
                                             // 19.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, idProcesso, inovaProduto, token, "N"));
+                                            Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, numOS, "N"));
                                         }
                                         catch (ObjectDisposedException)
                                         {
@@ -891,7 +888,7 @@ namespace progSuporteTorvaDex
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmAssinarPDF(parametros, id_TorvaDexWEB));
+                                            Application.Run(new FrmAssinarPDF(parametros, id_TorvaDexWEB));
                                         }
                                         catch (Exception e)
                                         {
@@ -908,17 +905,17 @@ namespace progSuporteTorvaDex
                                             // Needs five '_' fields. Only these five go to the
                                             // form, with no grade or tenant.
                                             string[] auxParametros = args[10].Split('_');
-                                            string env_recebe = auxParametros[0];
-                                            string refer = auxParametros[1];
-                                            string mis = auxParametros[2];
-                                            string indice = auxParametros[3];
-                                            string logerror = auxParametros[4];
+                                            string url = auxParametros[0];
+                                            string mes = auxParametros[1];
+                                            string ano = auxParametros[2];
+                                            string codLigacao = auxParametros[3];
+                                            string codCliente = auxParametros[4];
 
                                             //Primeira opção é falsa
-                                            int primeiraOpcaoFalsa = 7;
+                                            int operacao = 7;
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
-                                            Application.Run((Form)new FrmEnvioGradeReaderWeb(parametros, primeiraOpcaoFalsa, refer, mis, indice, env_recebe, logerror));
+                                            Application.Run(new FrmEnvioGradeReaderWeb(parametros, operacao, mes, ano, codLigacao, url, codCliente));
                                         }
                                         // The form's timer runs the job and disposes the form while
                                         // its constructor pumps messages (Application.DoEvents), so
@@ -939,20 +936,20 @@ namespace progSuporteTorvaDex
                                             log_ProgSuporteTorvaDex.subGravaLOG("16 - FrmBuscaDados_WebAPi_Inovacao", "Main()");
 
                                             string[] auxParametros = args[10].Split('_');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
                                             // Always empty. The fourth field of args[10] is
-                                            // skipped, but the token is still read from the fifth,
+                                            // skipped, but the client id is still read from the fifth,
                                             // so five fields are required.
-                                            string grupoShow = "";
-                                            string token = auxParametros[4];
+                                            string chave = "";
+                                            string idCliente = auxParametros[4];
 
                                             Application.EnableVisualStyles();
                                             Application.SetCompatibleTextRenderingDefault(false);
                                             // "S" here, unlike "N" in action 13, with the last two
                                             // arguments empty.
-                                            Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, grupoShow, token, "S", "", ""));
+                                            Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "S", "", ""));
                                         }
                                         catch (ObjectDisposedException)
                                         {
@@ -1024,17 +1021,17 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("19 - FrmBuscaDados_WebAPi_Inovacao", "Main()");
 
-                                            // Needs five '+' fields. The token is the fourth field
-                                            // and the filter the fifth.
+                                            // Needs five '+' fields. The key is the fourth field
+                                            // and the table the fifth.
                                             string[] auxParametros = args[10].Split('+');
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string token = auxParametros[3];
-                                            // Fixed at "-1". The process id does not come from the
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string chave = auxParametros[3];
+                                            // Fixed at "-1". The client id does not come from the
                                             // command line in this action.
-                                            string id_processo = "-1";
-                                            string filtroParam = auxParametros[4];
+                                            string idCliente = "-1";
+                                            string tabela = auxParametros[4];
 
                                             try
                                             {
@@ -1044,7 +1041,7 @@ namespace progSuporteTorvaDex
 
 
                                                 //tenants
-                                                Application.Run((Form)new FrmBuscaDados_WebAPi_Inovacao(parametros, prefixoTenant, tenant, baseDados, token, id_processo, "", filtroParam, "3"));
+                                                Application.Run(new FrmBuscaDados_WebAPi_Inovacao(parametros, usuario, senha, urlBase, chave, idCliente, "", tabela, "3"));
                                             }
                                             catch (Exception e)
                                             {
@@ -1065,18 +1062,16 @@ namespace progSuporteTorvaDex
                                         {
                                             log_ProgSuporteTorvaDex.subGravaLOG("20 - FrmEnvioDeOS_iService", "Main()");
 
-                                            // The field order differs from actions 11 and 12: the
-                                            // lawyer's registration number is fifth, the web id
-                                            // sixth and the token seventh.
+                                            // Same layout of args[10] as actions 11 and 12.
                                             string[] auxParametros = args[10].Split('_');
 
-                                            string prefixoTenant = auxParametros[0];
-                                            string tenant = auxParametros[1];
-                                            string baseDados = auxParametros[2];
-                                            string idProcesso = auxParametros[3];
-                                            string matricAdv = auxParametros[4];
-                                            string id_torvadexweb = auxParametros[5];
-                                            string token = auxParametros[6];
+                                            string usuario = auxParametros[0];
+                                            string senha = auxParametros[1];
+                                            string urlBase = auxParametros[2];
+                                            string idCliente = auxParametros[3];
+                                            string numOS = auxParametros[4];
+                                            string anoOS = auxParametros[5];
+                                            string dataRef = auxParametros[6];
 
 
                                             Application.EnableVisualStyles();
@@ -1085,7 +1080,7 @@ namespace progSuporteTorvaDex
                                             {
                                                 // Mode "3". The argument order matches the fields as
                                                 // read here. Errors from the form are swallowed.
-                                                Application.Run((Form)new FrmEnvioDeOS_iService(parametros, matricAdv, id_torvadexweb, "", "", prefixoTenant, tenant, baseDados, idProcesso, token, "", "", "", "", "3", 0));
+                                                Application.Run(new FrmEnvioDeOS_iService(parametros, numOS, anoOS, "", "", usuario, senha, urlBase, idCliente, dataRef, "", "", "", "", "3", 0));
                                             }
                                             catch (Exception)
                                             {

@@ -272,7 +272,7 @@ namespace progSuporteTorvaDex.Service
                                             oSQLCommand.CommandTimeout = 0;
                                             oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
                                             // The image is stored as JPEG bytes.
-                                            oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                            oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                             oSQLCommand.Parameters.AddWithValue("@num_requerimento", w["num_requerimento"]);
                                             oSQLCommand.Parameters.AddWithValue("@data_ref_requerimento", w["data_ref_requerimento"]);
                                             oSQLCommand.Parameters.AddWithValue("@tipo", w["tipo"]);
@@ -449,7 +449,7 @@ namespace progSuporteTorvaDex.Service
                                         SqlCommand oSQLCommand = new SqlCommand(strComando, conexaoBD.conexaoSQL);
                                         oSQLCommand.CommandTimeout = 0;
                                         oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
-                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                         oSQLCommand.Parameters.AddWithValue("@cod_ligacao", w["cod_ligacao"]);
                                         oSQLCommand.Parameters.AddWithValue("@data_ref", w["data_ref"]);
                                         oSQLCommand.Parameters.AddWithValue("@tipo_conta", w["tipo_conta"]);
@@ -582,7 +582,7 @@ namespace progSuporteTorvaDex.Service
                                         SqlCommand oSQLCommand = new SqlCommand(strComando, conexaoBD.conexaoSQL);
                                         oSQLCommand.CommandTimeout = 0;
                                         oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
-                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                         oSQLCommand.Parameters.AddWithValue("@cod_ligacao", w["cod_ligacao"]);
                                         oSQLCommand.Parameters.AddWithValue("@data_proc", w["data_proc"]);
                                         oSQLCommand.Parameters.AddWithValue("@tipo", w["tipo"]);
@@ -713,7 +713,7 @@ namespace progSuporteTorvaDex.Service
                                         SqlCommand oSQLCommand = new SqlCommand(strComando, conexaoBD.conexaoSQL);
                                         oSQLCommand.CommandTimeout = 0;
                                         oSQLCommand.Parameters.AddWithValue("@QRCode", strPayLoad);
-                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", (byte[])ImageToByteArray(qrCodeImage));
+                                        oSQLCommand.Parameters.AddWithValue("@imgQRCode", ImageToByteArray(qrCodeImage));
                                         oSQLCommand.Parameters.AddWithValue("@cod_ligacao", w["cod_ligacao"]);
                                         oSQLCommand.Parameters.AddWithValue("@data_proc", w["data_proc"]);
                                         oSQLCommand.Parameters.AddWithValue("@tipoCTa", w["tipoCTa"]);
@@ -861,10 +861,10 @@ namespace progSuporteTorvaDex.Service
             // checksum covers "6304" too. Dropping this changes the four hex digits.
             payload = payload + ID_CRC16 + "04";
 
-            var obj = new Calculadora_CRC16();
+            var calculadora = new Calculadora_CRC16();
             // The result must be exactly four characters for the "04" length prefix to hold.
             // ToUpper makes the hex digits uppercase.
-            return ID_CRC16 + "04" + obj.Calcular(payload).ToString().ToUpper();
+            return ID_CRC16 + "04" + calculadora.Calcular(payload).ToString().ToUpper();
         }
 
         public string getPayload()
