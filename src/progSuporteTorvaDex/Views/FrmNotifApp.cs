@@ -213,6 +213,8 @@ namespace progSuporteTorvaDex.Views
                             clientApi.DefaultRequestHeaders.Accept.Add(
                                 new MediaTypeWithQualityHeaderValue("application/json"));
                             int count = 0;
+                            // idLista holds the ids in the order of lista.
+                            string[] ids = idLista.Split(',');
                             // IAGUAS takes one POST per message and expects 200 OK.
                             while (count < lista.Count)
                             {
@@ -222,9 +224,8 @@ namespace progSuporteTorvaDex.Views
                                 var response = clientApi.PostAsync(linkPost, conteudo).Result;
                                 if (response.StatusCode == HttpStatusCode.OK)
                                 {
-                                    // Each successful post marks only its own row; idLista holds
-                                    // the ids in the order of lista.
-                                    var altera = AlteraSituacao(idLista.Split(',')[count]);
+                                    // Each successful post marks only its own row.
+                                    var altera = AlteraSituacao(ids[count]);
 
                                     Close();
                                     tx_visor.Text = DateTime.Now + " - Fim do Processo. \r\n";
