@@ -1093,15 +1093,14 @@ namespace progSuporteTorvaDex.Views
 
         /// <summary>
         /// Writes one reply per file under Logs next to the executable. File.CreateText throws if
-        /// the Logs folder does not exist. The name uses a 12-hour clock (hh) to the second, so two
-        /// writes in the same second, or at the same time morning and evening of one day, overwrite
-        /// each other.
+        /// the Logs folder does not exist. The name uses a 24-hour clock (HH) to the second, so only
+        /// two writes in the same second overwrite each other.
         /// </summary>
         public void salvaLogTxt(String retorno , String num_os , String ano_os)
         {
             StreamWriter sw;
             String vPath = System.AppDomain.CurrentDomain.BaseDirectory;
-            vPath = vPath + @"\Logs\EnviaOS" + string.Format("{0:yyyyMMdd_hhmmss}", DateTime.Now) + ".txt";
+            vPath = vPath + @"\Logs\EnviaOS" + string.Format("{0:yyyyMMdd_HHmmss}", DateTime.Now) + ".txt";
 
             sw = File.CreateText(vPath);
             sw.WriteLine("Num_OS: " + num_os + " | Ano_OS:" + ano_os + "| Mensagem retorno inovação: " + retorno);
